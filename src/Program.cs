@@ -1,0 +1,28 @@
+using System;
+using System.Windows.Forms;
+
+namespace JoinFS
+{
+	static class Program
+	{
+		/// <summary>
+		/// The program's start: opens the main window
+		/// </summary>
+		[STAThread]
+		static void Main()
+		{
+			Application.EnableVisualStyles();
+			Application.SetCompatibleTextRenderingDefault(false);
+			// placeholder until the main window enters the build (issue 7)
+			Application.Run(new Form());
+		}
+
+		/// <summary>
+		/// The web address for a page; the text given comes back as it is, nothing is decoded
+		/// </summary>
+		public static string GetUrl(string page, bool secure, int code)
+		{
+			return page;
+		}
+	}
+}

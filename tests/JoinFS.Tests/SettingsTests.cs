@@ -1,0 +1,20 @@
+using JoinFS;
+using Xunit;
+
+namespace JoinFS.Tests
+{
+	public class SettingsTests
+	{
+		[Fact]
+		public void WrittenValuesReadBackAndMissingOnesGiveTheDefault()
+		{
+			Settings.WriteInt32("TestPort", 6112);
+			Settings.WriteString("TestNickname", "Pilot One");
+			Assert.Equal(6112, Settings.ReadInt32("TestPort", 0));
+			Assert.Equal("Pilot One", Settings.ReadString("TestNickname"));
+			Assert.Equal("Pilot", Settings.ReadString("TestNickname", 5));
+			Assert.Equal(42, Settings.ReadInt32("TestMissing", 42));
+			Assert.Equal("", Settings.ReadString("TestMissingString"));
+		}
+	}
+}
