@@ -10,11 +10,19 @@ namespace JoinFS
 	{
 		const string keyName = @"Software\JoinFS";
 
+		/// <summary>
+		/// The stored name that matches, ignoring case as the Windows registry does (Mono's does not)
+		/// </summary>
+		static string Find(RegistryKey key, string name)
+		{
+			return Array.Find(key.GetValueNames(), n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase)) ?? name;
+		}
+
 		static object Read(string name)
 		{
 			using (RegistryKey key = Registry.CurrentUser.OpenSubKey(keyName))
 			{
-				return key?.GetValue(name);
+				return key?.GetValue(Find(key, name));
 			}
 		}
 
@@ -22,7 +30,7 @@ namespace JoinFS
 		{
 			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(keyName))
 			{
-				key.SetValue(name, value, kind);
+				key.SetValue(Find(key, name), value, kind);
 			}
 		}
 

@@ -14,6 +14,9 @@ namespace JoinFS.Tests
 			Assert.Equal("Pilot One", Settings.ReadString("TestNickname"));
 			Assert.Equal("Pilot", Settings.ReadString("TestNickname", 5));
 			Assert.Equal(42, Settings.ReadInt32("TestMissing", 42));
+			// names match without regard to case, as in the Windows registry
+			Settings.WriteInt32("testport", 0);
+			Assert.Equal(0, Settings.ReadInt32("TestPort", 1));
 			Assert.Equal("", Settings.ReadString("TestMissingString"));
 		}
 	}
