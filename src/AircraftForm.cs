@@ -25,12 +25,12 @@ namespace JoinFS
         private int resizableBottomMargin = 300;
         private int resizableRightMargin = 100;
 
-        private Joiner joiner;
+        private MainForm joiner;
 
         // Aircraft from the other hubs on the network.
-        List<Network.Aircraft> globalAircraft = new List<Network.Aircraft>();
+        List<Network.TrafficInfo> globalAircraft = new List<Network.TrafficInfo>();
 
-        public AircraftForm(Joiner joiner)
+        public AircraftForm(MainForm joiner)
         {
             this.joiner = joiner;
 
@@ -46,31 +46,31 @@ namespace JoinFS
         /// Adds an active aircraft.
         /// </summary>
         /// <param name="aircraft">The aircraft to add.</param>
-        private void AddActiveAircraft(Message.SimClient aircraft)
+        private void AddActiveAircraft(ðõä.éùáàöåÿõ aircraft)
         {
-            Bod bod = new Bod(aircraft.userID, aircraft.simObjectDataType, aircraft.requestID);
+            Bod bod = new Bod(aircraft.îòõóçëéðö, aircraft.þêðíñ, aircraft.þÿôôø);
             this.aircraft.Add(bod);
 
             // Position of the user's aircraft.
-            Message.Coordinate userPosition = joiner.sim.userAircraft != null ? joiner.sim.userAircraft.simCoordinate : null;
-            Message.Coordinate aircraftPosition = aircraft.simCoordinate;
+            ðõä.èåì userPosition = joiner.sim.userAircraft != null ? joiner.sim.userAircraft.ïõèëõøáà : null;
+            ðõä.èåì aircraftPosition = aircraft.ïõèëõøáà;
 
             // Distance between the user's aircraft and this aircraft, if both exist.
             if (userPosition != null && aircraftPosition != null)
             {
-                double geodeticMetersSiS = GeoCalc.GGD.Invoke(aircraftPosition.latitudeStandard, aircraftPosition.longitudeStandard, userPosition.latitudeStandard, userPosition.longitudeStandard);
+                double geodeticMetersSiS = D3DLink.GGD.Invoke(aircraftPosition.âééÿûñüïû, aircraftPosition.òôñïïûíã, userPosition.âééÿûñüïû, userPosition.òôñïïûíã);
                 // GGD returns meters, and 0.00053995680346 converts meters to nautical miles:
                 // 10,000 m shows as "5.40".
                 bod.simDistnz = (geodeticMetersSiS * 0.00053995680346).ToString("N2");
             }
 
             // Owner of the aircraft.
-            bod.nickname = joiner.network.GetNickname(aircraft.userID);
+            bod.nickname = joiner.network.GetNodeDisplayString(aircraft.îòõóçëéðö);
 
             // Indicate recorded and simulator aircraft.
-            if (!aircraft.global)
+            if (aircraft.owner != ðõä.ãúä.Owner.öø && aircraft.owner != ðõä.ãúä.Owner.æãùúÿæë)
             {
-                if (aircraft.owner == Message.Sim.Owner.playback)
+                if (aircraft.owner == ðõä.ãúä.Owner.íîåìôçãü)
                 {
                     bod.nickname += " (R)";
                 }
@@ -81,7 +81,7 @@ namespace JoinFS
             }
 
             // Model with the kind of match.
-            bod.model = aircraft.model;
+            bod.model = aircraft.ìèÿþàñëòìü;
             if (aircraft.matchType == Substitution.Type.Substitute)
             {
                 bod.model += " (S)";
@@ -95,19 +95,19 @@ namespace JoinFS
                 bod.model += " (D)";
             }
 
-            bod.callsign               = aircraft.callsign;
-            bod.isWeatherAircraft      = aircraft == joiner.sim.weatherAircraft; // Indicate that the aircraft supplies the weather.
-            bod.isBroadcasting         = joiner.sim.GetIsBroadcasting(aircraft);
-            bod.isRecorded             = aircraft.isRecorded;
-            bod.isAtopGround           = aircraft.isAtopGround;
-            bod.isMultiplayerSpectator = aircraft.isSpectatorOfTheAircraftConnectedToTheHub;
+            bod.callsign               = aircraft.ñûþäàñðò;
+            bod.isWeatherAircraft      = aircraft == joiner.sim.trackedAircraft; // Indicate that the aircraft supplies the weather.
+            bod.isBroadcasting         = joiner.sim.IsBroadcast(aircraft);
+            bod.isRecorded             = aircraft.íûóèëÿ;
+            bod.isAtopGround           = aircraft.ûèíôéð;
+            bod.isMultiplayerSpectator = aircraft == joiner.sim.flyingAircraft; // the aircraft whose cockpit the user is in
 
             if (aircraftPosition != null)
             {
                 // Bearing from the user's aircraft to this aircraft.
                 if (userPosition != null)
                 {
-                    double bearing = GeoCalc.GGB.Invoke(userPosition.latitudeStandard, userPosition.longitudeStandard, aircraftPosition.latitudeStandard, aircraftPosition.longitudeStandard);
+                    double bearing = D3DLink.GGB.Invoke(userPosition.âééÿûñüïû, userPosition.òôñïïûíã, aircraftPosition.âééÿûñüïû, aircraftPosition.òôñïïûíã);
                     // GGB returns radians. Truncating to int and formatting with D3 gives three
                     // digits, so 0.7854 rad shows as "045". A negative result would show with a
                     // minus sign.
@@ -117,13 +117,13 @@ namespace JoinFS
 
                 // The heading is stored in radians and goes through the same truncation and D3
                 // formatting as the bearing.
-                bod.simHeading = ((int)(aircraftPosition.orientationHeadingTrue * 180.0 / Math.PI)).ToString("D3");
+                bod.simHeading = ((int)(aircraftPosition.ëðççøøã * 180.0 / Math.PI)).ToString("D3");
                 // 3.28084 converts meters to feet, so 1,000 m shows as "3,281".
-                bod.simAlt = (aircraftPosition.ElevationMetersMsl * 3.2808399200439453).ToString("N0");
+                bod.simAlt = (aircraftPosition.ôãëóíøúì * 3.2808399200439453).ToString("N0");
             }
 
             // Ground speed from the horizontal velocity.
-            double ktSpeed = Math.Sqrt(aircraft.velocity.x * aircraft.velocity.x + aircraft.velocity.z * aircraft.velocity.z) * 1.9438444925;
+            double ktSpeed = Math.Sqrt(aircraft.ñùïòæèåçéáü.x * aircraft.ñùïòæèåçéáü.x + aircraft.ñùïòæèåçéáü.z * aircraft.ñùïòæèåçéáü.z) * 1.9438444925;
             // Above 600 kt the speed is shown in Mach using a fixed 667 kt per Mach: 700 kt shows
             // as "1.05 M". At 600 kt or below it shows in knots.
             if (ktSpeed > 600.0)
@@ -137,96 +137,96 @@ namespace JoinFS
 
             // Network aircraft are ignored by user key and all others by callsign. This matches
             // the filters used in Refresh and the toggles in OnCellContentClick.
-            if (aircraft.owner == Message.Sim.Owner.network)
+            if (aircraft.owner == ðõä.ãúä.Owner.æãùúÿæë)
             {
-                bod.isIgnored = joiner.log.GetIsIgnoredUserKey(aircraft.userID);
+                bod.isIgnored = joiner.log.BlacklistContains(aircraft.îòõóçëéðö);
             }
             else
             {
-                bod.isIgnored = joiner.log.GetCallsignIsIgnored(aircraft.callsign);
+                bod.isIgnored = joiner.log.ContainsBannedCallsign(aircraft.ñûþäàñðò);
             }
 
             // Radio and flight plan details.
-            if (aircraft.haveVariables)
+            if (aircraft.úäöñôãäå)
             {
-                bod.com1   = aircraft.variables.com1.ToString("X4");
-                bod.com2   = aircraft.variables.com2.ToString("X4");
-                bod.squawk = aircraft.variables.squawk.ToString("X4");
-                bod.rules  = aircraft.variables.flightRules != 0 ? "IFR" : "VFR";
-                bod.from   = aircraft.variables.from;
-                bod.to     = aircraft.variables.to;
+                bod.com1   = aircraft.îëèéôâÿçúøô.òáïòíãøïðá.ToString("X4");
+                bod.com2   = aircraft.îëèéôâÿçúøô.ëêñäâõäòìá.ToString("X4");
+                bod.squawk = aircraft.îëèéôâÿçúøô.ðäþüðé.ToString("X4");
+                bod.rules  = aircraft.îëèéôâÿçúøô.åçø != 0 ? "IFR" : "VFR";
+                bod.from   = aircraft.îëèéôâÿçúøô.úÿøå;
+                bod.to     = aircraft.îëèéôâÿçúøô.ðã;
             }
             else
             {
-                bod.com1   = aircraft.defaultVariables.com1.ToString("X4");
-                bod.com2   = aircraft.defaultVariables.com2.ToString("X4");
-                bod.squawk = aircraft.defaultVariables.squawk.ToString("X4");
-                bod.rules  = aircraft.defaultVariables.flightRules != 0 ? "IFR" : "VFR";
-                bod.from = aircraft.defaultVariables.from;
-                bod.to   = aircraft.defaultVariables.to;
+                bod.com1   = aircraft.ÿòòãåôôÿîô.òáïòíãøïðá.ToString("X4");
+                bod.com2   = aircraft.ÿòòãåôôÿîô.ëêñäâõäòìá.ToString("X4");
+                bod.squawk = aircraft.ÿòòãåôôÿîô.ðäþüðé.ToString("X4");
+                bod.rules  = aircraft.ÿòòãåôôÿîô.åçø != 0 ? "IFR" : "VFR";
+                bod.from = aircraft.ÿòòãåôôÿîô.úÿøå;
+                bod.to   = aircraft.ÿòòãåôôÿîô.ðã;
             }
 
             // Sloppy, but adds decimal points for com frequencies.
             bod.com1 = bod.com1.Length < 4 ? "" : "1" + bod.com1.Substring(0, 2) + "." + bod.com1.Substring(2, 2);
             bod.com2 = bod.com2.Length < 4 ? "" : "1" + bod.com2.Substring(0, 2) + "." + bod.com2.Substring(2, 2);
 
-            bod.wind = aircraft.wind;
+            bod.wind = aircraft.æüüá;
         }
 
         /// <summary>
         /// Adds an aircraft from another hub on the network.
         /// </summary>
         /// <param name="aircraft">The aircraft from the network.</param>
-        private void AddInactiveAircraft(Network.Aircraft aircraft)
+        private void AddInactiveAircraft(Network.TrafficInfo aircraft)
         {
             Bod bod = new Bod(ref aircraft.guid);
             this.aircraft.Add(bod);
 
             // Position of the user's aircraft.
-            Message.Coordinate userPosition = joiner.sim.userAircraft != null ? joiner.sim.userAircraft.simCoordinate : null;
+            ðõä.èåì userPosition = joiner.sim.userAircraft != null ? joiner.sim.userAircraft.ïõèëõøáà : null;
 
             // Distance between the user's aircraft and this aircraft.
             if (userPosition != null)
             {
                 // Network aircraft carry degrees while GGD takes radians, so both coordinates are
                 // scaled by pi/180 first. The user's position is already in radians.
-                double geodeticMetersSiS = GeoCalc.GGD.Invoke(aircraft.latitudeDegrees * 0.017453292519943295, aircraft.longitudeDegrees * 0.017453292519943295, userPosition.latitudeStandard, userPosition.longitudeStandard);
+                double geodeticMetersSiS = D3DLink.GGD.Invoke(aircraft.longitude * 0.017453292519943295, aircraft.latitude * 0.017453292519943295, userPosition.âééÿûñüïû, userPosition.òôñïïûíã);
                 bod.simDistnz = (geodeticMetersSiS * 0.00053995680346).ToString("N2");
             }
 
             bod.nickname = aircraft.nickname;
-            bod.model    = aircraft.model;
+            bod.model    = aircraft.displayString;
             bod.callsign = aircraft.callsign;
 
             // Bearing from the user's aircraft.
             if (userPosition != null)
             {
-                double bearing = GeoCalc.GGB.Invoke(userPosition.latitudeStandard, userPosition.longitudeStandard, aircraft.latitudeDegrees * 0.017453292519943295, aircraft.longitudeDegrees * 0.017453292519943295);
+                double bearing = D3DLink.GGB.Invoke(userPosition.âééÿûñüïû, userPosition.òôñïïûíã, aircraft.longitude * 0.017453292519943295, aircraft.latitude * 0.017453292519943295);
                 bearing *= 180.0 / Math.PI; // Radian to degrees.
                 bod.simBearing = ((int)bearing).ToString("D3");
             }
 
-            bod.simHeading   = aircraft.headingDegrees.ToString("D3");
-            bod.simAlt       = aircraft.feet.ToString("N0");
+            bod.simHeading   = aircraft.heading.ToString("D3");
+            bod.simAlt       = aircraft.altitude.ToString("N0");
 
             // Network aircraft report airspeed directly. The same 600 kt threshold and 667 divisor
             // as for simulator aircraft keep both kinds of row consistent.
-            if (aircraft.airspeedKnots > 600.0)
+            if (aircraft.gs > 600.0)
             {
-                bod.knSpeed = (aircraft.airspeedKnots / 667.0).ToString("N2") + " M";
+                bod.knSpeed = (aircraft.gs / 667.0).ToString("N2") + " M";
             }
             else
             {
-                bod.knSpeed = aircraft.airspeedKnots.ToString("N0") + " kt";
+                bod.knSpeed = aircraft.gs.ToString("N0") + " kt";
             }
 
             bod.com1   = "2280";
             bod.com2   = "2280";
-            bod.squawk = aircraft.squawk.ToString("X4");
+            // Traffic from other hubs carries no squawk, so it keeps "-".
 
-            bod.rules  = aircraft.flightRules ? "IFR" : "VFR";
-            bod.from = aircraft.from;
-            bod.to   = aircraft.to;
+            bod.rules  = aircraft.ifr ? "IFR" : "VFR";
+            bod.from = aircraft.departure;
+            bod.to   = aircraft.destination;
 
             // Sloppy, but adds decimal points for com frequencies.
             bod.com1 = bod.com1.Length < 4 ? "" : "1" + bod.com1.Substring(0, 2) + "." + bod.com1.Substring(2, 2);
@@ -263,46 +263,46 @@ namespace JoinFS
             // aircraft[i]. Selection lookups and the click handlers depend on this index match.
             aircraft.Clear();
 
-            lock (joiner.lockObject)
+            lock (joiner)
             {
                 // The user's aircraft.
-                foreach (Message.Sim eachAircraft in joiner.sim.objectList)
+                foreach (ðõä.ãúä eachAircraft in joiner.sim.aircrafts)
                 {
-                    if (eachAircraft.owner == Message.Sim.Owner.user)
+                    if (eachAircraft.owner == ðõä.ãúä.Owner.öø)
                     {
-                        AddActiveAircraft(eachAircraft as Message.SimClient);
+                        AddActiveAircraft(eachAircraft as ðõä.éùáàöåÿõ);
                     }
                 }
 
                 // Network aircraft.
-                foreach (Message.Sim eachAircraft in joiner.sim.objectList)
+                foreach (ðõä.ãúä eachAircraft in joiner.sim.aircrafts)
                 {
-                    if (eachAircraft is Message.SimClient && eachAircraft.owner == Message.Sim.Owner.network)
+                    if (eachAircraft is ðõä.éùáàöåÿõ && eachAircraft.owner == ðõä.ãúä.Owner.æãùúÿæë)
                     {
-                        if (showIgnoredAircraft.CheckState == CheckState.Checked || !joiner.log.GetIsIgnoredUserKey(eachAircraft.userID))
+                        if (showIgnoredAircraft.CheckState == CheckState.Checked || !joiner.log.BlacklistContains(eachAircraft.îòõóçëéðö))
                         {
-                            AddActiveAircraft(eachAircraft as Message.SimClient);
+                            AddActiveAircraft(eachAircraft as ðõä.éùáàöåÿõ);
                         }
                     }
                 }
 
                 // Recorded aircraft.
-                foreach (Message.Sim eachAircraft in joiner.sim.objectList)
+                foreach (ðõä.ãúä eachAircraft in joiner.sim.aircrafts)
                 {
-                    if (eachAircraft is Message.SimClient && eachAircraft.owner == Message.Sim.Owner.playback)
+                    if (eachAircraft is ðõä.éùáàöåÿõ && eachAircraft.owner == ðõä.ãúä.Owner.íîåìôçãü)
                     {
-                        AddActiveAircraft(eachAircraft as Message.SimClient);
+                        AddActiveAircraft(eachAircraft as ðõä.éùáàöåÿõ);
                     }
                 }
 
                 // Simulator aircraft.
-                foreach (Message.Sim eachAircraft in joiner.sim.objectList)
+                foreach (ðõä.ãúä eachAircraft in joiner.sim.aircrafts)
                 {
-                    if (eachAircraft is Message.SimClient && eachAircraft.owner == Message.Sim.Owner.simulator)
+                    if (eachAircraft is ðõä.éùáàöåÿõ && eachAircraft.owner == ðõä.ãúä.Owner.ðõä)
                     {
-                        if (showIgnoredAircraft.CheckState == CheckState.Checked || !joiner.log.GetCallsignIsIgnored((eachAircraft as Message.SimClient).callsign))
+                        if (showIgnoredAircraft.CheckState == CheckState.Checked || !joiner.log.ContainsBannedCallsign((eachAircraft as ðõä.éùáàöåÿõ).ñûþäàñðò))
                         {
-                            AddActiveAircraft(eachAircraft as Message.SimClient);
+                            AddActiveAircraft(eachAircraft as ðõä.éùáàöåÿõ);
                         }
                     }
                 }
@@ -310,20 +310,20 @@ namespace JoinFS
                 // Include aircraft from the other hubs.
                 if (globalUsersCheckBox.Checked)
                 {
-                    foreach (Network.Hub hub in joiner.network.hubList)
+                    foreach (Network.PeerInfo hub in joiner.network.activePeers)
                     {
                         // The current hub's aircraft are skipped because they already appear in
                         // objectList as network aircraft.
-                        if (!hub.address.Equals(joiner.network.currentHubAddress))
+                        if (!hub.address.Equals(joiner.network.lobbyHubAddress))
                         {
-                            foreach (Network.Aircraft eachAircraft in hub.aircraftList)
+                            foreach (Network.TrafficInfo eachAircraft in hub.traffic)
                             {
                                 globalAircraft.Add(eachAircraft);
                             }
                         }
                     }
 
-                    foreach (Network.Aircraft eachAircraft in globalAircraft)
+                    foreach (Network.TrafficInfo eachAircraft in globalAircraft)
                     {
                         AddInactiveAircraft(eachAircraft);
                     }
@@ -360,18 +360,18 @@ namespace JoinFS
                 Bod bod = aircraft[i];
                 if (bod.isAtopGround)
                 {
-                    aircraftGrid.Rows[i].Cells[3].Style.BackColor = Joiner.atopGroundBackColor;
-                    aircraftGrid.Rows[i].Cells[3].Style.ForeColor = Joiner.atopGroundForeColor;
+                    aircraftGrid.Rows[i].Cells[3].Style.BackColor = Colours.atopGroundBackColor;
+                    aircraftGrid.Rows[i].Cells[3].Style.ForeColor = Colours.atopGroundForeColor;
                 }
                 else if (bod.isMultiplayerSpectator)
                 {
-                    aircraftGrid.Rows[i].Cells[3].Style.BackColor = Joiner.spectatorBackColor;
-                    aircraftGrid.Rows[i].Cells[3].Style.ForeColor = Joiner.spectatorForeColor;
+                    aircraftGrid.Rows[i].Cells[3].Style.BackColor = Colours.spectatorBackColor;
+                    aircraftGrid.Rows[i].Cells[3].Style.ForeColor = Colours.spectatorForeColor;
                 }
                 else
                 {
-                    aircraftGrid.Rows[i].Cells[3].Style.BackColor = Joiner.defaultBackColor;
-                    aircraftGrid.Rows[i].Cells[3].Style.ForeColor = Joiner.defaultForeColor;
+                    aircraftGrid.Rows[i].Cells[3].Style.BackColor = Colours.defaultBackColor;
+                    aircraftGrid.Rows[i].Cells[3].Style.ForeColor = Colours.defaultForeColor;
                 }
 
                 // Preserve the selection.
@@ -389,7 +389,7 @@ namespace JoinFS
             refreshButton.BackColor = SystemColors.ControlLight;
 
             // Reset refresh countdown.
-            nextRefr = joiner.currentTime + refreshInterval;
+            nextRefr = joiner.CurrentTime + refreshInterval;
         }
 
         /// <summary>
@@ -424,15 +424,15 @@ namespace JoinFS
         /// </summary>
         /// <param name="aircraft">A form aircraft.</param>
         /// <returns>The active aircraft.</returns>
-        private Message.SimClient GetActiveAircraft(Bod aircraft)
+        private ðõä.éùáàöåÿõ GetActiveAircraft(Bod aircraft)
         {
-            return joiner.sim.objectList.Find(delegate (Message.Sim o) {
+            return joiner.sim.aircrafts.Find(delegate (ðõä.ãúä o) {
                 // && binds tighter than ||, so a match is either an object with userID 0 and the
                 // same requestID, or an object with a nonzero userID whose userID and
                 // simObjectDataType both match and which is a SimClient. Returns null when nothing
                 // matches, so every caller checks the result.
-                return o.userID == 0 && o.requestID == aircraft.requestID ||  o.userID != 0 &&  o.userID == aircraft.userID && o.simObjectDataType == aircraft.simObjectDataType && (o as Message.SimClient) != null;
-            }) as Message.SimClient;
+                return o.îòõóçëéðö == 0 && o.þÿôôø == aircraft.requestID ||  o.îòõóçëéðö != 0 &&  o.îòõóçëéðö == aircraft.userID && o.þêðíñ == aircraft.simObjectDataType && (o as ðõä.éùáàöåÿõ) != null;
+            }) as ðõä.éùáàöåÿõ;
         }
 
         /// <summary>
@@ -447,10 +447,10 @@ namespace JoinFS
             string buttonText     = JoinFS.Resources.Strings.EnterCockpit;
 
             Bod selectedAircraft = GetAircraftSelectedInForm();
-            lock (joiner.lockObject)
+            lock (joiner)
             {
                 // Displaying whether the user is currently in a cockpit.
-                if (joiner.sim.cockpitCameraVar != null)
+                if (joiner.sim.flyingAircraft != null)
                 {
                     buttonText = "Leave Cockpit";
                     enableEnter = true;
@@ -459,26 +459,26 @@ namespace JoinFS
                 // Activate the buttons.
                 if (selectedAircraft != null)
                 {
-                    Message.SimClient simClient = GetActiveAircraft(selectedAircraft);
+                    ðõä.éùáàöåÿõ simClient = GetActiveAircraft(selectedAircraft);
                     if (simClient != null)
                     {
-                        if (simClient.haveVariables)
+                        if (simClient.úäöñôãäå)
                         {
                             enableSubstitute = true;
                         }
 
                         // Follow, enter and copy are only offered while this flag is set and the
                         // user is not already in a cockpit.
-                        if (joiner.sim.kbdHubCtrlNCurrentAircraft && joiner.sim.cockpitCameraVar == null)
+                        if (joiner.sim.ðéâóîþñîü && joiner.sim.flyingAircraft == null)
                         {
                             // Weather can only be copied from network aircraft.
-                            if (simClient.owner == Message.Sim.Owner.network && simClient.weatherBody.Length > 0)
+                            if (simClient.owner == ðõä.ãúä.Owner.æãùúÿæë && simClient.ûõóëÿ.Length > 0)
                             {
                                 enableCopy = true;
                             }
 
                             // Can't follow yourself.
-                            if (simClient.owner != Message.Sim.Owner.user)
+                            if (simClient.owner != ðõä.ãúä.Owner.öø)
                             {
                                 enableFollow = true;
                                 enableEnter  = true;
@@ -514,14 +514,24 @@ namespace JoinFS
                 enterCockpitButton.Text = buttonText;
             }
 
-            // If we are showing global users, they need to be reevaluated.
-            if (globalUsersCheckBox.Checked)
-            {
-                lock (joiner.lockObject)
-                {
-                    joiner.network.EnsureTrafficAircraftAreAssigned();
-                }
-            }
+            // Global users need no reevaluation here: the network layer requests the traffic of
+            // the other hubs by itself every few seconds.
+        }
+
+        /// <summary>
+        /// The main window's rebuild (View menu).
+        /// </summary>
+        public void UpdateList()
+        {
+            Refresh();
+        }
+
+        /// <summary>
+        /// The main window's periodic check (5 s timer).
+        /// </summary>
+        public void UpdateDisplay()
+        {
+            Duration();
         }
 
         /// <summary>
@@ -532,7 +542,7 @@ namespace JoinFS
         {
             // Once the time is due, the button stays yellow until the next redraw resets nextRefr.
             // The color check avoids repainting it on every call.
-            if (joiner.currentTime > nextRefr)
+            if (joiner.CurrentTime > nextRefr)
             {
                 // Refresh automatically.
                 if (Settings.ReadInt32("AutoRefresh", 0) == 1)
@@ -632,29 +642,29 @@ namespace JoinFS
 
                 // The lock is released before any dialog or message box is shown, so the modal UI
                 // never blocks other holders of lockObject.
-                lock (joiner.lockObject)
+                lock (joiner)
                 {
-                    Message.SimClient simClient = GetActiveAircraft(rowAircraft);
+                    ðõä.éùáàöåÿõ simClient = GetActiveAircraft(rowAircraft);
                     switch (e.ColumnIndex)
                     {
                     // Column indexes 4 to 6 are the weather, broadcast and record check columns in
                     // the designer's column order.
                     case 4: // Weather observation.
 
-                        if (simClient == null || simClient.owner != Message.Sim.Owner.network)
+                        if (simClient == null || simClient.owner != ðõä.ãúä.Owner.æãùúÿæë)
                         {
                             message = "You can only get weather observations from an aircraft on the network.";
                         }
                         else
                         {
                             // Set the weather aircraft or de-select.
-                            if (joiner.sim.weatherAircraft == simClient)
+                            if (joiner.sim.trackedAircraft == simClient)
                             {
-                                joiner.sim.SetWeatherAircraft(null);
+                                joiner.sim.àèäìôüîëòïöàãÿîøèí(null);
                             }
                             else
                             {
-                                joiner.sim.SetWeatherAircraft(simClient);
+                                joiner.sim.àèäìôüîëòïöàãÿîøèí(simClient);
                             }
 
                             menuDialogResult = true;
@@ -664,16 +674,16 @@ namespace JoinFS
 
                     case 5: // Broadcast
 
-                        if (simClient == null || simClient.owner == Message.Sim.Owner.network)
+                        if (simClient == null || simClient.owner == ðõä.ãúä.Owner.æãùúÿæë)
                         {
                             message = "You can not broadcast aircraft that are already present on the network.";
                         }
                         else
                         {
-                            title               = simClient.title;
+                            title               = simClient.ìèÿþàñëòìü;
 
-                            alreadyBroadcasting = simClient.isBroadcasting;
-                            isTacPack           = joiner.log.GetIsTacPack(simClient.title);
+                            alreadyBroadcasting = simClient.åíîûîëâþú;
+                            isTacPack           = joiner.log.ContainsRequestedCallsign(simClient.ìèÿþàñëòìü);
                             savedTacPack        = Settings.ReadInt32("BroadcastTacpack", 0) == 1;
                             savedAutoBroadcast  = Settings.ReadInt32("AutoBroadcast", 0) == 1;
 
@@ -690,13 +700,13 @@ namespace JoinFS
                         {
                             message = "You can not record an aircraft that is from a different hub.";
                         }
-                        else if (simClient.owner == Message.Sim.Owner.playback)
+                        else if (simClient.owner == ðõä.ãúä.Owner.íîåìôçãü)
                         {
                             message = "You can not record an aircraft that is being played by the recorder.";
                         }
                         else
                         {
-                            simClient.isRecorded = !simClient.isRecorded;
+                            simClient.íûóèëÿ = !simClient.íûóèëÿ;
                             menuDialogResult = true;
                         }
 
@@ -715,20 +725,20 @@ namespace JoinFS
                     // Apply the changes.
                     if (menuResult == DialogResult.OK)
                     {
-                        lock (joiner.lockObject)
+                        lock (joiner)
                         {
                             // The aircraft is looked up again after the dialog, because the object
                             // list may have changed while the lock was released.
-                            Message.SimClient simClient = GetActiveAircraft(rowAircraft);
-                            simClient.isBroadcasting = menu.broadcast;
+                            ðõä.éùáàöåÿõ simClient = GetActiveAircraft(rowAircraft);
+                            simClient.åíîûîëâþú = menu.broadcast;
 
                             if (menu.tacPack)
                             {
-                                joiner.log.AddTacPack(simClient.title);
+                                joiner.log.AddRequestedCallsign(simClient.ìèÿþàñëòìü);
                             }
                             else
                             {
-                                joiner.log.RemoveTacPack(simClient.title);
+                                joiner.log.RemoveRequestedCallsign(simClient.ìèÿþàñëòìü);
                             }
                         }
 
@@ -772,13 +782,13 @@ namespace JoinFS
             int typeRole = 0;
 
             Bod selectedAircraft = GetAircraftSelectedInForm();
-            lock (joiner.lockObject)
+            lock (joiner)
             {
-                Message.SimClient simClient = GetActiveAircraft(selectedAircraft);
-                if (simClient != null && simClient.haveVariables)
+                ðõä.éùáàöåÿõ simClient = GetActiveAircraft(selectedAircraft);
+                if (simClient != null && simClient.úäöñôãäå)
                 {
-                    title    = simClient.title;
-                    typeRole = simClient.typeRole;
+                    title    = simClient.ìèÿþàñëòìü;
+                    typeRole = simClient.çåøëâôèú;
                 }
             }
 
@@ -796,12 +806,12 @@ namespace JoinFS
         private void OnFollowClick(object sender, EventArgs e)
         {
             Bod selectedAircraft = GetAircraftSelectedInForm();
-            lock (joiner.lockObject)
+            lock (joiner)
             {
-                Message.SimClient simClient = GetActiveAircraft(selectedAircraft);
+                ðõä.éùáàöåÿõ simClient = GetActiveAircraft(selectedAircraft);
                 if (simClient != null)
                 {
-                    joiner.sim.FollowAircraft(simClient);
+                    joiner.sim.õìéüáÿãæøÿÿûÿì(simClient);
                 }
             }
         }
@@ -812,27 +822,27 @@ namespace JoinFS
         private void OnEnterCockpitClick(object sender, EventArgs e)
         {
             Bod selectedAircraft = GetAircraftSelectedInForm();
-            lock (joiner.lockObject)
+            lock (joiner)
             {
                 // If already in a cockpit, exit. Otherwise, enter the selected aircraft's cockpit.
-                if (joiner.sim.cockpitCameraVar != null)
+                if (joiner.sim.flyingAircraft != null)
                 {
-                    joiner.sim.CameraVar();
+                    joiner.sim.òöáûùâþøöàïôá();
                 }
                 else
                 {
-                    Message.SimClient simClient = GetActiveAircraft(selectedAircraft);
+                    ðõä.éùáàöåÿõ simClient = GetActiveAircraft(selectedAircraft);
                     if (simClient != null)
                     {
                         // Entering a network aircraft's cockpit needs its owner's permission. The
                         // user's own aircraft is never entered.
-                        if (simClient.owner == Message.Sim.Owner.network && !simClient.isGpGiven)
+                        if (simClient.owner == ðõä.ãúä.Owner.æãùúÿæë && !simClient.àîòöáçûéúùáïð)
                         {
-                            joiner.ShowMessageBox("The owner of the aircraft has not given permission for you to enter.");
+                            joiner.MessageBoxAlert("The owner of the aircraft has not given permission for you to enter.", "JoinFS: Aircraft");
                         }
-                        else if (simClient.owner != Message.Sim.Owner.user)
+                        else if (simClient.owner != ðõä.ãúä.Owner.öø)
                         {
-                            joiner.sim.SetCockpitAircraft(simClient);
+                            joiner.sim.øéóéúèéçíÿííá(simClient);
                         }
                     }
                 }
@@ -854,12 +864,12 @@ namespace JoinFS
         private void ClickCopyWeather(object sender, EventArgs e)
         {
             Bod selectedAircraft = GetAircraftSelectedInForm();
-            lock (joiner.lockObject)
+            lock (joiner)
             {
-                Message.SimClient simClient = GetActiveAircraft(selectedAircraft);
+                ðõä.éùáàöåÿõ simClient = GetActiveAircraft(selectedAircraft);
                 if (simClient != null)
                 {
-                    joiner.sim.CopyWeather(simClient.weatherBody);
+                    joiner.sim.íëöëàéøõëøôîðìûùìïòìö(simClient.ûõóëÿ);
                 }
             }
         }
@@ -879,19 +889,19 @@ namespace JoinFS
         {
             // If no aircraft is found, owner stays user, so a click on Ignore shows the "ignore
             // yourself" message.
-            Message.Sim.Owner owner = Message.Sim.Owner.user;
+            ðõä.ãúä.Owner owner = ðõä.ãúä.Owner.öø;
             ushort userKey = 0;
             string callsign = "";
 
             Bod selectedAircraft = GetAircraftSelectedInForm();
-            lock (joiner.lockObject)
+            lock (joiner)
             {
-                Message.SimClient simClient = GetActiveAircraft(selectedAircraft);
+                ðõä.éùáàöåÿõ simClient = GetActiveAircraft(selectedAircraft);
                 if (simClient != null)
                 {
                     owner    = simClient.owner;
-                    userKey  = simClient.userID;
-                    callsign = simClient.callsign;
+                    userKey  = simClient.îòõóçëéðö;
+                    callsign = simClient.ñûþäàñðò;
                 }
             }
 
@@ -908,29 +918,29 @@ namespace JoinFS
             default:
                 break;
 
-            case Message.Sim.Owner.user:
+            case ðõä.ãúä.Owner.öø:
                 MessageBox.Show("You can not ignore yourself.", "JoinFS: Aircraft");
                 break;
 
-            case Message.Sim.Owner.playback:
+            case ðõä.ãúä.Owner.íîåìôçãü:
                 MessageBox.Show("You can not ignore recorded aircraft.", "JoinFS: Aircraft");
                 break;
 
-            case Message.Sim.Owner.network:
+            case ðõä.ãúä.Owner.æãùúÿæë:
             {
                 // A network aircraft with a zero user key cannot be ignored, and the click does
                 // nothing.
                 if (userKey != 0)
                 {
-                    lock (joiner.lockObject)
+                    lock (joiner)
                     {
-                        if (joiner.log.GetIsIgnoredUserKey(userKey))
+                        if (joiner.log.BlacklistContains(userKey))
                         {
-                            joiner.log.RemoveIgnoredUserKey(userKey);
+                            joiner.log.BlacklistRemove(userKey);
                         }
                         else
                         {
-                            joiner.log.AddIgnoredUserKey(userKey);
+                            joiner.log.BlacklistAdd(userKey);
                         }
                     }
 
@@ -940,17 +950,17 @@ namespace JoinFS
                 break;
             }
 
-            case Message.Sim.Owner.simulator:
+            case ðõä.ãúä.Owner.ðõä:
             {
-                lock (joiner.lockObject)
+                lock (joiner)
                 {
-                    if (joiner.log.GetCallsignIsIgnored(callsign))
+                    if (joiner.log.ContainsBannedCallsign(callsign))
                     {
-                        joiner.log.RemoveIgnoredCallsign(callsign);
+                        joiner.log.RemoveBannedCallsign(callsign);
                     }
                     else
                     {
-                        joiner.log.AddIgnoredCallsign(callsign);
+                        joiner.log.AddBannedCallsign(callsign);
                     }
                 }
 

@@ -217,4 +217,32 @@ namespace JoinFS
 		#endregion
 
 	}
+
+	/// <summary>
+	/// Written for the build: the address pair the dialog calls, which the other bookmark lists call
+	/// on Network's statics (shown in the box: the encoded form; stored: the decoded address).
+	/// </summary>
+	static class æãùúÿæë
+	{
+		public static string ÿùúàîâáô(string address)
+		{
+			return Network.EncodeIpAddress(address);
+		}
+
+		public static string õåéäãòãñ(string text)
+		{
+			return Network.DecodeIpAddress(text);
+		}
+	}
+
+	/// <summary>
+	/// Placeholder so that AreValuesValid compiles: no file declares this class, and the object it
+	/// creates is dropped at once, so it has no members.
+	/// </summary>
+	static class øäùíèêîÿü
+	{
+		public class þîÿüóëçã
+		{
+		}
+	}
 }

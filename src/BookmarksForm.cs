@@ -106,7 +106,7 @@ namespace JoinFS
 				{
 					value += " Hub";
 				}
-				DataGrid_Bookmarks.Rows.Add(bookmark.name, Network.DisplayAddress(bookmark.address) + ":" + bookmark.port, value, bookmark.users, bookmark.atc, bookmark.planes, bookmark.helicopters, bookmark.carriers, bookmark.vehicles);
+				DataGrid_Bookmarks.Rows.Add(bookmark.name, Network.EncodeIpAddress(bookmark.address) + ":" + bookmark.port, value, bookmark.users, bookmark.atc, bookmark.planes, bookmark.helicopters, bookmark.carriers, bookmark.vehicles);
 				bookmarkList.Add(bookmark);
 			}
 			// Style is set after all rows are added because row j of the grid and bookmarkList[j]
@@ -127,7 +127,7 @@ namespace JoinFS
 			Button_Refresh.BackColor = System.Drawing.SystemColors.ControlLight;
 			// Schedules the next refresh 30 time units after this one, for example time 100 gives
 			// a refresh due after 130.
-			refreshTime = mainForm.time + RefreshInterval;
+			refreshTime = mainForm.CurrentTime + RefreshInterval;
 		}
 
 		private void UpdateButtons()
@@ -162,7 +162,7 @@ namespace JoinFS
 		/// </summary>
 		public void CheckRefresh()
 		{
-			if (mainForm.time > refreshTime)
+			if (mainForm.CurrentTime > refreshTime)
 			{
 				if (Settings.ReadInt32("AutoRefresh", 0) == 1)
 				{
@@ -174,6 +174,22 @@ namespace JoinFS
 					Button_Refresh.BackColor = System.Drawing.Color.Yellow;
 				}
 			}
+		}
+
+		/// <summary>
+		/// The main window's periodic check (5 s timer).
+		/// </summary>
+		public void UpdateDisplay()
+		{
+			CheckRefresh();
+		}
+
+		/// <summary>
+		/// The main window's rebuild (View menu).
+		/// </summary>
+		public void UpdateList()
+		{
+			RefreshWindow();
 		}
 
 		private void BookmarksForm_Load(object sender, EventArgs e)
@@ -343,22 +359,22 @@ namespace JoinFS
 						mainForm.bookmarks.Save();
 					}
 					RefreshWindow();
-					mainForm.OnBookmarksChanged();
+					mainForm.UI_UpdateJoinCombo();
 				}
 			}
 		}
 
 		private void Button_Add_Click(object sender, EventArgs e)
 		{
-			EditBookmarkForm editBookmarkForm = new EditBookmarkForm("", mainForm.network.localEndPoint.Address.ToString(), mainForm.network.localEndPoint.Port.ToString());
-			if (editBookmarkForm.ShowDialog() == DialogResult.OK && editBookmarkForm.IsValid())
+			BookmarkForm editBookmarkForm = new BookmarkForm("", mainForm.network.localEndPoint.Address.ToString(), mainForm.network.localEndPoint.Port.ToString());
+			if (editBookmarkForm.ShowDialog() == DialogResult.OK && editBookmarkForm.AreValuesValid())
 			{
 				Bookmarks.Bookmark bookmark = new Bookmarks.Bookmark();
-				bookmark.name = editBookmarkForm.name;
-				bookmark.address = editBookmarkForm.address;
+				bookmark.name = editBookmarkForm.BookmarkName;
+				bookmark.address = editBookmarkForm.Address;
 				// A port that does not parse falls back to 6112; a parsed value is cast to ushort,
 				// so numbers outside 0 to 65535 wrap instead of failing.
-				if (!int.TryParse(editBookmarkForm.port, out int result))
+				if (!int.TryParse(editBookmarkForm.Port, out int result))
 				{
 					bookmark.port = 6112;
 				}
@@ -372,7 +388,7 @@ namespace JoinFS
 					mainForm.bookmarks.Save();
 				}
 				RefreshWindow();
-				mainForm.OnBookmarksChanged();
+				mainForm.UI_UpdateJoinCombo();
 			}
 		}
 
@@ -381,12 +397,12 @@ namespace JoinFS
 			Bookmarks.Bookmark bookmark = GetSelectedBookmark();
 			if (bookmark != null)
 			{
-				EditBookmarkForm editBookmarkForm = new EditBookmarkForm(bookmark.name, bookmark.address, bookmark.port.ToString());
-				if (editBookmarkForm.ShowDialog() == DialogResult.OK && editBookmarkForm.IsValid())
+				BookmarkForm editBookmarkForm = new BookmarkForm(bookmark.name, bookmark.address, bookmark.port.ToString());
+				if (editBookmarkForm.ShowDialog() == DialogResult.OK && editBookmarkForm.AreValuesValid())
 				{
-					bookmark.name = editBookmarkForm.name;
-					bookmark.address = editBookmarkForm.address;
-					if (!int.TryParse(editBookmarkForm.port, out int result))
+					bookmark.name = editBookmarkForm.BookmarkName;
+					bookmark.address = editBookmarkForm.Address;
+					if (!int.TryParse(editBookmarkForm.Port, out int result))
 					{
 						bookmark.port = 6112;
 					}
@@ -401,7 +417,7 @@ namespace JoinFS
 						mainForm.bookmarks.Save();
 					}
 					RefreshWindow();
-					mainForm.OnBookmarksChanged();
+					mainForm.UI_UpdateJoinCombo();
 				}
 			}
 		}
@@ -412,7 +428,7 @@ namespace JoinFS
 			if (bookmark != null)
 			{
 				// The current session is dropped before joining so only one connection is active.
-				mainForm.Disconnect();
+				mainForm.DisconnectNetwork();
 				mainForm.Join(bookmark.address + ":" + bookmark.port);
 			}
 		}

@@ -16,7 +16,7 @@ namespace JoinFS
 		/// <summary>
 		/// Must be non-null before the form loads, because every list method reads through it.
 		/// </summary>
-		private þæÿçëðîô host = null; //For outside resources
+		private MainForm host = null; //For outside resources
 		private string registration = "";
 		#endregion
 
@@ -44,7 +44,7 @@ namespace JoinFS
 		#endregion
 
 		#region Constructor
-		public DefaultModelForm(þæÿçëðîô host, string registration)
+		public DefaultModelForm(MainForm host, string registration)
 		{
 			InitializeComponent();
 			this.host = host;
@@ -72,7 +72,7 @@ namespace JoinFS
 			// 0, so an empty term matches everything: "cessna  172" filters the same as "cessna
 			// 172", and "" lists every type.
 			bool termFound;
-			foreach(ïïñöïùôëñí.ããâèã model in host.ÿïþþðöäèãá.áüàüçå)
+			foreach(Substitution.Model model in host.substitution.models)
 			{
 				matched = true;
 				foreach(string term in terms)
@@ -80,11 +80,11 @@ namespace JoinFS
 					termFound = false;
 
 					//Check the three strings
-					if(model.âúìþòåëâêèõé.IndexOf(term, StringComparison.OrdinalIgnoreCase) >= 0)
+					if(model.manufacturer.IndexOf(term, StringComparison.OrdinalIgnoreCase) >= 0)
 						termFound = true;
-					if(model.ôüþæ.IndexOf(term, StringComparison.OrdinalIgnoreCase) >= 0)
+					if(model.type.IndexOf(term, StringComparison.OrdinalIgnoreCase) >= 0)
 						termFound = true;
-					if(model.òâèåàñôîù.IndexOf(term, StringComparison.OrdinalIgnoreCase) >= 0)
+					if(model.variation.IndexOf(term, StringComparison.OrdinalIgnoreCase) >= 0)
 						termFound = true;
 
 					//If term not matched, leave model out
@@ -96,8 +96,8 @@ namespace JoinFS
 				if(matched)
 				{
 					//Check that the type hasn't already been added
-					if(!Combo_Type.Items.Contains(model.ôüþæ))
-						Combo_Type.Items.Add(model.ôüþæ);
+					if(!Combo_Type.Items.Contains(model.type))
+						Combo_Type.Items.Add(model.type);
 				}
 			}
 		}
@@ -111,13 +111,13 @@ namespace JoinFS
 			Combo_Variation.Items.Clear();
 
 			//Add any models the same as the type
-			foreach(ïïñöïùôëñí.ããâèã model in host.ÿïþþðöäèãá.áüàüçå)
+			foreach(Substitution.Model model in host.substitution.models)
 			{
 				// Equals is case-sensitive here, unlike the filter.
-				if(model.ôüþæ.Equals(Combo_Type.Text) &&
-					!Combo_Variation.Items.Contains(model.òâèåàñôîù))
+				if(model.type.Equals(Combo_Type.Text) &&
+					!Combo_Variation.Items.Contains(model.variation))
 				{
-				    Combo_Variation.Items.Add(model.òâèåàñôîù);
+				    Combo_Variation.Items.Add(model.variation);
 				}
 			}
 		}
@@ -131,14 +131,14 @@ namespace JoinFS
 			Text_Title.Text = "";
 
 			//Find title corresponding to both type and variation
-			foreach(ïïñöïùôëñí.ããâèã model in host.ÿïþþðöäèãá.áüàüçå)
+			foreach(Substitution.Model model in host.substitution.models)
 			{
 				// When several models share type and variation, the last one in the list sets the
 				// title.
-				if(model.ôüþæ.Equals(Combo_Type.Text) &&
-					model.òâèåàñôîù.Equals(Combo_Variation.Text))
+				if(model.type.Equals(Combo_Type.Text) &&
+					model.variation.Equals(Combo_Variation.Text))
 				{
-					Text_Title.Text = model.úîúôâ;
+					Text_Title.Text = model.title;
 				}
 			}
 		}
@@ -186,30 +186,30 @@ namespace JoinFS
 			FilterTypes("");
 
 			//Select the model corresponding to the user's aircraft title
-			ïïñöïùôëñí.ããâèã model = null;
+			Substitution.Model model = null;
 			// A model stored for this registration wins. Otherwise the first model whose type
 			// contains "172", compared case-sensitively, is used.
-			if(host.ÿïþþðöäèãá.üòüõÿãè.ContainsKey(registration))
+			if(host.substitution.substitutions.ContainsKey(registration))
 			{
 				//Found
-				model = host.ÿïþþðöäèãá.üòüõÿãè[registration];
+				model = host.substitution.substitutions[registration];
 			}
 			else //Look for first matching 172 model
 			{
-				model = host.ÿïþþðöäèãá.áüàüçå.Find(
-					delegate(ïïñöïùôëñí.ããâèã m) { return m.ôüþæ.Contains("172"); }
+				model = host.substitution.models.Find(
+					delegate(Substitution.Model m) { return m.type.Contains("172"); }
 				);
 			}
 
 			if(model != null)
 			{
 				//Found it, use that
-				Combo_Type.Text = model.ôüþæ;
+				Combo_Type.Text = model.type;
 				// This must follow the type: setting Combo_Type.Text raises SelectedValueChanged,
 				// which rebuilds the variation list and selects its first entry. Setting the
 				// variation afterwards overrides that choice, and the title is then set directly.
-				Combo_Variation.Text = model.òâèåàñôîù;
-				Text_Title.Text = model.úîúôâ;
+				Combo_Variation.Text = model.variation;
+				Text_Title.Text = model.title;
 			}
 			else //Select default
 			{

@@ -27,7 +27,7 @@ namespace JoinFS
 			}
 		}
 
-		private Main main;
+		private MainForm main;
 		private IContainer components = null;
 		private Label label2;
 		private Button removeButton;
@@ -46,7 +46,7 @@ namespace JoinFS
 		private int widthMargin = 100;   // width - grid width (determined empirically)
 		private List<SubstitutionItem> items = new List<SubstitutionItem>(); // list of model titles and names in the data grid, for data entry
 
-		public EditAllMatchingForm(Main main)
+		public EditAllMatchingForm(MainForm main)
 		{
 			// Required for Windows Form Designer support
 			InitializeComponent();
@@ -97,11 +97,11 @@ namespace JoinFS
 			// Find out the current selection so we don't lose it on refresh
 			string selected = GetSelectedTitle();
 
-			lock (this.main.dataLock)
+			lock (this.main)
 			{
-				if (this.main.sim.Connected)
+				if (this.main.sim.ðéâóîþñîü)
 				{
-					simulatorLabel.Text = this.main.sim.GetSimulatorName() ;
+					simulatorLabel.Text = this.main.sim.appTitle() ;
 					
 				}
 				else
@@ -119,7 +119,7 @@ namespace JoinFS
 
 			// Loaded models come first, in the order loadedModels enumerates them, then every
 			// other substituted title in alphabetical order.
-			lock (this.main.dataLock)
+			lock (this.main)
 			{
 				// Sort titles
 				List<string> sortedTitles = new List<string>(this.main.substitution.substitutions.Keys);
@@ -182,7 +182,7 @@ namespace JoinFS
 			{
 				this.substituteButton.Enabled = true;
 
-				lock (this.main.dataLock)
+				lock (this.main)
 				{
 					// A substitution whose model is currently loaded can be changed but not
 					// removed.
@@ -300,7 +300,7 @@ namespace JoinFS
 					"JoinFS: Substitution", MessageBoxButtons.YesNo);
 				if (result == DialogResult.Yes)
 				{
-					lock (this.main.dataLock)
+					lock (this.main)
 					{
 						// Remove from list
 						this.main.substitution.substitutions.Remove(selected);
@@ -308,7 +308,7 @@ namespace JoinFS
 
 						// Called after the entry is removed and saved, under the same lock, so the
 						// refresh sees the list without it.
-						this.main.sim.RefreshModel(selected);
+						this.main.sim.RemoveObjects(selected);
 					}
 
 					this.RefreshSubstitutions();

@@ -13,7 +13,7 @@ namespace JoinFS
 	/// </summary>
 	public class EditSingleMatchingForm : Form
 	{
-		private Main main;
+		private MainForm main;
 		/// <summary>
 		/// Title and type of the incoming aircraft, used on load to look up any existing match.
 		/// </summary>
@@ -66,7 +66,7 @@ namespace JoinFS
 			// we have to extract the unique type names and create a list
 			List<string> types = new List<string>();
 
-			lock (this.main.dataLock)
+			lock (this.main)
 			{
 				// Add all available titles (i.e. combinations of Type and Variation)
 				foreach (Substitution.Model model in this.main.substitution.models)
@@ -116,7 +116,7 @@ namespace JoinFS
 
 			// Build list of variations
 			List<string> variations = new List<string>();
-			lock (this.main.dataLock)
+			lock (this.main)
 			{
 				// Add available variations
 				foreach (Substitution.Model model in this.main.substitution.models)
@@ -146,7 +146,7 @@ namespace JoinFS
 		{
 			titleText.Text = "" ;
 			string title = "";
-			lock (this.main.dataLock)
+			lock (this.main)
 			{
 				// Find the model with the selected type and variation
 				foreach (Substitution.Model model in this.main.substitution.models)
@@ -169,7 +169,7 @@ namespace JoinFS
 		/// <param name="main"></param>
 		/// <param name="modelTitle"></param>
 		/// <param name="modelType"></param>
-		public EditSingleMatchingForm(Main main, string modelTitle, int modelType)
+		public EditSingleMatchingForm(MainForm main, string modelTitle, int modelType)
 		{
 			// Required for Windows Form Designer support
 			InitializeComponent();
@@ -234,14 +234,14 @@ namespace JoinFS
 			// Find existing record (if any) for this model
 			string matchTitle;
 			Substitution.Type matchType;
-			lock (this.main.dataLock)
+			lock (this.main)
 			{
 				// Match runs under the lock because it reads the shared substitution data.
 				this.main.substitution.Match(modelTitle, modelType, out matchTitle, out matchType);
 			}
 
 			Substitution.Model  found = null;
-			lock (this.main.dataLock)
+			lock (this.main)
 			{
 				// If Match leaves matchTitle null, Equals returns false for every model and the
 				// no-match branch runs.

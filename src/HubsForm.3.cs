@@ -11,11 +11,11 @@ namespace JoinFS
 	{
 		private const double REFRESH_INTERVAL = 30d;
 
-		private Main main = null;
+		private MainForm main = null;
 
 		private double refreshTime = 0d;
 
-		public HubsForm(Main main)
+		public HubsForm(MainForm main)
 		{
 			this.main = main;
 
@@ -64,11 +64,11 @@ namespace JoinFS
 			// instead, with bookmark and ignore shown as false.
 			if (hubInfo != null && hubInfo.endPoint != null)
 			{
-				lock (main.lockObject)
+				lock (main)
 				{
 					// A hub counts as ignored if either its guid or its address is on the ignore
 					// list.
-					ignored = main.log.IsIgnored(ref hubInfo.guid) || main.log.IsIgnored(hubInfo.endPoint.Address);
+					ignored = main.log.BlacklistContains(ref hubInfo.guid) || main.log.BlacklistContains(hubInfo.endPoint.Address);
 					bookmarked = main.bookmarks.list.Find(delegate(Bookmarks.Bookmark bookmark)
 					{
 						return bookmark.endPoint.Address.Equals(hubInfo.endPoint.Address);
@@ -94,14 +94,14 @@ namespace JoinFS
 			// least one row before the details can be styled.
 			if (DataGrid_Hub.Rows.Count > 0 && DataGrid_HubList.Rows.Count > 0)
 			{
-				if (Main.IsLink(DataGrid_Hub.Rows[0].Cells[2].Value.ToString()))
+				if (MainForm.ContainsUrl(DataGrid_Hub.Rows[0].Cells[2].Value.ToString()))
 				{
 					DataGrid_Hub.Rows[0].Cells[2].Style.Font =
 						new Font(DataGrid_HubList.Rows[0].Cells[2].InheritedStyle.Font, FontStyle.Underline);
 					DataGrid_Hub.Rows[0].Cells[2].Style.ForeColor = Color.DodgerBlue;
 				}
 
-				if (Main.IsLink(DataGrid_Hub.Rows[0].Cells[3].Value.ToString()))
+				if (MainForm.ContainsUrl(DataGrid_Hub.Rows[0].Cells[3].Value.ToString()))
 				{
 					DataGrid_Hub.Rows[0].Cells[3].Style.Font =
 						new Font(DataGrid_HubList.Rows[0].Cells[3].InheritedStyle.Font, FontStyle.Underline);
@@ -114,7 +114,7 @@ namespace JoinFS
 
 		/// <summary>
 		/// Rebuilds hubs from the local hosting entry and the network hub list under
-		/// main.lockObject, then redraws. The order of hubs decides the row order.
+		/// the main window's lock, then redraws. The order of hubs decides the row order.
 		/// </summary>
 		public void RefreshList()
 		{
@@ -126,7 +126,7 @@ namespace JoinFS
 
 			HubInfo hubInfo;
 
-			lock (main.lockObject)
+			lock (main)
 			{
 				// Add an entry for the hub that we are hosting.
 
@@ -139,30 +139,30 @@ namespace JoinFS
 
 					// Only local or network-owned objects are counted, sorted by type into the
 					// four categories. Other objects are skipped.
-					foreach (Sim.Obj obj in main.sim.objectList)
+					foreach (ðõä.ãúä obj in main.sim.aircrafts)
 					{
-						if (main.sim.IsLocal(obj) || obj.owner == Sim.Obj.Owner.Network)
+						if (main.sim.IsBroadcast(obj) || obj.owner == ðõä.ãúä.Owner.æãùúÿæë)
 						{
-							if (obj is Sim.Plane)
+							if (obj is ðõä.ôèëüÿ)
 							{
 								planes++;
 							}
-							else if (obj is Sim.Helicopter)
+							else if (obj is ðõä.ñãàèäàðñãà)
 							{
 								helicopters++;
 							}
-							else if (obj is Sim.Boat)
+							else if (obj is ðõä.éúçá)
 							{
 								boats++;
 							}
-							else if (obj is Sim.Vehicle)
+							else if (obj is ðõä.ùòõäöéô)
 							{
 								vehicles++;
 							}
 						}
 					}
 
-					main.network.GetAtc(out atc, out atcLevel);
+					main.network.GetAtcCount(out atc, out atcLevel);
 
 					hubInfo = new HubInfo(
 						Settings.ReadString("HubName", 25),
@@ -171,7 +171,7 @@ namespace JoinFS
 						true,	
 						"",
 						null,
-						main.network.localNode.nodeCount + 1,
+						main.network.core.NodeCount + 1,
 						atc,
 						planes,
 						helicopters,
@@ -184,11 +184,11 @@ namespace JoinFS
 					hubs.Add(hubInfo);
 				}
 
-				foreach (Network.Hub hub in main.network.hubList)
+				foreach (Network.PeerInfo hub in main.network.activePeers)
 				{
 					// Ignored hubs are hidden unless "list ignored" is checked. Offline hubs are
 					// hidden unless "list offline" is checked.
-					if (Check_ListIgnoredHubs.CheckState == CheckState.Checked || !(main.log.IsIgnored(hub.endPoint.Address) || main.log.IsIgnored(ref hub.guid)))
+					if (Check_ListIgnoredHubs.CheckState == CheckState.Checked || !(main.log.BlacklistContains(hub.address.Address) || main.log.BlacklistContains(ref hub.guid)))
 					{
 						if (Check_ListOfflineHubs.CheckState == CheckState.Checked || hub.online)
 						{
@@ -197,10 +197,10 @@ namespace JoinFS
 								hub.guid,
 								hub.online ? "Online" : "-",
 								hub.online,
+								hub.addressString,
 								hub.address,
-								hub.endPoint,
 								hub.users,
-								hub.atc,
+								hub.atcAirport,
 								hub.planes,
 								hub.helicopters,
 								hub.boats,
@@ -244,12 +244,12 @@ namespace JoinFS
 			{
 				// Indicate online/offline.
 
-				DataGrid_HubList.Rows[index].Cells[1].Style.BackColor = hubs[index] == null || hubs[index].online ? Main.onlineBackColor : Main.offlineBackColor;
-				DataGrid_HubList.Rows[index].Cells[1].Style.ForeColor = hubs[index] == null || hubs[index].online ? Main.onlineForeColor : Main.offlineForeColor;
+				DataGrid_HubList.Rows[index].Cells[1].Style.BackColor = hubs[index] == null || hubs[index].online ? Colours.onlineBackColor : Colours.offlineBackColor;
+				DataGrid_HubList.Rows[index].Cells[1].Style.ForeColor = hubs[index] == null || hubs[index].online ? Colours.onlineForeColor : Colours.offlineForeColor;
 
 				// Make links clickable.
 
-				if (hubs[index] != null && Main.IsLink(hubs[index].hubEvent))
+				if (hubs[index] != null && MainForm.ContainsUrl(hubs[index].hubEvent))
 				{
 					DataGrid_HubList.Rows[index].Cells[8].Style.Font =
 						new Font(DataGrid_HubList.Rows[index].Cells[8].InheritedStyle.Font, FontStyle.Underline);
@@ -274,7 +274,7 @@ namespace JoinFS
 			Button_Refresh.BackColor = SystemColors.ControlLight;
 			// Restarts the 30 second countdown that CheckRefresh tests, and clears the yellow
 			// stale marker.
-			refreshTime = main.elapsedTime + REFRESH_INTERVAL;
+			refreshTime = main.CurrentTime + REFRESH_INTERVAL;
 		}
 
 		/// <summary>
@@ -305,9 +305,25 @@ namespace JoinFS
 		/// Called repeatedly from outside this form. Once the interval passes, the list either
 		/// refreshes itself or marks the Refresh button yellow, depending on AutoRefresh.
 		/// </summary>
+		/// <summary>
+		/// The main window's rebuild (View menu).
+		/// </summary>
+		public void UpdateList()
+		{
+			RefreshList();
+		}
+
+		/// <summary>
+		/// The main window's periodic check (5 s timer).
+		/// </summary>
+		public void UpdateDisplay()
+		{
+			CheckRefresh();
+		}
+
 		public void CheckRefresh()
 		{
-			if (main.elapsedTime > refreshTime)
+			if (main.CurrentTime > refreshTime)
 			{
 				if (Settings.ReadInt32("AutoRefresh", 0) == 1)
 				{
@@ -399,19 +415,19 @@ namespace JoinFS
 			{
 				// order by...
 
-				lock (main.lockObject)
+				lock (main)
 				{
 					switch (e.ColumnIndex)
 					{
 						case 0:
-							main.network.hubList.Sort(delegate(Network.Hub a, Network.Hub b)
+							main.network.activePeers.Sort(delegate(Network.PeerInfo a, Network.PeerInfo b)
 						{
 							return a.name.CompareTo(b.name);
 						});
 
 							break;
 						case 1:
-							main.network.hubList.Sort(delegate(Network.Hub a, Network.Hub b)
+							main.network.activePeers.Sort(delegate(Network.PeerInfo a, Network.PeerInfo b)
 						{
 							// Online hubs sort first. Every numeric column sorts descending, and
 							// ties are broken by ascending name.
@@ -420,49 +436,49 @@ namespace JoinFS
 
 							break;
 						case 2:
-							main.network.hubList.Sort(delegate(Network.Hub a, Network.Hub b)
+							main.network.activePeers.Sort(delegate(Network.PeerInfo a, Network.PeerInfo b)
 						{
 							return a.users.Equals(b.users) ? a.name.CompareTo(b.name) : -a.users.CompareTo(b.users);
 						});
 
 							break;
 						case 3:
-							main.network.hubList.Sort(delegate(Network.Hub a, Network.Hub b)
+							main.network.activePeers.Sort(delegate(Network.PeerInfo a, Network.PeerInfo b)
 						{
-							return a.atc.Equals(b.atc) ? a.name.CompareTo(b.name) : -a.atc.CompareTo(b.atc);
+							return a.atcAirport.Equals(b.atcAirport) ? a.name.CompareTo(b.name) : -a.atcAirport.CompareTo(b.atcAirport);
 						});
 
 							break;
 						case 4:
-							main.network.hubList.Sort(delegate(Network.Hub a, Network.Hub b)
+							main.network.activePeers.Sort(delegate(Network.PeerInfo a, Network.PeerInfo b)
 						{
 							return a.planes.Equals(b.planes) ? a.name.CompareTo(b.name) : -a.planes.CompareTo(b.planes);
 						});
 
 							break;
 						case 5:
-							main.network.hubList.Sort(delegate(Network.Hub a, Network.Hub b)
+							main.network.activePeers.Sort(delegate(Network.PeerInfo a, Network.PeerInfo b)
 						{
 							return a.helicopters.Equals(b.helicopters) ? a.name.CompareTo(b.name) : -a.helicopters.CompareTo(b.helicopters);
 						});
 
 							break;
 						case 6:
-							main.network.hubList.Sort(delegate(Network.Hub a, Network.Hub b)
+							main.network.activePeers.Sort(delegate(Network.PeerInfo a, Network.PeerInfo b)
 						{
 							return a.boats.Equals(b.boats) ? a.name.CompareTo(b.name) : -a.boats.CompareTo(b.boats);
 						});
 
 							break;
 						case 7:
-							main.network.hubList.Sort(delegate(Network.Hub a, Network.Hub b)
+							main.network.activePeers.Sort(delegate(Network.PeerInfo a, Network.PeerInfo b)
 						{
 							return a.vehicles.Equals(b.vehicles) ? a.name.CompareTo(b.name) : -a.vehicles.CompareTo(b.vehicles);
 						});
 
 							break;
 						case 8:
-							main.network.hubList.Sort(delegate(Network.Hub a, Network.Hub b)
+							main.network.activePeers.Sort(delegate(Network.PeerInfo a, Network.PeerInfo b)
 						{
 							return a.hubEvent.Equals(b.hubEvent) ? a.name.CompareTo(b.name) : -a.hubEvent.CompareTo(b.hubEvent);
 						});
@@ -471,9 +487,9 @@ namespace JoinFS
 						// Column 9 does not exist in the hub list grid, which has nine columns
 						// (0-8).
 						case 9:
-							main.network.hubList.Sort(delegate(Network.Hub a, Network.Hub b)
+							main.network.activePeers.Sort(delegate(Network.PeerInfo a, Network.PeerInfo b)
 						{
-							return a.version.Equals(b.version) ? a.name.CompareTo(b.name) : -a.version.CompareTo(b.version);
+							return a.versionString.Equals(b.versionString) ? a.name.CompareTo(b.name) : -a.versionString.CompareTo(b.versionString);
 						});
 
 							break;
@@ -491,7 +507,7 @@ namespace JoinFS
 					switch (e.ColumnIndex)
 					{
 						case 8:
-							Main.OpenLink(hubInfo.hubEvent);
+							MainForm.OpenUrl(hubInfo.hubEvent);
 							break;
 					}
 				}
@@ -520,10 +536,10 @@ namespace JoinFS
 							bool guidIgnored;
 							bool addressIgnored;
 
-							lock (main.lockObject)
+							lock (main)
 							{
-								guidIgnored = main.log.IsIgnored(ref hubInfo.guid);
-								addressIgnored = main.log.IsIgnored(hubInfo.endPoint.Address);
+								guidIgnored = main.log.BlacklistContains(ref hubInfo.guid);
+								addressIgnored = main.log.BlacklistContains(hubInfo.endPoint.Address);
 							}
 
 							// Both guid and address are removed or added together, so a hub that
@@ -532,10 +548,10 @@ namespace JoinFS
 							{
 								// Hub is currently ignored, so remove it.
 
-								lock (main.lockObject)
+								lock (main)
 								{
-									main.log.RemoveIgnore(ref hubInfo.guid);
-									main.log.RemoveIgnore(hubInfo.endPoint.Address);
+									main.log.BlacklistRemove(ref hubInfo.guid);
+									main.log.BlacklistRemove(hubInfo.endPoint.Address);
 								}
 							}
 							else
@@ -546,10 +562,10 @@ namespace JoinFS
 
 								if (result == DialogResult.Yes)
 								{
-									lock (main.lockObject)
+									lock (main)
 									{
-										main.log.AddIgnore(ref hubInfo.guid);
-										main.log.AddIgnore(hubInfo.endPoint.Address);
+										main.log.BlacklistAdd(ref hubInfo.guid);
+										main.log.BlacklistAdd(hubInfo.endPoint.Address);
 									}
 								}
 							}
@@ -570,7 +586,7 @@ namespace JoinFS
 
 							List<Bookmarks.Bookmark> found;
 
-							lock (main.lockObject)
+							lock (main)
 							{
 								found = main.bookmarks.list.FindAll(delegate(Bookmarks.Bookmark bookmark)
 								{
@@ -590,14 +606,14 @@ namespace JoinFS
 
 									if (result == DialogResult.Yes)
 									{
-										lock (main.lockObject)
+										lock (main)
 										{
 											main.bookmarks.list.Remove(bookmark);
 											main.bookmarks.Save();
 										}
 
 										UpdateHubDetails(hubInfo);
-										main.RefreshBookmarks();
+										main.UI_UpdateJoinCombo();
 
 										// Notify the bookmarks form of the change.
 
@@ -612,14 +628,14 @@ namespace JoinFS
 							{
 								// Server is not bookmarked, so add it.
 
-								lock (main.lockObject)
+								lock (main)
 								{
 									// Add the bookmark.
 
 									Bookmarks.Bookmark bookmark = new Bookmarks.Bookmark();
 
 									bookmark.name = hubInfo.name;
-									bookmark.address = Network.FormatAddress(hubInfo.address);
+									bookmark.address = Network.DecodeIpAddress(hubInfo.address);
 
 									// A bookmark is only stored when both its name and formatted
 									// address are non-empty. Otherwise nothing is saved, but the
@@ -628,7 +644,7 @@ namespace JoinFS
 									{
 										// 6112 is the port used when the address does not give
 										// one.
-										main.network.MakeEndPoint(bookmark.address, 6112, out bookmark.endPoint);
+										main.network.ResolvePeerAddress(bookmark.address, 6112, out bookmark.endPoint);
 
 										main.bookmarks.list.Add(bookmark);
 										main.bookmarks.Save();
@@ -636,7 +652,7 @@ namespace JoinFS
 								}
 
 								UpdateHubDetails(hubInfo);
-								main.RefreshBookmarks();
+								main.UI_UpdateJoinCombo();
 
 								// Notify the bookmarks form of the change.
 
@@ -649,10 +665,10 @@ namespace JoinFS
 							break;
 						}
 					case 2:
-						Main.OpenLink(hubInfo.voip);
+						MainForm.OpenUrl(hubInfo.voip);
 						break;
 					case 3:
-						Main.OpenLink(hubInfo.about);
+						MainForm.OpenUrl(hubInfo.about);
 						break;
 				}
 			}

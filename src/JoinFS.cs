@@ -22,7 +22,7 @@ namespace JoinFS
                     // window's message loop must pass that message back to this connection, or no
                     // callback below ever fires. The connection is opened before anything is
                     // registered because every later call goes through it.
-                    simconnect = new SimConnect("JoinFS", òæõéáíûä.Handle, 1026, null, 0);
+                    simconnect = new SimConnect("JoinFS", main.Handle, 1026, null, 0);
                     // Each AddToDataDefinition call appends one field to the definition.
                     // SimConnect returns the fields in the order they were added, and the struct
                     // registered for that definition is filled by position, not by name.
@@ -1065,19 +1065,19 @@ namespace JoinFS
                     // same method. That method must cope with either kind of reply.
                     simconnect.OnRecvSimobjectDataBytype += æúìâïáóàôñûöóúþèò;
                     simconnect.OnRecvSimobjectData += æúìâïáóàôñûöóúþèò;
-                    simconnect.OnRecvWeatherObservation += üêîíòÿçâòáóàèåæçõúÿãèè;
-                    simconnect.OnRecvAssignedObjectId += âùüñõàþáúçòæóüùøóóñì;
-                    simconnect.OnRecvEventObjectAddremove += íìñåâþâåþùçèçþìèñæïïåïøò;
+                    simconnect.OnRecvWeatherObservation += OnRecvWeather;
+                    simconnect.OnRecvAssignedObjectId += OnRecvAssignedObjectID;
+                    simconnect.OnRecvEventObjectAddremove += OnRecvEventObject;
                     // Open, quit and exception callbacks report the connection's state. Exceptions
                     // raised by the earlier registration calls arrive later through
                     // OnRecvException, not as thrown errors here.
-                    simconnect.OnRecvOpen += áïêêëááã;
-                    simconnect.OnRecvQuit += ôâõêíñéô;
-                    simconnect.OnRecvException += öãùôüéôæøñçéö;
+                    simconnect.OnRecvOpen += OnRecvOpen;
+                    simconnect.OnRecvQuit += OnRecvQuit;
+                    simconnect.OnRecvException += OnRecvException;
                     // The handlers are attached before the subscriptions below, so the first
                     // notification is not missed.
-                    simconnect.OnRecvEventFrame += ïæáùðäõûñèðçäó;
-                    simconnect.OnRecvEvent += ëûãõçÿïíé;
+                    simconnect.OnRecvEventFrame += OnRecvEventFrame;
+                    simconnect.OnRecvEvent += OnRecvEvent;
                     // The ObjectAdded and ObjectRemoved events arrive through
                     // OnRecvEventObjectAddremove.
                     simconnect.SubscribeToSystemEvent(àçïìû.üèñàöïøóùûøú, "ObjectAdded");
@@ -1092,12 +1092,12 @@ namespace JoinFS
                     // catch must stay before the general one, because a catch for Exception placed
                     // first would make it unreachable. A throw at any point skips all the
                     // remaining registration, and simconnect may already be assigned by then.
-                    òæõéáíûä.çïàçëæèôññâàøáå(ex);
+                    main.SimComException(ex);
                 }
                 catch (Exception ex)
                 {
                     // Any other failure reports only its message text.
-                    òæõéáíûä.êøáöåÿóóåôõã(ex.Message);
+                    main.LogLine(ex.Message);
                 }
             }
         }

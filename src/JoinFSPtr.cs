@@ -6,7 +6,7 @@ using Microsoft.FlightSimulator.SimConnect;
 
 namespace JoinFS
 {
-    public partial class JoinFSPtr
+    public partial class ðõä
     {
         /// <summary>
         /// Matches models by prefix, ignoring case. A null model, or one shorter than the prefix,
@@ -30,13 +30,13 @@ namespace JoinFS
             // The altitude is converted from metres to feet (1 m = 3.28084 ft). An object with no
             // location counts as altitude 0, so it still passes the altitude limit.
             double altitude = obj.ïõèëõøáà != null ? obj.ïõèëõøáà.ôãëóíøúì * 3.28084f : 0;
-            lock (òæõéáíûä)
+            lock (main)
             {
                 // An object is broadcast only if it is not owned by that one owner value and is
                 // below 150000 ft. It must also be flagged on, or have its model found in the log,
                 // or be a Tacpack model while the BroadcastTacpack setting is 1.
                 return
-                    (obj.owner != ãúä.Owner.æãùúÿæë && altitude < 150000 && (obj.åíîûîëâþú || òæõéáíûä.log.ìäãëëúâöìòêðä(obj.ìèÿþàñëòìü) || (åáþäôåèà.ReadInt32("BroadcastTacpack", 0) == 1 && IsTacpackModel(obj.ìèÿþàñëòìü)))
+                    (obj.owner != ãúä.Owner.æãùúÿæë && altitude < 150000 && (obj.åíîûîëâþú || main.log.ContainsRequestedCallsign(obj.ìèÿþàñëòìü) || (Settings.ReadInt32("BroadcastTacpack", 0) == 1 && IsTacpackModel(obj.ìèÿþàñëòìü)))
                     );
             }
         }
@@ -294,11 +294,11 @@ namespace JoinFS
                         {
                             // COM errors from SimConnect go to their own handler, and any other
                             // error is logged only by its message. Neither is rethrown.
-                            òæõéáíûä.çïàçëæèôññâàøáå(exception);
+                            main.SimComException(exception);
                         }
                         catch (Exception exception)
                         {
-                            òæõéáíûä.êøáöåÿóóåôõã(exception.Message);
+                            main.LogLine(exception.Message);
                         }
                         // The new value is recorded even when the transmit threw and was logged,
                         // so a failed send is not retried until the value changes again.
@@ -315,7 +315,7 @@ namespace JoinFS
         {
             // The position is applied unless the aircraft is that particular instance with its
             // gating flag clear. The controls below are updated in every case.
-            if (aircraft != ÿéêôéêòîúüõä || aircraft.éáòììôîéóôÿàíåóüìüþ)
+            if (aircraft != userAircraft || aircraft.éáòììôîéóôÿàíåóüìüþ)
             {
                 // Once the flag is set, samples whose time is not later than the stored time are
                 // dropped, so an out-of-order or repeated packet cannot move the aircraft
@@ -344,7 +344,7 @@ namespace JoinFS
                     state.äôàìùñöÿñõàõâ = position.äôàìùñöÿñõàõâ;
                     state.öíøöíþùõôäñéÿ = position.öíøöíþùõôäñéÿ;
                     state.øêäðõèÿääåêàè = position.øêäðõèÿääåêàè;
-                    àîôãòöóòøàñå(aircraft, time);
+                    UpdateObject(aircraft, time);
                 }
             }
 
@@ -362,7 +362,7 @@ namespace JoinFS
         /// </summary>
         public éùáàöåÿõ UpdateAircraft(ushort userId, UInt32 objectId, bool flag, bool requested, String title, String model, int modelType, double time, ref ñêúîèùüçòîêèçûüï position, þôôæîéàîÿìøÿùêóùùåôîã controls)
         {
-            éùáàöåÿõ aircraft = îéøøìõîäðé.Find(o => (o.îòõóçëéðö == userId && o.þêðíñ == objectId)) as éùáàöåÿõ;
+            éùáàöåÿõ aircraft = aircrafts.Find(o => (o.îòõóçëéðö == userId && o.þêðíñ == objectId)) as éùáàöåÿõ;
             if (aircraft == null)
             {
                 if (requested)
@@ -373,33 +373,33 @@ namespace JoinFS
                 {
                     aircraft = new ñãàèäàðñãà(userId, objectId);
                 }
-                îéøøìõîäðé.Add(aircraft);
+                aircrafts.Add(aircraft);
                 // The timeout value is set 10 units ahead of the current value, and every update
                 // refreshes it.
-                aircraft.ááåðéîâéæõ = òæõéáíûä.úèóûõîáçúéê + 10;
+                aircraft.ááåðéîâéæõ = main.CurrentTime + 10;
                 aircraft.ùâöþ = flag;
                 aircraft.ñûþäàñðò = title;
-                àîôãòöóòøàñå(aircraft, model, modelType);                
+                UpdateObject(aircraft, model, modelType);                
                 this.UpdateAircraft(aircraft, time, ref position, controls);
-                òæõéáíûä.êøáöåÿóóåôõã("Listing aircraft " + aircraft.ñûþäàñðò + " : User=" + userId + ", Model=" + aircraft.ìèÿþàñëòìü);
+                main.LogLine("Listing aircraft " + aircraft.ñûþäàñðò + " : User=" + userId + ", Model=" + aircraft.ìèÿþàñëòìü);
                 return aircraft;
             }
             else if ((aircraft is ôèëüÿ && !requested) || (aircraft is ñãàèäàðñãà && requested))
             {
-                éçãèàüãþëæùç(aircraft);
+                DeleteObject(aircraft);
                 return null;
             }
             else
             {
-                aircraft.ááåðéîâéæõ = òæõéáíûä.úèóûõîáçúéê + 10;
+                aircraft.ááåðéîâéæõ = main.CurrentTime + 10;
                 // When the model has changed, the position is not applied in this call. The model
                 // is also left alone while this aircraft is the one held in that field.
                 if (!model.Equals(aircraft.ìèÿþàñëòìü))
                 {
-                    if (çõóàðîéòÿõêîüé != aircraft)
+                    if (protectedObject != aircraft)
                     {
                         aircraft.ìèÿþàñëòìü = model;
-                        îòõççåçñìòåâÿùøäîúë(aircraft);
+                        RemoveObject(aircraft);
                         aircraft.ùâöþ = flag;
                     }
                 }
@@ -414,7 +414,7 @@ namespace JoinFS
                     aircraft.ñûþäàñðò = title;
                     // Updates go to the aircraft returned by this lookup, which may differ from
                     // the record found.
-                    éùáàöåÿõ target = âþîâúéôùæëíìüõåóáæè(aircraft) as éùáàöåÿõ;
+                    éùáàöåÿõ target = GetTarget(aircraft) as éùáàöåÿõ;
                     UpdateAircraft(target, time, ref position, controls);
                 }
             }
@@ -425,15 +425,15 @@ namespace JoinFS
         {
             // This overload and the next each match only one kind of aircraft, so data of the
             // wrong kind is ignored and null is returned.
-            éùáàöåÿõ aircraft = îéøøìõîäðé.Find(o => (o.îòõóçëéðö == userId && o.þêðíñ == objectId && o is ôèëüÿ)) as éùáàöåÿõ;
+            éùáàöåÿõ aircraft = aircrafts.Find(o => (o.îòõóçëéðö == userId && o.þêðíñ == objectId && o is ôèëüÿ)) as éùáàöåÿõ;
             if (aircraft != null)
             {
                 // The timeout is refreshed only when this flag is set.
                 if (aircraft.úäöñôãäå)
                 {
-                    aircraft.ááåðéîâéæõ = òæõéáíûä.úèóûõîáçúéê + 10;
+                    aircraft.ááåðéîâéæõ = main.CurrentTime + 10;
                 }
-                éùáàöåÿõ target = âþîâúéôùæëíìüõåóáæè(aircraft) as éùáàöåÿõ;
+                éùáàöåÿõ target = GetTarget(aircraft) as éùáàöåÿõ;
                 // Each group of controls is sent only when its flag is true. The third group's
                 // flag and the data argument are not used here.
                 if (simconnect != null && target.òêùåóàì)
@@ -457,14 +457,14 @@ namespace JoinFS
 
         public éùáàöåÿõ UpdateAircraft(ushort userId, UInt32 objectId, ref õîóøûçáçùëàêãíâ data)
         {
-            éùáàöåÿõ aircraft = îéøøìõîäðé.Find(o => (o.îòõóçëéðö == userId && o.þêðíñ == objectId && o is ñãàèäàðñãà)) as éùáàöåÿõ;
+            éùáàöåÿõ aircraft = aircrafts.Find(o => (o.îòõóçëéðö == userId && o.þêðíñ == objectId && o is ñãàèäàðñãà)) as éùáàöåÿõ;
             if (aircraft != null)
             {
                 if (aircraft.úäöñôãäå)
                 {
-                    aircraft.ááåðéîâéæõ = òæõéáíûä.úèóûõîáçúéê + 10;
+                    aircraft.ááåðéîâéæõ = main.CurrentTime + 10;
                 }
-                éùáàöåÿõ target = âþîâúéôùæëíìüõåóáæè(aircraft) as éùáàöåÿõ;
+                éùáàöåÿõ target = GetTarget(aircraft) as éùáàöåÿõ;
                 if (simconnect != null && target.òêùåóàì)
                 {
                     try
@@ -475,11 +475,11 @@ namespace JoinFS
                     }
                     catch (COMException exception)
                     {
-                        òæõéáíûä.çïàçëæèôññâàøáå(exception);
+                        main.SimComException(exception);
                     }
                     catch (Exception exception)
                     {
-                        òæõéáíûä.êøáöåÿóóåôõã(exception.Message);
+                        main.LogLine(exception.Message);
                     }
                 }
             }

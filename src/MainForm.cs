@@ -23,7 +23,7 @@ namespace JoinFS
 			public short Elevation;
 		}
 		public const int WM_USER_SIMCONNECT = 1026;
-		private const int MaxLogLines = 100;
+		public const int MaxLogLines = 100;
 		private const int UpdateIntervalMs = 5000;
 		private const int TickIntervalMs = 1000;
 		public const int MaxAddressLength = 40;
@@ -39,8 +39,8 @@ namespace JoinFS
 		public uint Key1;
 		public uint Key2;
 		public uint RegKey;
-		public Listener listener;
-		public Sim sim;
+		public D3DLink listener;
+		public ðõä sim;
 		public Network network;
 		public Substitution substitution;
 		public Recorder recorder;
@@ -49,6 +49,8 @@ namespace JoinFS
 		public ActivityLog activitylog;
 		public Database database;
 		public Announcer announcer;
+		public string text3 = "";
+		public AtcList atcList = new AtcList();
 		public bool recordingNotClosed = false;
 		public string exitingMessage;
 		public HubsForm hubsForm;
@@ -116,7 +118,7 @@ namespace JoinFS
 		void InitialiseForms()
 		{
 			hubsForm = new HubsForm(this);
-			if (Config.ReadInt32("HubsFormOpen", 1) == 1)
+			if (Settings.ReadInt32("HubsFormOpen", 1) == 1)
 			{
 				hubsForm.Show();
 			}
@@ -125,7 +127,7 @@ namespace JoinFS
 				hubsForm.Hide();
 			}
 			bookmarksForm = new BookmarksForm(this);
-			if (Config.ReadInt32("BookmarksFormOpen", 0) == 1)
+			if (Settings.ReadInt32("BookmarksFormOpen", 0) == 1)
 			{
 				bookmarksForm.Show();
 			}
@@ -134,7 +136,7 @@ namespace JoinFS
 				bookmarksForm.Hide();
 			}
 			aircraftForm = new AircraftForm(this);
-			if (Config.ReadInt32("AircraftFormOpen", 0) == 1)
+			if (Settings.ReadInt32("AircraftFormOpen", 0) == 1)
 			{
 				aircraftForm.Show();
 			}
@@ -143,7 +145,7 @@ namespace JoinFS
 				aircraftForm.Hide();
 			}
 			objectsForm = new ObjectsForm(this);
-			if (Config.ReadInt32("ObjectsFormOpen", 0) == 1)
+			if (Settings.ReadInt32("ObjectsFormOpen", 0) == 1)
 			{
 				objectsForm.Show();
 			}
@@ -152,7 +154,7 @@ namespace JoinFS
 				objectsForm.Hide();
 			}
 			recorderForm = new RecorderForm(this);
-			if (Config.ReadInt32("RecorderFormOpen", 0) == 1)
+			if (Settings.ReadInt32("RecorderFormOpen", 0) == 1)
 			{
 				recorderForm.Show();
 			}
@@ -161,7 +163,7 @@ namespace JoinFS
 				recorderForm.Hide();
 			}
 			usersForm = new UsersForm(this);
-			if (Config.ReadInt32("UsersFormOpen", 0) == 1)
+			if (Settings.ReadInt32("UsersFormOpen", 0) == 1)
 			{
 				usersForm.Show();
 			}
@@ -170,7 +172,7 @@ namespace JoinFS
 				usersForm.Hide();
 			}
 			monitorForm = new MonitorForm(this);
-			if (Config.ReadInt32("MonitorFormOpen", 0) == 1)
+			if (Settings.ReadInt32("MonitorFormOpen", 0) == 1)
 			{
 				monitorForm.Show();
 			}
@@ -179,7 +181,7 @@ namespace JoinFS
 				monitorForm.Hide();
 			}
 			modelMatch = new EditAllMatchingForm(this);
-			if (Config.ReadInt32("EditAllMatchingFormOpen", 0) == 1)
+			if (Settings.ReadInt32("EditAllMatchingFormOpen", 0) == 1)
 			{
 				modelMatch.Show();
 			}
@@ -192,49 +194,49 @@ namespace JoinFS
 		{
 			if (hubsForm != null)
 			{
-				Config.WriteInt32("HubsFormOpen", hubsForm.Visible ? 1 : 0);
+				Settings.WriteInt32("HubsFormOpen", hubsForm.Visible ? 1 : 0);
 				hubsForm.Close();
 				hubsForm = null;
 			}
 			if (bookmarksForm != null)
 			{
-				Config.WriteInt32("BookmarksFormOpen", bookmarksForm.Visible ? 1 : 0);
+				Settings.WriteInt32("BookmarksFormOpen", bookmarksForm.Visible ? 1 : 0);
 				bookmarksForm.Close();
 				bookmarksForm = null;
 			}
 			if (aircraftForm != null)
 			{
-				Config.WriteInt32("AircraftFormOpen", aircraftForm.Visible ? 1 : 0);
+				Settings.WriteInt32("AircraftFormOpen", aircraftForm.Visible ? 1 : 0);
 				aircraftForm.Close();
 				aircraftForm = null;
 			}
 			if (objectsForm != null)
 			{
-				Config.WriteInt32("ObjectsFormOpen", objectsForm.Visible ? 1 : 0);
+				Settings.WriteInt32("ObjectsFormOpen", objectsForm.Visible ? 1 : 0);
 				objectsForm.Close();
 				objectsForm = null;
 			}
 			if (recorderForm != null)
 			{
-				Config.WriteInt32("RecorderFormOpen", recorderForm.Visible ? 1 : 0);
+				Settings.WriteInt32("RecorderFormOpen", recorderForm.Visible ? 1 : 0);
 				recorderForm.Close();
 				recorderForm = null;
 			}
 			if (usersForm != null)
 			{
-				Config.WriteInt32("UsersFormOpen", usersForm.Visible ? 1 : 0);
+				Settings.WriteInt32("UsersFormOpen", usersForm.Visible ? 1 : 0);
 				usersForm.Close();
 				usersForm = null;
 			}
 			if (monitorForm != null)
 			{
-				Config.WriteInt32("MonitorFormOpen", monitorForm.Visible ? 1 : 0);
+				Settings.WriteInt32("MonitorFormOpen", monitorForm.Visible ? 1 : 0);
 				monitorForm.Close();
 				monitorForm = null;
 			}
 			if (modelMatch != null)
 			{
-				Config.WriteInt32("EditAllMatchingFormOpen", modelMatch.Visible ? 1 : 0);
+				Settings.WriteInt32("EditAllMatchingFormOpen", modelMatch.Visible ? 1 : 0);
 				modelMatch.Close();
 				modelMatch = null;
 			}
@@ -306,8 +308,8 @@ namespace JoinFS
 				}
 				try
 				{
-					listener = new Listener();
-					Listener.NA(0);
+					listener = new D3DLink();
+					D3DLink.NA(0);
 				}
 				catch (Exception ex2)
 				{
@@ -316,19 +318,19 @@ namespace JoinFS
 				}
 				try
 				{
-					guid = new Guid(Config.ReadString("LastPosition"));
+					guid = new Guid(Settings.ReadString("LastPosition"));
 				}
 				catch
 				{
 					guid = System.Guid.NewGuid();
-					Config.WriteString("LastPosition", guid.ToString());
+					Settings.WriteString("LastPosition", guid.ToString());
 				}
-				Key1 = (uint)Config.ReadInt32("Key1");
-				Key2 = (uint)Config.ReadInt32("Key2");
-				RegKey = Listener.ESI(Key1, Key2);
+				Key1 = (uint)Settings.ReadInt32("Key1");
+				Key2 = (uint)Settings.ReadInt32("Key2");
+				RegKey = D3DLink.ESI(Key1, Key2);
 				try
 				{
-					sim = new Sim(this);
+					sim = new ðõä(this);
 				}
 				catch (System.IO.FileNotFoundException ex)
 				{
@@ -344,7 +346,7 @@ namespace JoinFS
 				activitylog = new ActivityLog(this);
 				database = new Database(this);
 				announcer = new Announcer(this);
-				joinAddress.Text = Network.FormatJoinAddress(Config.ReadString("JoinAddress", MaxAddressLength));
+				joinAddress.Text = Network.EncodeIpAddress(Settings.ReadString("JoinAddress", MaxAddressLength));
 				string[] args = Environment.GetCommandLineArgs();
 				for (int i = 1; i < args.Length; ++i)
 				{
@@ -353,48 +355,48 @@ namespace JoinFS
 						switch (args[i])
 						{
 							case "-hub":
-								Config.WriteInt32("Hub", 1);
+								Settings.WriteInt32("Hub", 1);
 								break;
 							case "-hubaddress":
 								++i;
 								if (i < args.Length)
 								{
-									Config.WriteString("HubAddress", args[i]);
+									Settings.WriteString("HubAddress", args[i]);
 								}
 								break;
 							case "-hubname":
 								++i;
 								if (i < args.Length)
 								{
-									Config.WriteString("HubName", args[i]);
+									Settings.WriteString("HubName", args[i]);
 								}
 								break;
 							case "-hubabout":
 								++i;
 								if (i < args.Length)
 								{
-									Config.WriteString("HubAbout", args[i]);
+									Settings.WriteString("HubAbout", args[i]);
 								}
 								break;
 							case "-hubvoip":
 								++i;
 								if (i < args.Length)
 								{
-									Config.WriteString("HubVoIP", args[i]);
+									Settings.WriteString("HubVoIP", args[i]);
 								}
 								break;
 							case "-hubevent":
 								++i;
 								if (i < args.Length)
 								{
-									Config.WriteString("HubEvent", args[i]);
+									Settings.WriteString("HubEvent", args[i]);
 								}
 								break;
 							case "-nickname":
 								++i;
 								if (i < args.Length)
 								{
-									Config.WriteString("Nickname", args[i]);
+									Settings.WriteString("Nickname", args[i]);
 								}
 								break;
 							case "-activitycircle":
@@ -402,7 +404,7 @@ namespace JoinFS
 								++i;
 								if (i < args.Length && Int32.TryParse(args[i], out parseValueAC))
 								{
-									Config.WriteInt32("ActivityCircle", parseValueAC);
+									Settings.WriteInt32("ActivityCircle", parseValueAC);
 								}
 								break;
 							case "-follow":
@@ -410,26 +412,26 @@ namespace JoinFS
 								int parseValue;
 								if (i < args.Length && Int32.TryParse(args[i], out parseValue))
 								{
-									Config.WriteInt32("FollowDistance", parseValue);
+									Settings.WriteInt32("FollowDistance", parseValue);
 								}
 								break;
 							case "-atc":
-								Config.WriteInt32("Atc", 1);
+								Settings.WriteInt32("Atc", 1);
 								break;
 							case "-airport":
 								{
 									++i;
 									if (i < args.Length)
 									{
-										Config.WriteString("AtcAirport", args[i]);
+										Settings.WriteString("AtcAirport", args[i]);
 									}
 								}
 								break;
 							case "-autobroadcast":
-									Config.WriteInt32("AutoBroadcast", 1);
+									Settings.WriteInt32("AutoBroadcast", 1);
 								break;
 							case "-lowbandwidth":
-								Config.WriteInt32("LowBandwidth", 1);
+								Settings.WriteInt32("LowBandwidth", 1);
 								break;
 							case "-play":
 								++i;
@@ -453,7 +455,7 @@ namespace JoinFS
 										}
 									}
 								}
-								catch (Sim.VersionException vex)
+								catch (ðõä.ùùôëÿøìàòðöûë vex)
 								{
 									MessageBoxAlert(vex.Message, "JoinFS: " + Resources.Strings.Error);
 								}
@@ -464,7 +466,7 @@ namespace JoinFS
 								}
 								break;
 							case "-create":
-								if (Config.ReadInt32("Hub", 0) == 0)
+								if (Settings.ReadInt32("Hub", 0) == 0)
 								{
 									setupHub = true;
 								}
@@ -475,11 +477,11 @@ namespace JoinFS
 								{
 									break;
 								}
-								joinAddress.Text = Network.FormatJoinAddress(args[i]);
+								joinAddress.Text = Network.EncodeIpAddress(args[i]);
 								setupJoin = true;
 								break;
 							case "-autojoin":
-								network.AutoJoin = true;
+								network.autoJoin = true;
 								setupJoin = true;
 								break;
 							case "-port":
@@ -487,9 +489,9 @@ namespace JoinFS
 								++i;
 								if (i < args.Length && Int32.TryParse(args[i], out parseValuep))
 								{
-									Config.WriteInt32("LocalPort", parseValuep);
-									Config.WriteInt32("LocalPortEnabled", 1);
-									network.localNode.Open(parseValuep);
+									Settings.WriteInt32("LocalPort", parseValuep);
+									Settings.WriteInt32("LocalPortEnabled", 1);
+									network.core.Open(parseValuep);
 								}
 								break;
 						}
@@ -523,26 +525,26 @@ namespace JoinFS
 				log.Load();
 				InitialiseForms();
 
-				if (setupHub || Config.ReadInt32("Hub", 0) == 1)
+				if (setupHub || Settings.ReadInt32("Hub", 0) == 1)
 				{
 					SetupNetwork();
 				}
 
-				if (Config.ReadInt32("AutoJoin", 0) == 1)
+				if (Settings.ReadInt32("AutoJoin", 0) == 1)
 				{
-					network.AutoJoin = true;
+					network.autoJoin = true;
 					setupJoin = true;
 				}
 
 				if (setupJoin)
 				{
-					if (network.AutoJoin)
+					if (network.autoJoin)
 					{
-						network.Multicast();
+						network.AutoJoin();
 					}
 					else
 					{
-						Join(Network.NormalizeJoinAddress(joinAddress.Text));
+						Join(Network.DecodeIpAddress(joinAddress.Text));
 					}
 				}
 
@@ -572,7 +574,7 @@ namespace JoinFS
 			}
 			if (sim != null)
 			{
-				sim.DoWork();
+				sim.ùõúðàù();
 			}
 			startThread = new Thread(new ThreadStart(DoWork));
 			startThread.Start();
@@ -612,8 +614,8 @@ namespace JoinFS
 				long m1 = sw.ElapsedMilliseconds;
 				lock (this)
 				{
-					sim.DoWork();
-					network.DoWork();
+					sim.ùõúðàù();
+					network.ReadMessages();
 					recorder.DoWork();
 					database.DoWork();
 					announcer.DoWork();
@@ -666,7 +668,7 @@ namespace JoinFS
 				if (webVersion.Length > 0 && !webVersion.Equals(installedVersion))
 				{
 					// Ask the user if a new version is available but only once
-					if (!Config.ReadString("AskVersion").Equals(webVersion))
+					if (!Settings.ReadString("AskVersion").Equals(webVersion))
 					{
 						DialogResult djr = MessageBox.Show("There is a new version available. Would you like to install it?", "JoinFS: New Version", MessageBoxButtons.YesNo);
 						if (djr == DialogResult.Yes)
@@ -674,7 +676,7 @@ namespace JoinFS
 							System.Diagnostics.Process.Start("http://sharedsky.example/joinfs/install.html");
 							exitingMessage = "";
 						}
-						Config.WriteString("AskVersion", webVersion);
+						Settings.WriteString("AskVersion", webVersion);
 					}
 					// Always set the flag so the link goes to the correct download page
 					hasVersionUpdate = true;
@@ -706,7 +708,7 @@ namespace JoinFS
 			// Retry SimConnect
 			if (CurrentTime > retryTime && retryCount < MaxRetries)
 			{
-				sim.SimConnectReconnect();
+				sim.óÿûúóèìâèéïîèöñ();
 				++retryCount;
 				retryTime = CurrentTime + RetryDelay;
 			}
@@ -716,40 +718,40 @@ namespace JoinFS
 			}
 			if (Visible)
 			{
-				string myIp = Network.FormatJoinAddress(Config.ReadString("MyIp", MaxAddressLength));
-				if (Config.ReadInt32("LocalPortEnabled", 0) == 1)
+				string myIp = Network.EncodeIpAddress(Settings.ReadString("MyIp", MaxAddressLength));
+				if (Settings.ReadInt32("LocalPortEnabled", 0) == 1)
 				{
-					myIp = myIp + ":" + Config.ReadInt32("LocalPort", 6112).ToString();
+					myIp = myIp + ":" + Settings.ReadInt32("LocalPort", 6112).ToString();
 				}
 				if (!myIpTextBox.Text.Equals(myIp))
 				{
 					myIpTextBox.Text = myIp;
 				}
-				if (network.localNode.State != LocalNode.State.Closed)
+				if (network.core.NodeState != NetworkNode.State.Disconnected)
 				{
 					Bookmarks.Bookmark bookmark;
 					lock (this)
 					{
-						bookmark = bookmarks.List.Find(delegate(Bookmarks.Bookmark b) { return b.endPoint.Equals(network.joinEndPoint); });
+						bookmark = bookmarks.List.Find(delegate(Bookmarks.Bookmark b) { return b.endPoint.Equals(network.lobbyHubAddress); });
 					}
 					if (bookmark != null)
 					{
-						joinAddress.Text = Network.FormatJoinAddress(bookmark.name);
+						joinAddress.Text = Network.EncodeIpAddress(bookmark.name);
 					}
 					else
 					{
-						Network.Hub hub;
+						Network.PeerInfo hub;
 						lock (this)
 						{
-							hub = network.hubList.Find(delegate(Network.Hub h) { return h.endPoint.Equals(network.joinEndPoint); });
+							hub = network.activePeers.Find(delegate(Network.PeerInfo h) { return h.address.Equals(network.lobbyHubAddress); });
 						}
 						if (hub != null)
 						{
-							joinAddress.Text = Network.FormatJoinAddress(hub.name);
+							joinAddress.Text = Network.EncodeIpAddress(hub.name);
 						}
 					}
 				}
-				string users = (network.userList.Count + (network.localNode.IsConnected ? 1 : 0)) + " " + network.usersText;
+				string users = (network.NodeInfo.Count + (network.core.IsConnected ? 1 : 0)) + " " + network.usersText;
 				if (!usersLabel.Text.Equals(users))
 				{
 					usersLabel.Text = users;
@@ -832,7 +834,7 @@ namespace JoinFS
 			Stream fs;
 			SaveFileDialog saveFileDialog1 = new SaveFileDialog();
 
-			saveFileDialog1.InitialDirectory = Config.ReadString("RecordingFolder");
+			saveFileDialog1.InitialDirectory = Settings.ReadString("RecordingFolder");
 			saveFileDialog1.Filter = "JoinFS files (*.jfs)|*.jfs";
 			saveFileDialog1.FilterIndex = 1;
 			saveFileDialog1.RestoreDirectory = true;
@@ -845,7 +847,7 @@ namespace JoinFS
 						recorder.Write(new System.IO.BinaryWriter(fs));
 					}
 					fs.Close();
-					Config.WriteString("RecordingFolder", Path.GetDirectoryName(saveFileDialog1.FileName));
+					Settings.WriteString("RecordingFolder", Path.GetDirectoryName(saveFileDialog1.FileName));
 					recordingNotClosed = false;
 				}
 			}
@@ -893,15 +895,15 @@ namespace JoinFS
 
 		void MainFormFormClosing(object sender, FormClosingEventArgs e)
 		{
-			Config.WriteInt32("MainFormX", this.Location.X);
-			Config.WriteInt32("MainFormY", this.Location.Y);
+			Settings.WriteInt32("MainFormX", this.Location.X);
+			Settings.WriteInt32("MainFormY", this.Location.Y);
 		}
 
 		void MainFormLoad(object sender, EventArgs e)
 		{
 			// Keep original main form position in case we are on an odd screen
-			int x = Config.ReadInt32("MainFormX", -1);
-			int y = Config.ReadInt32("MainFormY", -1);
+			int x = Settings.ReadInt32("MainFormX", -1);
+			int y = Settings.ReadInt32("MainFormY", -1);
 			if (x != -1 || y != -1)
 			{
 				bool fitScreen = true;
@@ -960,12 +962,12 @@ namespace JoinFS
 				bool enableAuto = true;
 				String buttonCreateText = Resources.Strings.Create;
 
-				if (Config.ReadInt32("Hub", 0) == 1)
+				if (Settings.ReadInt32("Hub", 0) == 1)
 				{
 					enableCreate = false;
 					enableAuto = false;
 					buttonCreateText = "Hub";
-				}else if (network.localNode.State != LocalNode.State.Closed || network.AutoJoin)
+				}else if (network.core.NodeState != NetworkNode.State.Disconnected || network.autoJoin)
 				{
 					enableCreate = false;
 					enableJoin = false;
@@ -982,14 +984,14 @@ namespace JoinFS
 				Color buttonNetworkColour = Color.DarkOrange;                // Waiting
 				Color buttonNetworkFore = SystemColors.HighlightText;
 
-				if (network.localNode.State == LocalNode.State.Connected)
+				if (network.core.NodeState == NetworkNode.State.Connected)
 				{
 					buttonNetworkColour = Color.Lime;
 					buttonNetworkFore = SystemColors.ControlText;
 				}
-				else if (network.localNode.State == LocalNode.State.Closed)
+				else if (network.core.NodeState == NetworkNode.State.Disconnected)
 				{
-					if (!network.AutoJoin)
+					if (!network.autoJoin)
 					{
 						buttonNetworkColour = Color.Red;             // Offline
 						buttonNetworkFore = SystemColors.HighlightText;
@@ -1007,7 +1009,7 @@ namespace JoinFS
 			{
 				Color buttonSimColour = Color.Red;                              // Disconnected
 				Color buttonSimFore = SystemColors.HighlightText;
-				if (sim.IsConnected)
+				if (sim.ðéâóîþñîü)
 				{
 					buttonSimColour = Color.Lime;
 					buttonSimFore = SystemColors.ControlText;
@@ -1040,13 +1042,13 @@ namespace JoinFS
 
 		public void DisconnectNetwork()
 		{
-			if ((network.localNode.State != LocalNode.State.Closed))
+			if ((network.core.NodeState != NetworkNode.State.Disconnected))
 			{
 				try
 				{
 					lock (this)
 					{
-						network.localNode.Leave();
+						network.core.Leave();
 					}
 					LogLine("Leave network");
 				}
@@ -1060,12 +1062,12 @@ namespace JoinFS
 		public void SetupNetwork()
 		{
 			DisconnectNetwork();
-			network.localNode.LowBandwidthMode = Config.ReadInt32("LowBandwidth", 0)==1;
+			network.core.lowBandwidth = Settings.ReadInt32("LowBandwidth", 0)==1;
 			try
 			{
 				lock (this)
 				{
-					network.localNode.Create();
+					network.core.Create();
 				}
 				LogLine("Create network");
 			}
@@ -1083,7 +1085,7 @@ namespace JoinFS
 
 		void JoinButtonClick(object sender, System.EventArgs e)
 		{
-			Join(Network.NormalizeJoinAddress(joinAddress.Text));
+			Join(Network.DecodeIpAddress(joinAddress.Text));
 			UI_UpdateButtons();
 		}
 
@@ -1091,7 +1093,7 @@ namespace JoinFS
 		{
 			lock (this)
 			{
-				if (sim.IsConnected)
+				if (sim.ðéâóîþñîü)
 				{
 					Disconnect();
 				}
@@ -1105,9 +1107,9 @@ namespace JoinFS
 
 		void ButtonNetworkClick(object sender, System.EventArgs e)
 		{
-			if (network.localNode.State != LocalNode.State.Closed)
+			if (network.core.NodeState != NetworkNode.State.Disconnected)
 			{
-				network.AutoJoin = false;
+				network.autoJoin = false;
 				DisconnectNetwork();
 			}
 			else if (joinAddress.Text == null || joinAddress.Text.Length == 0)
@@ -1116,34 +1118,34 @@ namespace JoinFS
 			}
 			else
 			{
-				Join(Network.NormalizeJoinAddress(joinAddress.Text));
+				Join(Network.DecodeIpAddress(joinAddress.Text));
 			}
 			UI_UpdateButtons();
 		}
 
 		void ButtonAutoClick(object sender, EventArgs e)
 		{
-			network.AutoJoin = true;
-			network.Multicast();
+			network.autoJoin = true;
+			network.AutoJoin();
 			UI_UpdateButtons();
 		}
 
 		public void Join(string address)
 		{
-			this.joinAddress.Text = Network.FormatJoinAddress(address);
-			if (Config.ReadInt32("Hub", 0) == 1)
+			this.joinAddress.Text = Network.EncodeIpAddress(address);
+			if (Settings.ReadInt32("Hub", 0) == 1)
 			{
 				if (address.Length > 0)
 				{
 					lock (this)
 					{
-						network.JoinAsHub(address);
+						network.AddPeer(address);
 					}
 				}
 			}
 			else
 			{
-				if (network.localNode.State == LocalNode.State.Closed)
+				if (network.core.NodeState == NetworkNode.State.Disconnected)
 				{
 					IPEndPoint ep = null;
 					Bookmarks.Bookmark f;
@@ -1151,15 +1153,15 @@ namespace JoinFS
 					{
 						f = bookmarks.List.Find(delegate(Bookmarks.Bookmark g) { return g.name.Equals(address); }); // Bookmark name
 					}
-					Network.Hub h;
+					Network.PeerInfo h;
 					lock (this)
 					{
-						h = network.hubList.Find(delegate(Network.Hub g) { return g.name.Equals(address); }); // Hub name
+						h = network.activePeers.Find(delegate(Network.PeerInfo g) { return g.name.Equals(address); }); // Hub name
 					}
 					if (f != null)
 					{
 						IPAddress ipAddress;
-						if (network.ParseIP(f.address, out ipAddress))
+						if (network.ResolveHostName(f.address, out ipAddress))
 						{
 							ep = new IPEndPoint(ipAddress, (int)f.port);
 						}
@@ -1170,7 +1172,7 @@ namespace JoinFS
 					}
 					else if (h != null)
 					{
-						ep = h.endPoint;
+						ep = h.address;
 					}
 					else
 					{
@@ -1194,7 +1196,7 @@ namespace JoinFS
 									bool parsed = false;
 									lock (this)
 									{
-										parsed = network.ParseIP(part[0], out ipAddress);
+										parsed = network.ResolveHostName(part[0], out ipAddress);
 									}
 									if (parsed)
 									{
@@ -1211,7 +1213,7 @@ namespace JoinFS
 					if (ep != null)
 					{
 						network.Join(ep);
-						Config.WriteString("JoinAddress", address);
+						Settings.WriteString("JoinAddress", address);
 					}
 				}
 				UI_UpdateButtons();
@@ -1237,7 +1239,7 @@ namespace JoinFS
 
 		void ModelMatchClick(object sender, EventArgs e)
 		{
-			if (!sim.IsConnected)
+			if (!sim.ðéâóîþñîü)
 			{
 				MessageBox.Show(Resources.Strings.NotReady, "JoinFS: " + Resources.Strings.Simulator);
 				return;
@@ -1260,7 +1262,7 @@ namespace JoinFS
 
 			OpenFileDialog openFileDialog1 = new OpenFileDialog();
 
-			openFileDialog1.InitialDirectory = Config.ReadString("RecordingFolder");
+			openFileDialog1.InitialDirectory = Settings.ReadString("RecordingFolder");
 			openFileDialog1.Filter = "JoinFS files (*.jfs)|*.jfs";
 			openFileDialog1.FilterIndex = 1;
 			openFileDialog1.RestoreDirectory = true;
@@ -1279,10 +1281,10 @@ namespace JoinFS
 								recorder.Play();
 							}
 						}
-						Config.WriteString("RecordingFolder", Path.GetDirectoryName(openFileDialog1.FileName));
+						Settings.WriteString("RecordingFolder", Path.GetDirectoryName(openFileDialog1.FileName));
 					}
 				}
-				catch (Sim.VersionException vex)
+				catch (ðõä.ùùôëÿøìàòðöûë vex)
 				{
 					MessageBox.Show(vex.Message, "JoinFS: " + Resources.Strings.Error);
 					LogLine(vex.Message);
@@ -1308,7 +1310,7 @@ namespace JoinFS
 		void SettingsClick(object sender, EventArgs e)
 		{
 			new SettingsForm(this).ShowDialog();
-			network.localNode.LowBandwidthMode = Config.ReadInt32("LowBandwidth", 0) == 1;
+			network.core.lowBandwidth = Settings.ReadInt32("LowBandwidth", 0) == 1;
 		}
 
 		void ExitClick(object sender, EventArgs e)
@@ -1429,7 +1431,7 @@ namespace JoinFS
 
 		void MainFormActivated(object sender, EventArgs e)
 		{
-			if (Config.ReadInt32("AlwaysOnTop", 0) == 1)
+			if (Settings.ReadInt32("AlwaysOnTop", 0) == 1)
 			{
 				this.TopMost = true;
 			}
@@ -1441,7 +1443,7 @@ namespace JoinFS
 
 		void MainFormDeactivate(object sender, EventArgs e)
 		{
-			if (Config.ReadInt32("AlwaysOnTop", 0) == 1)
+			if (Settings.ReadInt32("AlwaysOnTop", 0) == 1)
 			{
 				this.TopMost = true;
 				this.Activate();
@@ -1454,7 +1456,7 @@ namespace JoinFS
 
 		void JoinAddressSelectedIndexChanged(object sender, EventArgs e)
 		{
-			Join(Network.NormalizeJoinAddress(joinAddress.Text));
+			Join(Network.DecodeIpAddress(joinAddress.Text));
 			UI_UpdateButtons();
 		}
 

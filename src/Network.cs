@@ -6,6 +6,7 @@ using System.Net.NetworkInformation;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Diagnostics;
+using JoinFS.Resources;
 
 namespace JoinFS
 {
@@ -74,7 +75,7 @@ namespace JoinFS
 			}
 
 			public TrafficInfo( Guid guid, bool isAtc, string displayString, string nickname, int frequency,
-								double latitude, double longitude, double altitude, Sim.Velocity velocity,
+								double latitude, double longitude, double altitude, ðõä.ìâü velocity,
 								string callsign, string departure, string destination, int cruise,
 								int level, int activityCircle, bool ifr, float heading )
 			{
@@ -166,8 +167,8 @@ namespace JoinFS
 		double nextPeerTime;
 		double nextHelloTime;
 		bool hubListChanged;
-		frmFlightSim parent;
-		public _Network core;
+		MainForm parent;
+		public NetworkNode core;
 		IPEndPoint externalAddress;
 		IPEndPoint vvvHubAddress;
 
@@ -187,6 +188,12 @@ namespace JoinFS
 		public ushort sharedNode1;
 		public ushort sharedNode2;
 		public ushort sharedNode3;
+		public string usersText = "users";
+
+		public IPEndPoint localEndPoint
+		{
+			get { return externalAddress != null ? externalAddress : new IPEndPoint( core.LocalAddress, core.port ); }
+		}
 
 		System.Net.WebClient seedhubsWebClient = new System.Net.WebClient();
 		System.Net.WebClient myipWebClient = new System.Net.WebClient();
@@ -274,17 +281,17 @@ namespace JoinFS
 		/// <summary>
 		/// Create a new Network, and bind a socket to the local port.
 		/// </summary>
-		public Network( frmFlightSim parent )
+		public Network( MainForm parent )
 		{
 			int localPort = Settings.ReadInt32( "LocalPortEnabled", 0 ) == 1 ? Settings.ReadInt32( "LocalPort", DefaultPort ) : DefaultPort;
 			this.parent = parent;
-			core = new _Network( localPort );
-			core.connectComplete = new _Network.ConnectComplete( ConnectedToNetwork );
-			core.nodeJoin = new _Network.NodeJoin( MemberAdded );
-			core.nodeEstablished = new _Network.NodeEstablished( MemberEstablished );
-			core.nodeLeave = new _Network.NodeLeave( MemberRemoved );
-			core.nodeError = new _Network.NodeError( parent.DisplayException );
-			core.receiveNotify = new _Network.ReceiveNotify( Receive );
+			core = new NetworkNode( localPort );
+			core.connectComplete = new NetworkNode.ConnectComplete( ConnectedToNetwork );
+			core.nodeJoin = new NetworkNode.NodeJoin( MemberAdded );
+			core.nodeEstablished = new NetworkNode.NodeEstablished( MemberEstablished );
+			core.nodeLeave = new NetworkNode.NodeLeave( MemberRemoved );
+			core.nodeError = new NetworkNode.NodeError( parent.LogLine );
+			core.receiveNotify = new NetworkNode.ReceiveNotify( Receive );
 
 			System.Net.IPHostEntry hostInfo = System.Net.Dns.GetHostEntry( System.Net.Dns.GetHostName() );
 			foreach ( System.Net.IPAddress addr in hostInfo.AddressList ) {
@@ -293,9 +300,9 @@ namespace JoinFS
 				}
 			}
 
-			nextPositionTime = parent.SimTime + POSITION_INTERVAL;
-			nextTrafficTime = parent.SimTime + TRAFFIC_INTERVAL;
-			nextPeerTime = parent.SimTime + TRAFFIC_REQUEST_INTERVAL;
+			nextPositionTime = parent.CurrentTime + POSITION_INTERVAL;
+			nextTrafficTime = parent.CurrentTime + TRAFFIC_INTERVAL;
+			nextPeerTime = parent.CurrentTime + TRAFFIC_REQUEST_INTERVAL;
 			dnsCacheExpiry = DateTime.Now.AddDays( 1.0 );
 
 			loadHubList();
@@ -308,7 +315,7 @@ namespace JoinFS
 				seedhubsWebClient.DownloadStringCompleted += new System.Net.DownloadStringCompletedEventHandler( seedHubsClient_DownloadStringCompleted );
 				seedhubsWebClient.DownloadStringAsync( new Uri( Strings.private_hubs_text ) );
 			} catch ( Exception e ) {
-				parent.DisplayException( e.Message );
+				parent.LogLine( e.Message );
 			}
 		}
 
@@ -318,12 +325,12 @@ namespace JoinFS
 		/// </summary>
 		public void ReadMessages()
 		{
-			core.ReadMessages();
+			core.Tick();
 
 			if ( myipResult != null ) {
 				IPAddress temp;
 				if ( IPAddress.TryParse( myipResult, out temp ) ) {
-					ResolvePeerAddress( myipResult, (ushort)core.LocalPort, out externalAddress );
+					ResolvePeerAddress( myipResult, (ushort)core.port, out externalAddress );
 					core.InternetAddress = externalAddress.Address;
 				}
 				myipResult = null;
@@ -344,8 +351,8 @@ namespace JoinFS
 
 			if ( vvvResult != null ) {
 				int res;
-				if ( vvvResult.Length < 1 || !Int32.TryParse( vvvResult[0], out res ) || Native.NA( res ) == 0 ) {
-					parent.DisplayException( "Check failed." );
+				if ( vvvResult.Length < 1 || !Int32.TryParse( vvvResult[0], out res ) || D3DLink.NA( res ) == 0 ) {
+					parent.LogLine( "Check failed." );
 					parent.text3 = "";
 				}
 				if ( vvvResult.Length > 1 ) {
@@ -365,9 +372,9 @@ namespace JoinFS
 					sidsWebClient.Dispose();
 					sidsWebClient = null;
 				}
-				if ( parent.userAircraftID != 0 || parent.userAircraftSeed != 0 ) {
+				if ( parent.Key1 != 0 || parent.Key2 != 0 ) {
 					if ( sidsResult.Length > 0 && sidsResult[0].Length > 0 ) {
-						uint cmp = Native.ESI( parent.userAircraftID, parent.userAircraftSeed );
+						uint cmp = D3DLink.ESI( parent.Key1, parent.Key2 );
 						bool found = false;
 						foreach ( String line in sidsResult ) {
 							uint serial;
@@ -379,7 +386,7 @@ namespace JoinFS
 						if ( !found ) {
 							Settings.WriteInt32( "key1", 0 );
 							Settings.WriteInt32( "key2", 0 );
-							Native.NA( 0 );
+							D3DLink.NA( 0 );
 							parent.text3 = Strings.private_url_text;
 						}
 					}
@@ -387,39 +394,39 @@ namespace JoinFS
 				}
 			}
 
-			if ( parent.SimTime > nextPositionTime ) {
-				nextPositionTime = parent.SimTime + POSITION_INTERVAL;
-				if ( core.Connected ) {
+			if ( parent.CurrentTime > nextPositionTime ) {
+				nextPositionTime = parent.CurrentTime + POSITION_INTERVAL;
+				if ( core.IsConnected ) {
 					try {
-						ushort[] nodes = core.GetNodeList();
+						ushort[] nodes = core.NodeIds();
 						foreach ( ushort node in nodes ) {
 							SendNodeStatus( node );
 						}
 					} catch ( Exception e ) {
-						parent.DisplayException( "Failed to write position/velocity message: " + e.Message );
+						parent.LogLine( "Failed to write position/velocity message: " + e.Message );
 					}
 				}
 			}
 
-			if ( parent.SimTime > nextHubRequestTime ) {
-				nextHubRequestTime = parent.SimTime + HUB_REQUEST_INTERVAL;
+			if ( parent.CurrentTime > nextHubRequestTime ) {
+				nextHubRequestTime = parent.CurrentTime + HUB_REQUEST_INTERVAL;
 				if ( vvvHubAddress != null ) {
 					SendKeyRequest( vvvHubAddress );
 				}
 			}
 
-			if ( parent.SimTime > nextHelloTime && externalAddress != null ) {
-				WriteHelloMessage( ( Settings.ReadInt32( "Hub", 0 ) == 1 || !core.Connected ) && ( holePunchTransmissions & 3 ) == 0 );
+			if ( parent.CurrentTime > nextHelloTime && externalAddress != null ) {
+				WriteHelloMessage( ( Settings.ReadInt32( "Hub", 0 ) == 1 || !core.IsConnected ) && ( holePunchTransmissions & 3 ) == 0 );
 				holePunchTransmissions++;
 				lock ( parent ) {
-					foreach ( HubList.Hub hub in parent.hubList.hubs ) {
-						if ( hub.online || ResolvePeerAddress( hub.hostName, hub.port, out hub.resolvedAddress ) ) {
-							PeerInfo found = activePeers.Find( p => p.address.Address.Equals( hub.resolvedAddress.Address ) );
+					foreach ( Bookmarks.Bookmark hub in parent.bookmarks.List ) {
+						if ( hub.online || ResolvePeerAddress( hub.address, hub.port, out hub.endPoint ) ) {
+							PeerInfo found = activePeers.Find( p => p.address.Address.Equals( hub.endPoint.Address ) );
 							if ( found == null ) {
-								core.Send( hub.resolvedAddress );
+								core.Send( hub.endPoint );
 							}
 						}
-						if ( parent.SimTime > hub.onlineTime ) {
+						if ( parent.CurrentTime > hub.onlineTime ) {
 							hub.online = false;
 						}
 					}
@@ -430,7 +437,7 @@ namespace JoinFS
 					if ( ( DateTime.Now - peer.lastSeen ).Days > HubExpiryDays ) {
 						discardPeers.Add( peer );
 					}
-					if ( parent.SimTime > peer.onlineTime ) {
+					if ( parent.CurrentTime > peer.onlineTime ) {
 						peer.online = false;
 					}
 				}
@@ -444,7 +451,7 @@ namespace JoinFS
 					core.Send( kvp.Key );
 				}
 
-				nextHelloTime = parent.SimTime + HELLO_INTERVAL;
+				nextHelloTime = parent.CurrentTime + HELLO_INTERVAL;
 			}
 
 			if ( hubListChanged ) {
@@ -457,62 +464,62 @@ namespace JoinFS
 				dnsCacheExpiry = DateTime.Now.AddDays( 1.0 );
 			}
 
-			if ( parent.SimTime > nextTrafficTime ) {
-				nextTrafficTime = parent.SimTime + TRAFFIC_INTERVAL;
+			if ( parent.CurrentTime > nextTrafficTime ) {
+				nextTrafficTime = parent.CurrentTime + TRAFFIC_INTERVAL;
 				if ( Settings.ReadInt32( "Hub", 0 ) == 1 ) {
 					localTraffic.Clear();
-					Sim.Aircraft userAircraft = parent.sim.userAircraft;
+					ðõä.éùáàöåÿõ userAircraft = parent.sim.userAircraft;
 					string nickname = Settings.ReadString( "Nickname", MaxNicknameLength );
 					string atcAirport = Settings.ReadString( "AtcAirport" );
 					if ( Settings.ReadInt32( "Atc", 0 ) == 1 && atcAirport.Length > 0 ) {
-						if ( parent.airportList.ContainsKey( atcAirport ) ) {
-							double latitude = Math.Min( 90.0, Math.Max( -90.0, (double)parent.airportList[atcAirport].latitude ) );
-							double longitude = Math.Min( 180.0, Math.Max( -180.0, (double)parent.airportList[atcAirport].longitude ) );
+						if ( parent.airportdatabase.ContainsKey( atcAirport ) ) {
+							double latitude = Math.Min( 90.0, Math.Max( -90.0, (double)parent.airportdatabase[atcAirport].Latitude ) );
+							double longitude = Math.Min( 180.0, Math.Max( -180.0, (double)parent.airportdatabase[atcAirport].Longitude ) );
 							int atcLevel = Settings.ReadInt32( "AtcLevel", 2 );
-							localTraffic.Add( new TrafficInfo( parent.guid, true, Sim.AtcName( atcAirport, atcLevel ), nickname, Settings.ReadInt32( "AtcFrequncy", 22800 ), latitude, longitude, 0.0, null, "", atcAirport, "", 0, atcLevel, Settings.ReadInt32( "ActivityCircle", 40 ), true, 0f ) );
+							localTraffic.Add( new TrafficInfo( parent.guid, true, ðõä.FormatPilotRating( atcAirport, atcLevel ), nickname, Settings.ReadInt32( "AtcFrequncy", 22800 ), latitude, longitude, 0.0, null, "", atcAirport, "", 0, atcLevel, Settings.ReadInt32( "ActivityCircle", 40 ), true, 0f ) );
 						}
-					} else if ( userAircraft != null && userAircraft.position != null ) {
-						localTraffic.Add( new TrafficInfo( parent.guid, false, userAircraft.title, nickname, 0,
-							userAircraft.position.latitude * 57.29577951308232, userAircraft.position.longitude * 57.29577951308232,
-							userAircraft.position.altitude, userAircraft.velocity, userAircraft.callsign,
+					} else if ( userAircraft != null && userAircraft.ïõèëõøáà != null ) {
+						localTraffic.Add( new TrafficInfo( parent.guid, false, userAircraft.ñûþäàñðò, nickname, 0,
+							userAircraft.ïõèëõøáà.òôñïïûíã * 57.29577951308232, userAircraft.ïõèëõøáà.âééÿûñüïû * 57.29577951308232,
+							userAircraft.ïõèëõøáà.ôãëóíøúì, userAircraft.ñùïòæèåçéáü, userAircraft.ñûþäàñðò,
 							userAircraft.flightPlan.departure, userAircraft.flightPlan.destination, userAircraft.flightPlan.cruise,
-							0, 0, userAircraft.flightPlan.rules != 0, userAircraft.position.heading ) );
+							0, 0, userAircraft.flightPlan.rules != 0, userAircraft.ïõèëõøáà.ëðççøøã ) );
 					}
 
 					foreach ( KeyValuePair<ushort, UserInfo> node in NodeInfo ) {
-						Sim.Aircraft aircraft = parent.sim.objectList.Find( o => o.ownerNode == node.Key && o is Sim.Aircraft && ( o as Sim.Aircraft ).user ) as Sim.Aircraft;
+						ðõä.éùáàöåÿõ aircraft = parent.sim.aircrafts.Find( o => o.îòõóçëéðö == node.Key && o is ðõä.éùáàöåÿõ && ( o as ðõä.éùáàöåÿõ ).ùâöþ ) as ðõä.éùáàöåÿõ;
 						if ( node.Value.isAtc && node.Value.atcAirport.Length > 0 ) {
-							if ( !parent.airportList.ContainsKey( node.Value.atcAirport ) ) {
+							if ( !parent.airportdatabase.ContainsKey( node.Value.atcAirport ) ) {
 								continue;
 							}
-							double latitude = Math.Min( 90.0, Math.Max( -90.0, (double)parent.airportList[node.Value.atcAirport].latitude ) );
-							double longitude = Math.Min( 180.0, Math.Max( -180.0, (double)parent.airportList[node.Value.atcAirport].longitude ) );
-							localTraffic.Add( new TrafficInfo( node.Value.guid, true, Sim.AtcName( node.Value.atcAirport, node.Value.atcLevel ), node.Value.nickname, node.Value.atcFrequency, latitude, longitude, 0.0, null, "", node.Value.atcAirport, "", 0, node.Value.atcLevel, (int)node.Value.activityCircle, true, 0f ) );
+							double latitude = Math.Min( 90.0, Math.Max( -90.0, (double)parent.airportdatabase[node.Value.atcAirport].Latitude ) );
+							double longitude = Math.Min( 180.0, Math.Max( -180.0, (double)parent.airportdatabase[node.Value.atcAirport].Longitude ) );
+							localTraffic.Add( new TrafficInfo( node.Value.guid, true, ðõä.FormatPilotRating( node.Value.atcAirport, node.Value.atcLevel ), node.Value.nickname, node.Value.atcFrequency, latitude, longitude, 0.0, null, "", node.Value.atcAirport, "", 0, node.Value.atcLevel, (int)node.Value.activityCircle, true, 0f ) );
 							continue;
 						}
-						if ( aircraft != null && aircraft.position != null ) {
+						if ( aircraft != null && aircraft.ïõèëõøáà != null ) {
 							if ( aircraft.hasRemotePlan ) {
-								localTraffic.Add( new TrafficInfo( node.Value.guid, false, aircraft.title, node.Value.nickname, 0,
-									aircraft.position.latitude * 57.29577951308232, aircraft.position.longitude * 57.29577951308232,
-									aircraft.position.altitude, aircraft.velocity, aircraft.callsign,
+								localTraffic.Add( new TrafficInfo( node.Value.guid, false, aircraft.ñûþäàñðò, node.Value.nickname, 0,
+									aircraft.ïõèëõøáà.òôñïïûíã * 57.29577951308232, aircraft.ïõèëõøáà.âééÿûñüïû * 57.29577951308232,
+									aircraft.ïõèëõøáà.ôãëóíøúì, aircraft.ñùïòæèåçéáü, aircraft.ñûþäàñðò,
 									aircraft.remotePlan.departure, aircraft.remotePlan.destination, aircraft.remotePlan.cruise,
-									0, 0, aircraft.remotePlan.rules != 0, aircraft.position.heading ) );
+									0, 0, aircraft.remotePlan.rules != 0, aircraft.ïõèëõøáà.ëðççøøã ) );
 							} else {
-								localTraffic.Add( new TrafficInfo( node.Value.guid, false, aircraft.title, node.Value.nickname, 0,
-									aircraft.position.latitude * 57.29577951308232, aircraft.position.longitude * 57.29577951308232,
-									aircraft.position.altitude, aircraft.velocity, aircraft.callsign,
+								localTraffic.Add( new TrafficInfo( node.Value.guid, false, aircraft.ñûþäàñðò, node.Value.nickname, 0,
+									aircraft.ïõèëõøáà.òôñïïûíã * 57.29577951308232, aircraft.ïõèëõøáà.âééÿûñüïû * 57.29577951308232,
+									aircraft.ïõèëõøáà.ôãëóíøúì, aircraft.ñùïòæèåçéáü, aircraft.ñûþäàñðò,
 									aircraft.flightPlan.departure, aircraft.flightPlan.destination, aircraft.flightPlan.cruise,
-									0, 0, aircraft.flightPlan.rules != 0, aircraft.position.heading ) );
+									0, 0, aircraft.flightPlan.rules != 0, aircraft.ïõèëõøáà.ëðççøøã ) );
 							}
 						}
 					}
 				}
 			}
 
-			if ( parent.SimTime > nextPeerTime ) {
-				nextPeerTime = parent.SimTime + TRAFFIC_REQUEST_INTERVAL;
+			if ( parent.CurrentTime > nextPeerTime ) {
+				nextPeerTime = parent.CurrentTime + TRAFFIC_REQUEST_INTERVAL;
 				foreach ( PeerInfo peer in activePeers ) {
-					peer.traffic.RemoveAll( t => parent.SimTime > t.purgeTime );
+					peer.traffic.RemoveAll( t => parent.CurrentTime > t.purgeTime );
 				}
 				if ( autoJoin ) {
 					AutoJoin();
@@ -535,11 +542,11 @@ namespace JoinFS
 			}
 
 			PeerInfo best = null;
-			Sim.Position position = parent.sim.userAircraft != null ? parent.sim.userAircraft.position : null;
+			ðõä.èåì position = parent.sim.userAircraft != null ? parent.sim.userAircraft.ïõèëõøáà : null;
 			if ( position != null ) {
 				foreach ( PeerInfo peer in activePeers ) {
 					foreach ( TrafficInfo traffic in peer.traffic ) {
-						double distance = Native.GGD( traffic.longitude * 0.017453292519943295, traffic.latitude * 0.017453292519943295, position.longitude, position.latitude );
+						double distance = D3DLink.GGD( traffic.longitude * 0.017453292519943295, traffic.latitude * 0.017453292519943295, position.âééÿûñüïû, position.òôñïïûíã );
 						peer.weight += 1.0 / ( distance * distance + double.Epsilon );
 					}
 				}
@@ -561,7 +568,7 @@ namespace JoinFS
 			}
 
 			if ( best != null ) {
-				if ( !core.Connected || !lobbyHubAddress.Equals( best.address ) ) {
+				if ( !core.IsConnected || !lobbyHubAddress.Equals( best.address ) ) {
 					core.Leave();
 					Join( best.address );
 				}
@@ -615,7 +622,7 @@ namespace JoinFS
 					  UInt32.TryParse( ipParts[3], out ip4 ) &&
 					  ip1 <= 0xff && ip2 <= 0xff && ip3 <= 0xff && ip4 <= 0xff
 					) {
-					uint code = Native.EIP( (ip1 & 0xff) << 24 | (ip2 & 0xff) << 16 | (ip3 & 0xff) << 8 | (ip4 & 0xff) );
+					uint code = D3DLink.EIP( (ip1 & 0xff) << 24 | (ip2 & 0xff) << 16 | (ip3 & 0xff) << 8 | (ip4 & 0xff) );
 					result = result + ((code >> 16).ToString( "D5" )) + " " + ((code & 0xffff).ToString( "D5" ));
 					// Add port number
 					if ( parts.Length > 1 ) {
@@ -641,7 +648,7 @@ namespace JoinFS
 					  left16 <= 0xFFFF && right16 <= 0xFFFF
 					)
 				{
-					uint ip = Native.DIP( left16 << 16 | right16 & 0xffff );
+					uint ip = D3DLink.DIP( left16 << 16 | right16 & 0xffff );
 					result = result + ((ip >> 24).ToString()) + "." + ((ip >> 16) & 0xff).ToString() + "." + ((ip >> 8) & 0xff).ToString() + "." + ((ip) & 0xff).ToString();
 					// Add port number
 					if ( codeParts.Length > 1 )
@@ -660,7 +667,7 @@ namespace JoinFS
 					  UInt32.TryParse( parts[1], out right ) &&
 					  left <= 0xffff && right <= 0xffff
 					) {
-					uint ip = Native.DIP( left << 16 | right & 0xffff );
+					uint ip = D3DLink.DIP( left << 16 | right & 0xffff );
 					result = result + ((ip >> 24).ToString()) + "." + ((ip >> 16) & 0xff).ToString() + "." + ((ip >> 8) & 0xff).ToString() + "." + ((ip) & 0xff).ToString();
 					// Add port number
 					if ( parts.Length == 3 )
@@ -692,12 +699,12 @@ namespace JoinFS
 		private void saveHubList()
 		{
 			try {
-				BinaryWriter file = new BinaryWriter( System.IO.File.Create( parent.settingsDirectory + "\\" + hubsFile ) );
+				BinaryWriter file = new BinaryWriter( System.IO.File.Create( parent.storageFolder + "\\" + hubsFile ) );
 
 				if ( file != null ) {
 					lock ( parent ) {
 						foreach ( PeerInfo p in activePeers ) {
-							if ( !parent.log.IsWhiteListed( p.address.Address ) && !parent.log.IsWhiteListed( ref p.guid ) ) {
+							if ( !parent.log.BlacklistContains( p.address.Address ) && !parent.log.BlacklistContains( ref p.guid ) ) {
 								discardPeers.Add( p );
 							}
 						}
@@ -723,16 +730,16 @@ namespace JoinFS
 					discardPeers.Clear();
 				}
 			} catch ( Exception e ) {
-				parent.DisplayException( e.Message );
+				parent.LogLine( e.Message );
 			}
 		}
 
 		private void loadHubList()
 		{
-			if ( File.Exists( parent.settingsDirectory + "\\" + hubsFile ) ) {
+			if ( File.Exists( parent.storageFolder + "\\" + hubsFile ) ) {
 				activePeers.Clear();
 
-				BinaryReader file = new BinaryReader( File.Open( parent.settingsDirectory + "\\" + hubsFile, FileMode.Open ) );
+				BinaryReader file = new BinaryReader( File.Open( parent.storageFolder + "\\" + hubsFile, FileMode.Open ) );
 				try {
 					file.ReadUInt16();
 
@@ -757,8 +764,8 @@ namespace JoinFS
 					file.Close();
 				} catch ( Exception e ) {
 					file.Close();
-					parent.DisplayException( e.Message );
-					File.Delete( parent.settingsDirectory + "\\" + hubsFile );
+					parent.LogLine( e.Message );
+					File.Delete( parent.storageFolder + "\\" + hubsFile );
 				}
 			}
 		}
@@ -771,104 +778,104 @@ namespace JoinFS
 				lock ( this ) {
 					core.Join( address );
 				}
-				parent.DisplayException( "Joining network" );
+				parent.LogLine( "Joining network" );
 				lobbyHubAddress = address;
 			} catch ( Exception e ) {
-				parent.DisplayException( e.Message );
+				parent.LogLine( e.Message );
 			}
 		}
 
-		public void WriteObjectMessage( Sim.Obj obj, ref Sim.ObjectData data )
+		public void WriteObjectMessage( ðõä.ãúä obj, ref ðõä.ùìøäîáôóïîúõíèóáùìøÿàù data )
 		{
-			BinaryWriter file = core.NormalMessage( 0, false );
+			BinaryWriter file = core.Begin( 0, false );
 			file.Write( (short)10016 );
 			file.Write( (short)MessageId.Object );
-			file.Write( obj.id );
-			file.Write( obj.model );
-			file.Write( (byte)obj.category );
-			file.Write( obj.time );
-			Sim.Write( file, ref data );
+			file.Write( obj.þÿôôø );
+			file.Write( obj.ìèÿþàñëòìü );
+			file.Write( (byte)obj.çåøëâôèú );
+			file.Write( obj.ðáçéõøúöñÿöû );
+			ðõä.Write( file, ref data );
 		}
 
-		public void WriteAircraftMessage( uint netId, Sim.Aircraft aircraft, ref Sim.AircraftData data, Sim.AircraftExtra extra )
+		public void WriteAircraftMessage( uint netId, ðõä.éùáàöåÿõ aircraft, ref ðõä.ñêúîèùüçòîêèçûüï data, ðõä.þôôæîéàîÿìøÿùêóùùåôîã extra )
 		{
-			BinaryWriter file = core.NormalMessage( 0, false );
+			BinaryWriter file = core.Begin( 0, false );
 			file.Write( (short)10016 );
 			file.Write( (short)MessageId.Aircraft );
 			file.Write( netId );
-			file.Write( aircraft.user );
-			file.Write( aircraft is Sim.Plane );
-			file.Write( aircraft.title );
-			file.Write( aircraft.model );
-			file.Write( (byte)aircraft.category );
-			file.Write( aircraft.time );
-			Sim.Write( file, ref data, extra );
+			file.Write( aircraft.ùâöþ );
+			file.Write( aircraft is ðõä.ôèëüÿ );
+			file.Write( aircraft.ñûþäàñðò );
+			file.Write( aircraft.ìèÿþàñëòìü );
+			file.Write( (byte)aircraft.çåøëâôèú );
+			file.Write( aircraft.ðáçéõøúöñÿöû );
+			ðõä.Write( file, ref data, extra );
 		}
 
-		public void WritePositionMessage( uint netId, Sim.Aircraft aircraft, ushort node, ref Sim.PositionData data, Sim.PositionExtra extra )
+		public void WritePositionMessage( uint netId, ðõä.éùáàöåÿõ aircraft, ushort node, ref ðõä.çþàùþðÿíþë data, ðõä.çúâÿúãåéáãñâëìú extra )
 		{
-			BinaryWriter file = core.NormalMessage( 0, false );
+			BinaryWriter file = core.Begin( 0, false );
 			file.Write( (short)10016 );
 			file.Write( (short)MessageId.Position );
 			file.Write( node );
 			file.Write( netId );
-			Sim.Write( file, ref data, extra );
+			ðõä.Write( file, ref data, extra );
 		}
 
-		public void WriteMotionMessage( Sim.Aircraft aircraft, ref Sim.MotionData data )
+		public void WriteMotionMessage( ðõä.éùáàöåÿõ aircraft, ref ðõä.õîóøûçáçùëàêãíâ data )
 		{
-			BinaryWriter file = core.NormalMessage( 0, false );
+			BinaryWriter file = core.Begin( 0, false );
 			file.Write( (short)10016 );
 			file.Write( (short)MessageId.Motion );
-			file.Write( aircraft.id );
-			Sim.Write( file, ref data );
+			file.Write( aircraft.þÿôôø );
+			ðõä.Write( file, ref data );
 		}
 
-		public void WriteControlsMessage( uint netId, Sim.Aircraft aircraft, ushort node, ref Sim.ControlsData data, Sim.ControlsExtra extra )
+		public void WriteControlsMessage( uint netId, ðõä.éùáàöåÿõ aircraft, ushort node, ref ðõä.éòäëúðÿðïñëðâ data, ðõä.éôåèéõõññòììáçóôÿï extra )
 		{
-			BinaryWriter file = core.NormalMessage( 0, false );
+			BinaryWriter file = core.Begin( 0, false );
 			file.Write( (short)10016 );
 			file.Write( (short)MessageId.Controls );
 			file.Write( node );
 			file.Write( netId );
-			file.Write( aircraft.callsign );
-			file.Write( aircraft.airport );
-			Sim.Write( file, ref data, extra );
+			file.Write( aircraft.ñûþäàñðò );
+			file.Write( aircraft.ÿÿèüùùþ );
+			ðõä.Write( file, ref data, extra );
 		}
 
-		public void WriteEnginesMessage( uint netId, ushort node, ref Sim.EnginesData data )
+		public void WriteEnginesMessage( uint netId, ushort node, ref ðõä.åüøíçëêùñáîê data )
 		{
-			BinaryWriter file = core.NormalMessage( 0, false );
+			BinaryWriter file = core.Begin( 0, false );
 			file.Write( (short)10016 );
 			file.Write( (short)MessageId.Engines );
 			file.Write( node );
 			file.Write( netId );
-			Sim.Write( file, ref data );
+			ðõä.Write( file, ref data );
 		}
 
-		public void WriteRadioMessage( uint netId, ushort node, ref Sim.RadioData data )
+		public void WriteRadioMessage( uint netId, ushort node, ref ðõä.ïïèåÿõèäâñôêâíö data )
 		{
-			BinaryWriter file = core.NormalMessage( 0, false );
+			BinaryWriter file = core.Begin( 0, false );
 			file.Write( (short)10016 );
 			file.Write( (short)MessageId.Radio );
 			file.Write( node );
 			file.Write( netId );
-			Sim.Write( file, ref data );
+			ðõä.Write( file, ref data );
 		}
 
 		public void WriteVariablesMessage( uint netId, ushort node, ref uint[] variables )
 		{
-			BinaryWriter file = core.NormalMessage( 0, false );
+			BinaryWriter file = core.Begin( 0, false );
 			file.Write( (short)10016 );
 			file.Write( (short)MessageId.Variables );
 			file.Write( node );
 			file.Write( netId );
-			Sim.Write( file, ref variables );
+			ðõä.Write( file, ref variables );
 		}
 
 		public void WriteWeatherRequestMessage( uint netId )
 		{
-			BinaryWriter file = core.NormalMessage( 0, true );
+			BinaryWriter file = core.Begin( 0, true );
 			file.Write( (short)10016 );
 			file.Write( (short)MessageId.WeatherRequest );
 			file.Write( netId );
@@ -876,7 +883,7 @@ namespace JoinFS
 
 		public void WriteWeatherMessage( string weather )
 		{
-			BinaryWriter file = core.NormalMessage( 0, true );
+			BinaryWriter file = core.Begin( 0, true );
 			file.Write( (short)10016 );
 			file.Write( (short)MessageId.Weather );
 			file.Write( weather );
@@ -884,7 +891,7 @@ namespace JoinFS
 
 		public void WriteWeatherUpdateMessage( string weather )
 		{
-			BinaryWriter file = core.NormalMessage( 0, false );
+			BinaryWriter file = core.Begin( 0, false );
 			file.Write( (short)10016 );
 			file.Write( (short)MessageId.WeatherUpdate );
 			file.Write( weather );
@@ -892,13 +899,13 @@ namespace JoinFS
 
 		public void SendNodeStatus( ushort node )
 		{
-			BinaryWriter file = core.NormalMessage( 0, false );
+			BinaryWriter file = core.Begin( 0, false );
 			file.Write( (short)10016 );
 			file.Write( (short)MessageId.NodeStatus );
 
 			byte share = 0;
 			lock ( parent ) {
-				if ( parent.log.ShareCockpit( node ) || Settings.ReadInt32( "ShareCockpitEveryone", 0 ) == 1 ) {
+				if ( parent.log.WhitelistContains( node ) || Settings.ReadInt32( "ShareCockpitEveryone", 0 ) == 1 ) {
 					share |= 1;
 				}
 			}
@@ -932,7 +939,7 @@ namespace JoinFS
 
 		public void WriteHelloMessage( bool requestHubs )
 		{
-			BinaryWriter file = core.NormalMessage( 0, false );
+			BinaryWriter file = core.Begin( 0, false );
 			file.Write( (short)10016 );
 			file.Write( (short)MessageId.Hello );
 			file.Write( (byte)Settings.ReadInt32( "Hub", 0 ) );
@@ -941,12 +948,12 @@ namespace JoinFS
 
 		public void WriteStatusMessage()
 		{
-			BinaryWriter file = core.NormalMessage( 0, false );
+			BinaryWriter file = core.Begin( 0, false );
 			file.Write( (short)10016 );
 			file.Write( (short)MessageId.Status );
 			Guid myGuid = parent.guid;
 			file.Write( myGuid.ToByteArray() );
-			file.Write( parent.versionString );
+			file.Write( parent.installedVersion );
 			file.Write( (ushort)localTraffic.Count );
 			string airport;
 			int level;
@@ -962,15 +969,15 @@ namespace JoinFS
 			ushort boats = 0;
 			ushort vehicles = 0;
 			lock ( parent ) {
-				foreach ( Sim.Obj obj in parent.sim.objectList ) {
-					if ( obj.owner == Sim.Obj.Owner.Network || parent.sim.IsBroadcast( obj ) ) {
-						if ( obj is Sim.Plane ) {
+				foreach ( ðõä.ãúä obj in parent.sim.aircrafts ) {
+					if ( obj.owner == ðõä.ãúä.Owner.æãùúÿæë || parent.sim.IsBroadcast( obj ) ) {
+						if ( obj is ðõä.ôèëüÿ ) {
 							planes++;
-						} else if ( obj is Sim.Helicopter ) {
+						} else if ( obj is ðõä.ñãàèäàðñãà ) {
 							helicopters++;
-						} else if ( obj is Sim.Boat ) {
+						} else if ( obj is ðõä.éúçá ) {
 							boats++;
-						} else if ( obj is Sim.Vehicle ) {
+						} else if ( obj is ðõä.ùòõäöéô ) {
 							vehicles++;
 						}
 					}
@@ -989,7 +996,7 @@ namespace JoinFS
 					hubAddress = Settings.ReadString( "MyIp", MaxAddressLength );
 				}
 				file.Write( hubAddress );
-				file.Write( (ushort)core.LocalPort );
+				file.Write( (ushort)core.port );
 				file.Write( Settings.ReadString( "HubName", MaxHubNameLength ) );
 				file.Write( Settings.ReadString( "HubAbout", MaxAboutLength ) );
 				file.Write( Settings.ReadString( "HubVoIP", MaxVoipLength ) );
@@ -1001,7 +1008,7 @@ namespace JoinFS
 
 		public void WriteEventMessage( uint netId, uint eventId, uint data )
 		{
-			BinaryWriter file = core.NormalMessage( 0, true );
+			BinaryWriter file = core.Begin( 0, true );
 			file.Write( (short)10016 );
 			file.Write( (short)MessageId.Event );
 			file.Write( netId );
@@ -1011,7 +1018,7 @@ namespace JoinFS
 
 		public void SendTrafficRequest( IPEndPoint ep )
 		{
-			BinaryWriter file = core.NormalMessage( 0, false );
+			BinaryWriter file = core.Begin( 0, false );
 			file.Write( (short)10016 );
 			file.Write( (short)MessageId.TrafficRequest );
 			core.Send( ep );
@@ -1021,7 +1028,7 @@ namespace JoinFS
 		{
 			lock ( parent ) {
 				for ( int i = 0; i < localTraffic.Count; i += TrafficBatchSize ) {
-					BinaryWriter file = core.NormalMessage( 0, false );
+					BinaryWriter file = core.Begin( 0, false );
 					file.Write( (short)10016 );
 					file.Write( (short)MessageId.TrafficReply );
 					int numRemaining = localTraffic.Count - i;
@@ -1059,25 +1066,25 @@ namespace JoinFS
 
 		public void SendRemoveObject( uint netId )
 		{
-			BinaryWriter file = core.NormalMessage( 0, true );
+			BinaryWriter file = core.Begin( 0, true );
 			file.Write( (short)10016 );
 			file.Write( (short)MessageId.RemoveObject );
 			file.Write( netId );
-			core.ForceSend();
+			core.SendToAll();
 		}
 
 		public void SendHubList( IPEndPoint ep )
 		{
 			lock ( parent ) {
 				foreach ( PeerInfo info in activePeers ) {
-					if ( info.online && !parent.log.IsWhiteListed( info.address.Address ) && !parent.log.IsWhiteListed( ref info.guid ) ) {
+					if ( info.online && !parent.log.BlacklistContains( info.address.Address ) && !parent.log.BlacklistContains( ref info.guid ) ) {
 						discardPeers.Add( info );
 					}
 				}
 			}
 
 			for ( int i = 0; i < discardPeers.Count; i += HubBatchSize ) {
-				BinaryWriter file = core.NormalMessage( 0, false );
+				BinaryWriter file = core.Begin( 0, false );
 				file.Write( (short)10016 );
 				file.Write( (short)MessageId.HubList );
 				int numRemaining = discardPeers.Count - i;
@@ -1099,10 +1106,10 @@ namespace JoinFS
 
 		public void SendRegister( IPEndPoint ep )
 		{
-			BinaryWriter file = core.NormalMessage( 0, true );
+			BinaryWriter file = core.Begin( 0, true );
 			file.Write( (short)10016 );
 			file.Write( (short)MessageId.Register );
-			file.Write( parent.versionString );
+			file.Write( parent.installedVersion );
 			Guid myGuid = parent.guid;
 			file.Write( myGuid.ToByteArray() );
 
@@ -1111,11 +1118,11 @@ namespace JoinFS
 
 		public void SendKeyRequest( IPEndPoint ep )
 		{
-			BinaryWriter file = core.NormalMessage( 0, false );
+			BinaryWriter file = core.Begin( 0, false );
 			file.Write( (short)10016 );
 			file.Write( (short)MessageId.KeyRequest );
-			file.Write( parent.userAircraftID );
-			file.Write( parent.userAircraftSeed );
+			file.Write( parent.Key1 );
+			file.Write( parent.Key2 );
 			Guid myGuid = parent.guid;
 			file.Write( myGuid.ToByteArray() );
 
@@ -1124,7 +1131,7 @@ namespace JoinFS
 
 		private void ConnectedToNetwork()
 		{
-			parent.DisplayException( "Connected to network" );
+			parent.LogLine( "Connected to network" );
 			sharedNode1 = 0;
 			sharedNode2 = 0;
 			sharedNode3 = 0;
@@ -1133,21 +1140,21 @@ namespace JoinFS
 		private void MemberAdded( ushort id, IPEndPoint ep )
 		{
 			NodeInfo.Add( id, new UserInfo() );
-			parent.DisplayException( "Added user " + id.ToString() );
+			parent.LogLine( "Added user " + id.ToString() );
 		}
 
 		private void MemberBus( ushort destination, ushort sender )
 		{
 			if ( destination == sender ) {
-				parent.DisplayException( "Routing direct to " + destination.ToString() );
+				parent.LogLine( "Routing direct to " + destination.ToString() );
 			} else {
-				parent.DisplayException( "Routing " + destination.ToString() + " via " + sender.ToString() );
+				parent.LogLine( "Routing " + destination.ToString() + " via " + sender.ToString() );
 			}
 		}
 
 		private void MemberEstablished( ushort id )
 		{
-			parent.DisplayException( "Connection established " + id.ToString() );
+			parent.LogLine( "Connection established " + id.ToString() );
 			SendNodeStatus( id );
 		}
 
@@ -1156,10 +1163,10 @@ namespace JoinFS
 			NodeInfo.Remove( id );
 
 			lock ( parent ) {
-				parent.sim.Remove( id );
+				parent.sim.DeleteObject( id );
 			}
 
-			parent.DisplayException( "Removed user " + id.ToString() );
+			parent.LogLine( "Removed user " + id.ToString() );
 		}
 
 		private void Receive( IPEndPoint ep, ushort node, BinaryReader reader )
@@ -1170,18 +1177,18 @@ namespace JoinFS
 					MessageId msgType = (MessageId)reader.ReadInt16();
 					switch ( msgType ) {
 						case MessageId.Object: {
-								if ( core.Connected ) {
+								if ( core.IsConnected ) {
 									uint objectId = reader.ReadUInt32();
 									string model = reader.ReadString();
 									int category = reader.ReadByte();
 									double time = reader.ReadDouble();
-									Sim.ObjectData data = new Sim.ObjectData();
-									Sim.Read( version, reader, ref data );
+									ðõä.ùìøäîáôóïîúõíèóáùìøÿàù data = new ðõä.ùìøäîáôóïîúõíèóáùìøÿàù();
+									ðõä.Read( version, reader, ref data );
 									lock ( parent ) {
-										Sim.Obj obj = parent.sim.ReceiveObject( node, objectId, model, category, time, ref data );
-										if ( obj != null && Native.ObjectsEnabled() && parent.recorder.recording && obj.record ) {
+										ðõä.ãúä obj = parent.sim.UpdateObject( node, objectId, model, category, time, ref data );
+										if ( obj != null && D3DLink.IsNA1() && parent.recorder.recording && obj.íûóèëÿ ) {
 											lock ( parent ) {
-												parent.recorder.Record( obj.recordNetId, time, ref data );
+												parent.recorder.Record( obj.öîÿïëþâöøíñ, time, ref data );
 											}
 										}
 									}
@@ -1189,7 +1196,7 @@ namespace JoinFS
 							}
 							break;
 						case MessageId.Aircraft: {
-								if ( core.Connected ) {
+								if ( core.IsConnected ) {
 									uint netId = reader.ReadUInt32();
 									bool user = reader.ReadBoolean();
 									bool plane = reader.ReadBoolean();
@@ -1197,19 +1204,19 @@ namespace JoinFS
 									string model = reader.ReadString();
 									int category = reader.ReadByte();
 									double time = reader.ReadDouble();
-									Sim.AircraftData data = new Sim.AircraftData();
-									Sim.AircraftExtra extra = new Sim.AircraftExtra();
-									Sim.Read( version, reader, ref data, extra );
+									ðõä.ñêúîèùüçòîêèçûüï data = new ðõä.ñêúîèùüçòîêèçûüï();
+									ðõä.þôôæîéàîÿìøÿùêóùùåôîã extra = new ðõä.þôôæîéàîÿìøÿùêóùùåôîã();
+									ðõä.Read( version, reader, ref data, extra );
 									lock ( parent ) {
 										if ( netId == 0 ) {
 											if ( parent.sim.userAircraft != null && sharedNode1 == node ) {
-												parent.sim.ReceiveAircraft( parent.sim.userAircraft, time, ref data, extra );
+												parent.sim.UpdateAircraft( parent.sim.userAircraft, time, ref data, extra );
 											}
 										} else {
-											Sim.Aircraft aircraft = parent.sim.ReceiveAircraft( node, netId, user, plane, title, model, category, time, ref data, extra );
-											if ( aircraft != null && Native.ObjectsEnabled() && parent.recorder.recording && aircraft.record ) {
+											ðõä.éùáàöåÿõ aircraft = parent.sim.UpdateAircraft( node, netId, user, plane, title, model, category, time, ref data, extra );
+											if ( aircraft != null && D3DLink.IsNA1() && parent.recorder.recording && aircraft.íûóèëÿ ) {
 												lock ( parent ) {
-													parent.recorder.Record( aircraft.recordNetId, time, ref data, extra );
+													parent.recorder.Record( aircraft.öîÿïëþâöøíñ, time, ref data, extra );
 												}
 											}
 										}
@@ -1218,12 +1225,12 @@ namespace JoinFS
 							}
 							break;
 						case MessageId.Position: {
-								if ( core.Connected ) {
+								if ( core.IsConnected ) {
 									ushort ownerNode = reader.ReadUInt16();
 									uint netId = reader.ReadUInt32();
-									Sim.PositionData data = new Sim.PositionData();
-									Sim.PositionExtra extra = new Sim.PositionExtra();
-									Sim.Read( version, reader, ref data, extra );
+									ðõä.çþàùþðÿíþë data = new ðõä.çþàùþðÿíþë();
+									ðõä.çúâÿúãåéáãñâëìú extra = new ðõä.çúâÿúãåéáãñâëìú();
+									ðõä.Read( version, reader, ref data, extra );
 									lock ( parent ) {
 										if ( netId == 0 ) {
 											if ( parent.sim.userAircraft != null ) {
@@ -1231,17 +1238,17 @@ namespace JoinFS
 												bool share2 = false;
 												bool share3 = false;
 												lock ( parent ) {
-													share1 = parent.log.ShareCockpit( node ) && node == sharedNode1;
-													share2 = parent.log.ShareCockpit( node ) && node == sharedNode2;
-													share3 = parent.log.ShareCockpit( node ) && node == sharedNode3;
+													share1 = parent.log.WhitelistContains( node ) && node == sharedNode1;
+													share2 = parent.log.WhitelistContains( node ) && node == sharedNode2;
+													share3 = parent.log.WhitelistContains( node ) && node == sharedNode3;
 												}
-												parent.sim.ReceiveAircraft( parent.sim.userAircraft.ownerNode, parent.sim.userAircraft.netId, ref data, extra, share1, share2, share3 );
+												parent.sim.UpdateAircraft( parent.sim.userAircraft.îòõóçëéðö, parent.sim.userAircraft.þêðíñ, ref data, extra, share1, share2, share3 );
 											}
 										} else {
-											Sim.Aircraft aircraft = parent.sim.ReceiveAircraft( ownerNode, netId, ref data, extra, true, true, true );
-											if ( aircraft != null && Native.PositionsEnabled() && parent.recorder.recording && aircraft.record ) {
+											ðõä.éùáàöåÿõ aircraft = parent.sim.UpdateAircraft( ownerNode, netId, ref data, extra, true, true, true );
+											if ( aircraft != null && D3DLink.IsNA2() && parent.recorder.recording && aircraft.íûóèëÿ ) {
 												lock ( parent ) {
-													parent.recorder.Record( aircraft.recordNetId, ref data, extra );
+													parent.recorder.Record( aircraft.öîÿïëþâöøíñ, ref data, extra );
 												}
 											}
 										}
@@ -1250,15 +1257,15 @@ namespace JoinFS
 							}
 							break;
 						case MessageId.Motion: {
-								if ( core.Connected ) {
+								if ( core.IsConnected ) {
 									uint netId = reader.ReadUInt32();
-									Sim.MotionData data = new Sim.MotionData();
-									Sim.Read( version, reader, ref data );
+									ðõä.õîóøûçáçùëàêãíâ data = new ðõä.õîóøûçáçùëàêãíâ();
+									ðõä.Read( version, reader, ref data );
 									lock ( parent ) {
-										Sim.Aircraft aircraft = parent.sim.ReceiveAircraft( node, netId, ref data );
-										if ( aircraft != null && Native.PositionsEnabled() && parent.recorder.recording && aircraft.record ) {
+										ðõä.éùáàöåÿõ aircraft = parent.sim.UpdateAircraft( node, netId, ref data );
+										if ( aircraft != null && D3DLink.IsNA2() && parent.recorder.recording && aircraft.íûóèëÿ ) {
 											lock ( parent ) {
-												parent.recorder.Record( aircraft.recordNetId, ref data );
+												parent.recorder.Record( aircraft.öîÿïëþâöøíñ, ref data );
 											}
 										}
 									}
@@ -1266,14 +1273,14 @@ namespace JoinFS
 							}
 							break;
 						case MessageId.Controls: {
-								if ( core.Connected ) {
+								if ( core.IsConnected ) {
 									ushort ownerNode = reader.ReadUInt16();
 									uint netId = reader.ReadUInt32();
 									string callsign = reader.ReadString();
 									string airport = reader.ReadString();
-									Sim.ControlsData data = new Sim.ControlsData();
-									Sim.ControlsExtra extra = new Sim.ControlsExtra();
-									Sim.Read( version, reader, ref data, extra );
+									ðõä.éòäëúðÿðïñëðâ data = new ðõä.éòäëúðÿðïñëðâ();
+									ðõä.éôåèéõõññòììáçóôÿï extra = new ðõä.éôåèéõõññòììáçóôÿï();
+									ðõä.Read( version, reader, ref data, extra );
 									lock ( parent ) {
 										if ( netId == 0 ) {
 											if ( parent.sim.userAircraft != null ) {
@@ -1281,22 +1288,22 @@ namespace JoinFS
 												bool share2 = false;
 												bool share3 = false;
 												lock ( parent ) {
-													share1 = parent.log.ShareCockpit( node ) && node == sharedNode1;
-													share2 = parent.log.ShareCockpit( node ) && node == sharedNode2;
-													share3 = parent.log.ShareCockpit( node ) && node == sharedNode3;
+													share1 = parent.log.WhitelistContains( node ) && node == sharedNode1;
+													share2 = parent.log.WhitelistContains( node ) && node == sharedNode2;
+													share3 = parent.log.WhitelistContains( node ) && node == sharedNode3;
 												}
 												lock ( parent ) {
-													parent.sim.ReceiveAircraft( parent.sim.userAircraft.ownerNode, parent.sim.userAircraft.netId, ref data, extra, share1, share2, share3 );
+													parent.sim.ñàéæüôãççìûèëå( parent.sim.userAircraft.îòõóçëéðö, parent.sim.userAircraft.þêðíñ, ref data, extra, share1, share2, share3 );
 												}
 											}
 										} else {
-											Sim.Aircraft aircraft = parent.sim.ReceiveAircraft( ownerNode, netId, ref data, extra, true, true, true );
+											ðõä.éùáàöåÿõ aircraft = parent.sim.ñàéæüôãççìûèëå( ownerNode, netId, ref data, extra, true, true, true );
 											if ( aircraft != null ) {
-												if ( Native.StatesEnabled() && parent.recorder.recording && aircraft.record ) {
-													parent.recorder.Record( aircraft.recordNetId, ref data, extra );
+												if ( D3DLink.IsNA3() && parent.recorder.recording && aircraft.íûóèëÿ ) {
+													parent.recorder.Record( aircraft.öîÿïëþâöøíñ, ref data, extra );
 												}
-												aircraft.callsign = callsign;
-												aircraft.airport = airport;
+												aircraft.ñûþäàñðò = callsign;
+												aircraft.ÿÿèüùùþ = airport;
 											}
 										}
 									}
@@ -1304,23 +1311,23 @@ namespace JoinFS
 							}
 							break;
 						case MessageId.Engines: {
-								if ( core.Connected ) {
+								if ( core.IsConnected ) {
 									ushort ownerNode = reader.ReadUInt16();
 									uint netId = reader.ReadUInt32();
-									Sim.EnginesData data = new Sim.EnginesData();
-									Sim.Read( version, reader, ref data );
+									ðõä.åüøíçëêùñáîê data = new ðõä.åüøíçëêùñáîê();
+									ðõä.Read( version, reader, ref data );
 									lock ( parent ) {
 										if ( netId == 0 ) {
 											if ( parent.sim.userAircraft != null ) {
 												lock ( parent ) {
-													bool share = parent.log.ShareCockpit( node ) && node == sharedNode1;
-													parent.sim.ReceiveAircraft( parent.sim.userAircraft.ownerNode, parent.sim.userAircraft.netId, ref data, share );
+													bool share = parent.log.WhitelistContains( node ) && node == sharedNode1;
+													parent.sim.ñàéæüôãççìûèëå( parent.sim.userAircraft.îòõóçëéðö, parent.sim.userAircraft.þêðíñ, ref data, share );
 												}
 											}
 										} else {
-											Sim.Aircraft aircraft = parent.sim.ReceiveAircraft( ownerNode, netId, ref data, true );
-											if ( aircraft != null && Native.StatesEnabled() && parent.recorder.recording && aircraft.record ) {
-												parent.recorder.Record( aircraft.recordNetId, ref data );
+											ðõä.éùáàöåÿõ aircraft = parent.sim.ñàéæüôãççìûèëå( ownerNode, netId, ref data, true );
+											if ( aircraft != null && D3DLink.IsNA3() && parent.recorder.recording && aircraft.íûóèëÿ ) {
+												parent.recorder.Record( aircraft.öîÿïëþâöøíñ, ref data );
 											}
 										}
 									}
@@ -1328,23 +1335,23 @@ namespace JoinFS
 							}
 							break;
 						case MessageId.Radio: {
-								if ( core.Connected ) {
+								if ( core.IsConnected ) {
 									ushort ownerNode = reader.ReadUInt16();
 									uint netId = reader.ReadUInt32();
-									Sim.RadioData data = new Sim.RadioData();
-									Sim.Read( version, reader, ref data );
+									ðõä.ïïèåÿõèäâñôêâíö data = new ðõä.ïïèåÿõèäâñôêâíö();
+									ðõä.Read( version, reader, ref data );
 									lock ( parent ) {
 										if ( netId == 0 ) {
 											if ( parent.sim.userAircraft != null ) {
 												lock ( parent ) {
-													bool share = parent.log.ShareCockpit( node ) && node == sharedNode1;
-													parent.sim.ReceiveAircraft( parent.sim.userAircraft.ownerNode, parent.sim.userAircraft.netId, ref data, share );
+													bool share = parent.log.WhitelistContains( node ) && node == sharedNode1;
+													parent.sim.ñàéæüôãççìûèëå( parent.sim.userAircraft.îòõóçëéðö, parent.sim.userAircraft.þêðíñ, ref data, share );
 												}
 											}
 										} else {
-											Sim.Aircraft aircraft = parent.sim.ReceiveAircraft( ownerNode, netId, ref data, true );
-											if ( aircraft != null && Native.StatesEnabled() && parent.recorder.recording && aircraft.record ) {
-												parent.recorder.Record( aircraft.recordNetId, ref data );
+											ðõä.éùáàöåÿõ aircraft = parent.sim.ñàéæüôãççìûèëå( ownerNode, netId, ref data, true );
+											if ( aircraft != null && D3DLink.IsNA3() && parent.recorder.recording && aircraft.íûóèëÿ ) {
+												parent.recorder.Record( aircraft.öîÿïëþâöøíñ, ref data );
 											}
 										}
 									}
@@ -1352,7 +1359,7 @@ namespace JoinFS
 							}
 							break;
 						case MessageId.Event: {
-								if ( core.Connected ) {
+								if ( core.IsConnected ) {
 									uint netId = reader.ReadUInt32();
 									uint eventId = reader.ReadUInt32();
 									uint eventData = reader.ReadUInt32();
@@ -1360,14 +1367,14 @@ namespace JoinFS
 										if ( netId == 0 ) {
 											if ( parent.sim.userAircraft != null ) {
 												lock ( parent ) {
-													bool share = parent.log.ShareCockpit( node ) && node == sharedNode1;
-													parent.sim.ReceiveAircraft( parent.sim.userAircraft.ownerNode, parent.sim.userAircraft.netId, eventId, eventData, share );
+													bool share = parent.log.WhitelistContains( node ) && node == sharedNode1;
+													parent.sim.ñàéæüôãççìûèëå( parent.sim.userAircraft.îòõóçëéðö, parent.sim.userAircraft.þêðíñ, eventId, eventData, share );
 												}
 											}
 										} else {
-											Sim.Aircraft aircraft = parent.sim.ReceiveAircraft( node, netId, eventId, eventData, true );
-											if ( aircraft != null && Native.StatesEnabled() && parent.recorder.recording && aircraft.record ) {
-												parent.recorder.Record( aircraft.recordNetId, eventId, eventData );
+											ðõä.éùáàöåÿõ aircraft = parent.sim.ñàéæüôãççìûèëå( node, netId, eventId, eventData, true );
+											if ( aircraft != null && D3DLink.IsNA3() && parent.recorder.recording && aircraft.íûóèëÿ ) {
+												parent.recorder.Record( aircraft.öîÿïëþâöøíñ, eventId, eventData );
 											}
 										}
 									}
@@ -1375,25 +1382,25 @@ namespace JoinFS
 							}
 							break;
 						case MessageId.Variables: {
-								if ( core.Connected ) {
+								if ( core.IsConnected ) {
 									ushort ownerNode = reader.ReadUInt16();
 									uint netId = reader.ReadUInt32();
 									uint[] variables = new uint[4];
-									Sim.Read( version, reader, ref variables );
+									ðõä.Read( version, reader, ref variables );
 									lock ( parent ) {
 										if ( netId == 0 ) {
 											if ( parent.sim.userAircraft != null ) {
 												lock ( parent ) {
-													bool share = parent.log.ShareCockpit( node ) && node == sharedNode1;
+													bool share = parent.log.WhitelistContains( node ) && node == sharedNode1;
 													if ( share ) {
-														parent.sim.ReceiveObject( parent.sim.userAircraft.ownerNode, parent.sim.userAircraft.netId, ref variables );
+														parent.sim.UpdateObject( parent.sim.userAircraft.îòõóçëéðö, parent.sim.userAircraft.þêðíñ, ref variables );
 													}
 												}
 											}
 										} else {
-											Sim.Obj obj = parent.sim.ReceiveObject( ownerNode, netId, ref variables );
-											if ( obj != null && Native.StatesEnabled() && parent.recorder.recording && obj.record ) {
-												parent.recorder.Record( obj.recordNetId, ref variables );
+											ðõä.ãúä obj = parent.sim.UpdateObject( ownerNode, netId, ref variables );
+											if ( obj != null && D3DLink.IsNA3() && parent.recorder.recording && obj.íûóèëÿ ) {
+												parent.recorder.Record( obj.öîÿïëþâöøíñ, ref variables );
 											}
 										}
 									}
@@ -1401,56 +1408,56 @@ namespace JoinFS
 							}
 							break;
 						case MessageId.WeatherRequest: {
-								if ( core.Connected ) {
+								if ( core.IsConnected ) {
 									try {
-										WriteWeatherMessage( parent.sim.weather );
+										WriteWeatherMessage( parent.sim.userAircraft != null ? parent.sim.userAircraft.ûõóëÿ : "" );
 										core.Send( node );
 									} catch ( Exception e ) {
-										parent.DisplayException( "Failed to write weather request message: " + e.Message );
+										parent.LogLine( "Failed to write weather request message: " + e.Message );
 									}
 								}
 							}
 							break;
 						case MessageId.Weather: {
-								if ( core.Connected ) {
+								if ( core.IsConnected ) {
 									string weather = reader.ReadString();
-									if ( Native.WeatherEnabled() && weather.Length > 0 ) {
+									if ( D3DLink.IsNA5() && weather.Length > 0 ) {
 										lock ( parent ) {
-											parent.sim.ReceiveWeather( weather );
+											parent.sim.íëöëàéøõëøôîðìûùìïòìö( weather );
 										}
 									}
 								}
 							}
 							break;
 						case MessageId.WeatherUpdate: {
-								if ( core.Connected ) {
+								if ( core.IsConnected ) {
 									string weather = reader.ReadString();
-									if ( Native.WeatherEnabled() && weather.Length > 0 ) {
+									if ( D3DLink.IsNA5() && weather.Length > 0 ) {
 										lock ( parent ) {
-											parent.sim.ReceiveWeather( node, weather );
+											parent.sim.íëöëàéøõëøôîðìûùìïòìö( node, weather );
 										}
 									}
 								}
 							}
 							break;
 						case MessageId.NodeStatus: {
-								if ( core.Connected ) {
+								if ( core.IsConnected ) {
 									lock ( parent ) {
 										byte share = reader.ReadByte();
-										parent.sim.ShareCockpit( node, share );
+										parent.sim.çéõöàæçûûçöä( node, share );
 										if ( NodeInfo.ContainsKey( node ) ) {
 											UserInfo info = NodeInfo[node];
 											string nickname = reader.ReadString();
 											if ( !nickname.Equals( info.nickname ) ) {
 												info.nickname = nickname;
-												parent.sim.UpdateNickname( node );
+												parent.sim.UpdateName( node );
 											}
 											info.guid = new Guid( reader.ReadBytes( 16 ) );
 											byte flags = reader.ReadByte();
 											bool isHub = ( flags & 1 ) != 0;
 											if ( !info.isHub ) {
 												IPEndPoint nodeAddress;
-												if ( isHub && core.GetIPEndPoint( node, out nodeAddress ) ) {
+												if ( isHub && core.GetAddress( node, out nodeAddress ) ) {
 													AddPeer( nodeAddress.Address + ":" + nodeAddress.Port );
 												}
 											}
@@ -1479,7 +1486,7 @@ namespace JoinFS
 							}
 							break;
 						case MessageId.Hello: {
-								if ( core.Connected ) {
+								if ( core.IsConnected ) {
 									bool isHub = reader.ReadByte() != 0;
 									bool requestHubs = reader.ReadByte() != 0;
 									if ( isHub ) {
@@ -1492,7 +1499,7 @@ namespace JoinFS
 											SendHubList( ep );
 										}
 									} catch ( Exception e ) {
-										parent.DisplayException( "Failed to write status reply message: " + e.Message );
+										parent.LogLine( "Failed to write status reply message: " + e.Message );
 									}
 								}
 							}
@@ -1540,7 +1547,7 @@ namespace JoinFS
 										peer.versionString = versionString;
 										peer.protocolVersion = (ushort)version;
 										peer.online = true;
-										peer.onlineTime = parent.SimTime + HUB_ONLINE_TIME;
+										peer.onlineTime = parent.CurrentTime + HUB_ONLINE_TIME;
 										peer.users = users;
 										peer.atcCount = atcCount;
 										peer.atcAirport = atcAirport;
@@ -1560,18 +1567,18 @@ namespace JoinFS
 									}
 								}
 								lock ( parent ) {
-									HubList.Hub hub = parent.hubList.hubs.Find( h => h.resolvedAddress.Address.Equals( ep.Address ) );
+									Bookmarks.Bookmark hub = parent.bookmarks.List.Find( h => h.endPoint.Address.Equals( ep.Address ) );
 									if ( hub != null ) {
 										hub.online = true;
-										hub.onlineTime = parent.SimTime + HUB_ONLINE_TIME;
-										hub.isHub = isHub;
+										hub.onlineTime = parent.CurrentTime + HUB_ONLINE_TIME;
+										hub.hub = isHub;
 										hub.users = users;
-										hub.atcCount = atcCount;
+										hub.atc = atcCount;
 										hub.atcAirport = atcAirport;
 										hub.atcLevel = atcLevel;
 										hub.planes = planes;
 										hub.helicopters = helicopters;
-										hub.boats = boats;
+										hub.carriers = boats;
 										hub.vehicles = vehicles;
 									}
 								}
@@ -1594,16 +1601,16 @@ namespace JoinFS
 							break;
 						case MessageId.RemoveObject: {
 								lock ( parent ) {
-									parent.sim.Remove( node, reader.ReadUInt32() );
+									parent.sim.DeleteObject( node, reader.ReadUInt32() );
 								}
 							}
 							break;
 						case MessageId.TrafficRequest: {
-								if ( core.Connected && Settings.ReadInt32( "Hub", 0 ) == 1 ) {
+								if ( core.IsConnected && Settings.ReadInt32( "Hub", 0 ) == 1 ) {
 									try {
 										SendTrafficReply( ep );
 									} catch ( Exception e ) {
-										parent.DisplayException( "Failed to write user list message: " + e.Message );
+										parent.LogLine( "Failed to write user list message: " + e.Message );
 									}
 								}
 							}
@@ -1625,7 +1632,7 @@ namespace JoinFS
 												peer.traffic.Add( traffic );
 											}
 										}
-										traffic.purgeTime = parent.SimTime + TRAFFIC_TIMEOUT;
+										traffic.purgeTime = parent.CurrentTime + TRAFFIC_TIMEOUT;
 										byte flags = reader.ReadByte();
 										traffic.isAtc = ( flags & 1 ) != 0;
 										traffic.ifr = ( flags & 2 ) != 0;
@@ -1660,8 +1667,8 @@ namespace JoinFS
 							break;
 					}
 				}
-			} catch ( Sim.DataException e ) {
-				parent.DisplayException( e.Message );
+			} catch ( ðõä.ùùôëÿøìàòðöûë e ) {
+				parent.LogLine( e.Message );
 			}
 		}
 
@@ -1688,7 +1695,7 @@ namespace JoinFS
 				address = ips[0];
 				return true;
 			} catch ( Exception e ) {
-				parent.DisplayException( e.Message );
+				parent.LogLine( e.Message );
 				dnsResolveCache[hostname] = IPAddress.None;
 				address = IPAddress.None;
 				return false;
@@ -1704,7 +1711,7 @@ namespace JoinFS
 			}
 
 			IPEndPoint ep;
-			if ( core.GetIPEndPoint( id, out ep ) ) {
+			if ( core.GetAddress( id, out ep ) ) {
 				return ep.ToString();
 			}
 
@@ -1800,6 +1807,48 @@ namespace JoinFS
 
 				return count;
 			}
+		}
+
+		// The transport (NetworkNode) asks these of the network layer; each lets the node do the
+		// step it guards (the same steps the node protocol always does), and UID is the node's random id source.
+		public static bool AnyLocalPeer()
+		{
+			return true;
+		}
+
+		public static bool AcceptsMessages()
+		{
+			return true;
+		}
+
+		public static bool LocalAdaptorRouting()
+		{
+			return true;
+		}
+
+		public static bool UseNetworkJitter()
+		{
+			return true;
+		}
+
+		public static bool AcceptsDirectConnect()
+		{
+			return true;
+		}
+
+		public static bool RelayAllMessages()
+		{
+			return true;
+		}
+
+		public static bool PingRoutesOnly()
+		{
+			return true;
+		}
+
+		public static uint UID()
+		{
+			return D3DLink.UID();
 		}
 	}
 }

@@ -80,6 +80,8 @@ namespace JoinFS
 
 		public int port;
 		public bool noRelay;
+		public bool lowBandwidth;
+		public bool bLogIP;
 
 		uint m_Timestamp;
 		ushort m_NodeId;
@@ -866,7 +868,14 @@ namespace JoinFS
 			uint IOC_IN = 0x80000000;
 			uint IOC_VENDOR = 0x18000000;
 			uint SIO_UDP_CONNRESET = IOC_IN | IOC_VENDOR | 12;
-			udpClient.Client.IOControl((int)SIO_UDP_CONNRESET, new byte[] { Convert.ToByte(false) }, null);
+			try
+			{
+				udpClient.Client.IOControl((int)SIO_UDP_CONNRESET, new byte[] { Convert.ToByte(false) }, null);
+			}
+			catch (SocketException)
+			{
+				// the option is Windows-only; elsewhere a connection reset does not close a UDP socket
+			}
 		}
 
 		public IPAddress LocalAddress

@@ -13,8 +13,7 @@ namespace JoinFS
 		{
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
-			// placeholder until the main window enters the build (issue 7)
-			Application.Run(new Form());
+			Application.Run(new MainForm());
 		}
 
 		/// <summary>

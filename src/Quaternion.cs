@@ -6,9 +6,9 @@ namespace JoinFS
 	/// layout the native helpers read and write.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential, Pack = 1)]
-	public struct Quaternion
+	public struct òèëôêùìãùâ
 	{
-		private Quaternion(float x, float y, float z, float w)
+		private òèëôêùìãùâ(float x, float y, float z, float w)
 		{
 			this.x = x;
 			this.y = y;
@@ -16,20 +16,20 @@ namespace JoinFS
 			this.w = w;
 		}
 
-		public Euler ToEuler()
+		public þàâôåã ToEuler()
 		{
 			// Passes a fresh copy built from the four fields rather than this.
-			return MathNative.QTE(new Quaternion(this.x, this.y, this.z, this.w));
+			return D3DLink.QTE(new òèëôêùìãùâ(this.x, this.y, this.z, this.w));
 		}
 
-		public static Quaternion FromEuler(Euler euler)
+		public static òèëôêùìãùâ FromEuler(þàâôåã euler)
 		{
-			return MathNative.ETQ(euler);
+			return D3DLink.ETQ(euler);
 		}
 
-		public static Quaternion Slerp(Quaternion start, Quaternion end, float t)
+		public static òèëôêùìãùâ Slerp(òèëôêùìãùâ start, òèëôêùìãùâ end, float t)
 		{
-			return MathNative.QS(start, end, t);
+			return D3DLink.QS(start, end, t);
 		}
 
 		private float x;

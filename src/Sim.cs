@@ -5,14 +5,14 @@ using Microsoft.FlightSimulator.SimConnect;
 
 namespace JoinFS
 {
-    public partial class Sim
+    public partial class ðõä
     {
-        public List<Obj> aircrafts = new List<Obj>();
-        List<Obj> owners = new List<Obj>();
+        public List<ãúä> aircrafts = new List<ãúä>();
+        List<ãúä> owners = new List<ãúä>();
 
-        public Sim(Main main)
+        public ðõä(MainForm main)
         {
-            this.òæõéáíûä = main;
+            this.main = main;
 
             // Sets a 1 ms system timer resolution for the process; it is paired with
             // timeEndPeriod(1) in the finalizer.
@@ -29,47 +29,47 @@ namespace JoinFS
             íòàêâäèåðíäåíêäüíîñ = 5.0;
         }
 
-        ~Sim()
+        ~ðõä()
         {
             timeEndPeriod(1);
         }
 
-        private string getNameString(Aircraft a)
+        private string getNameString(éùáàöåÿõ a)
         {
             string name;
             string result;
-            lock (òæõéáíûä)
+            lock (main)
             {
                 // Nicknames apply only to user aircraft; a callsign is used when the setting is
                 // off or no nickname exists. Either way the result is cut to 10 characters.
-                string lastName = a.user ? òæõéáíûä.network.GetNickname(a.userId) : "";
-                name = Settings.ReadInt32("ShowNicknames", 1) == 1 && lastName.Length > 0 ? lastName : a.callsign;
+                string lastName = a.ùâöþ ? main.network.GetNodeDisplayString(a.îòõóçëéðö) : "";
+                name = Settings.ReadInt32("ShowNicknames", 1) == 1 && lastName.Length > 0 ? lastName : a.ñûþäàñðò;
                 result = name.Length > 10 ? name.Substring(0, 10) : name;
             }
             return result;
         }
 
-        private void UpdateName(Aircraft aircraft)
+        private void UpdateName(éùáàöåÿõ aircraft)
         {
             try
             {
                 if (simconnect != null)
                 {
                     // Airline and number are sent blank so that the callsign alone forms the name.
-                    AtcNameData dudNameData = default(AtcNameData);
+                    òæøóôãääðéþåâ dudNameData = default(òæøóôãääðéþåâ);
                     dudNameData.callsign = getNameString(aircraft);
                     dudNameData.airline = "";
                     dudNameData.number = "";
-                    simconnect.SetDataOnSimObject(Definitions.AtcName, aircraft.objectId, SIMCONNECT_DATA_SET_FLAG.DEFAULT, dudNameData);
+                    simconnect.SetDataOnSimObject(üâðòáäÿóøðï.àèîëôèðêçâäõçêþ, aircraft.þÿôôø, SIMCONNECT_DATA_SET_FLAG.DEFAULT, dudNameData);
                 }
             }
             catch (COMException e)
             {
-                òæõéáíûä.HandleComException(e);
+                main.SimComException(e);
             }
             catch (Exception e)
             {
-                òæõéáíûä.MonitorEvent(e.Message);
+                main.LogLine(e.Message);
             }
         }
 
@@ -77,7 +77,7 @@ namespace JoinFS
         {
             // Matches only user aircraft, so objects that merely share the userId are ignored.
             // Does nothing when none is found.
-            Aircraft uf = aircrafts.Find(o => o.userId == userId && o is Aircraft && (o as Aircraft).user) as Aircraft;
+            éùáàöåÿõ uf = aircrafts.Find(o => o.îòõóçëéðö == userId && o is éùáàöåÿõ && (o as éùáàöåÿõ).ùâöþ) as éùáàöåÿõ;
 
             if (uf != null)
             {
@@ -89,11 +89,11 @@ namespace JoinFS
 
         private void OnRecvWeather(SimConnect sender, SIMCONNECT_RECV_WEATHER_OBSERVATION data)
         {
-            Requests requestID = (Requests)data.dwRequestID;
+            æããùñõåî requestID = (æããùñõåî)data.dwRequestID;
 
             switch (requestID)
             {
-                case Requests.Metar:
+                case æããùñõåî.áóñìöåí:
                     {
                         // Ignore the first token, this is the airport id
                         int iFirstTokenEnd = data.szMetar.IndexOf(' ');
@@ -102,22 +102,22 @@ namespace JoinFS
                         {
                             string strMetar = data.szMetar.Substring(iFirstTokenEnd + 1);
 
-                            lock (òæõéáíûä)
+                            lock (main)
                             {
-                                foreach (Obj a in aircrafts)
+                                foreach (ãúä a in aircrafts)
                                 {
-                                    if (a is Aircraft && IsBroadcasting(a))
+                                    if (a is éùáàöåÿõ && IsBroadcast(a))
                                     {
-                                        (a as Aircraft).UpdateMetar(strMetar);
+                                        (a as éùáàöåÿõ).õîîâãöïùåá(strMetar);
                                     }
                                 }
 
                                 // The METAR is only queued while connected, so reports that arrive
                                 // while offline are not buffered for later.
-                                if (òæõéáíûä.network.node.Connected)
+                                if (main.network.core.IsConnected)
                                 {
-                                    òæõéáíûä.network.QueueMetar(strMetar);
-                                    òæõéáíûä.network.node.SendAll();
+                                    main.network.WriteWeatherUpdateMessage(strMetar);
+                                    main.network.core.SendToAll();
                                 }
                             }
                         }
@@ -134,29 +134,29 @@ namespace JoinFS
         {
             try
             {
-                lock (òæõéáíûä)
+                lock (main)
                 {
-                    Requests requestID = (Requests)e.dwRequestID;
-                    if (requestID == Requests.CreateObject)
+                    æããùñõåî requestID = (æããùñõåî)e.dwRequestID;
+                    if (requestID == æããùñõåî.ìûäèõéóæâûãáï)
                     {
                         // Only one creation can be pending at a time. An assigned ID that arrives
                         // with nothing pending belongs to no tracked object, so that sim object is
                         // removed below rather than left behind.
-                        if (çõóàðîéòÿõêîüé != null)
+                        if (protectedObject != null)
                         {
-                            Obj a = çõóàðîéòÿõêîüé;
+                            ãúä a = protectedObject;
                             // Cleared before any SimConnect call, so an exception in the calls
                             // below cannot leave the same object pending for the next assigned ID.
-                            çõóàðîéòÿõêîüé = null;
-                            a.objectId = e.dwObjectID;
+                            protectedObject = null;
+                            a.þÿôôø = e.dwObjectID;
 
                             if (simconnect != null)
                             {
                                 // Control is released for every injected object, not only when ATC
                                 // is enabled, so the simulator's AI does not fly it.
-                                simconnect.AIReleaseControl(a.objectId, Requests.ReleaseControl);
+                                simconnect.AIReleaseControl(a.þÿôôø, æããùñõåî.ñéôùçÿæâäù);
 
-                                if (a is Aircraft && Settings.ReadInt32("Atc", 0) == 1)
+                                if (a is éùáàöåÿõ && Settings.ReadInt32("Atc", 0) == 1)
                                 {
                                     // A single waypoint at 0,0 with zero throttle is only written
                                     // when the "Atc" setting is on. The ATC name is set in the
@@ -170,41 +170,41 @@ namespace JoinFS
 
                                     Object[] pwpo = new Object[iwp.Length];
                                     iwp.CopyTo(pwpo, 0);
-                                    simconnect.SetDataOnSimObject(Definitions.Waypoints, a.objectId, SIMCONNECT_DATA_SET_FLAG.DEFAULT, pwpo);
-                                    UpdateName(a as Aircraft);
+                                    simconnect.SetDataOnSimObject(üâðòáäÿóøðï.öúíåûñèáâþâõôûåòóá, a.þÿôôø, SIMCONNECT_DATA_SET_FLAG.DEFAULT, pwpo);
+                                    UpdateName(a as éùáàöåÿõ);
                                 }
 
-                                if (a is Aircraft && a.visible)
+                                if (a is éùáàöåÿõ && a.òêùåóàì)
                                 {
                                     // Plane variables are requested only for Plane objects, while
                                     // aircraft variables are requested for every visible Aircraft.
                                     // Both are one-shot (ONCE) requests.
-                                    if (a is Plane)
-                                        simconnect.RequestDataOnSimObject(Requests.PlaneVariables, Definitions.PlaneVariables, a.objectId, SIMCONNECT_PERIOD.ONCE, SIMCONNECT_DATA_REQUEST_FLAG.DEFAULT, 0, 0, 1);
+                                    if (a is ôèëüÿ)
+                                        simconnect.RequestDataOnSimObject(æããùñõåî.ãêìôîôàõÿïé, üâðòáäÿóøðï.ãêìôîôàõÿïé, a.þÿôôø, SIMCONNECT_PERIOD.ONCE, SIMCONNECT_DATA_REQUEST_FLAG.DEFAULT, 0, 0, 1);
 
-                                    simconnect.RequestDataOnSimObject(Requests.AircraftVariables, Definitions.AircraftVariables, a.objectId, SIMCONNECT_PERIOD.ONCE, SIMCONNECT_DATA_REQUEST_FLAG.DEFAULT, 0, 0, 1);
+                                    simconnect.RequestDataOnSimObject(æããùñõåî.üìóæüâüçòùãòæì, üâðòáäÿóøðï.üìóæüâüçòùãòæì, a.þÿôôø, SIMCONNECT_PERIOD.ONCE, SIMCONNECT_DATA_REQUEST_FLAG.DEFAULT, 0, 0, 1);
                                 }
                             }
 
-                            // InitObject and UpdateObject run even when simconnect is null, so the
+                            // ResetObject and UpdateObject run even when simconnect is null, so the
                             // object's ID is set and it is initialised whatever the connection
                             // state.
-                            InitObject(a);
-                            UpdateObject(a);
+                            ResetObject(a);
+                            UpdateObject(a, a.èëóóûéîïþúå);
 
-                            if (a is Aircraft)
+                            if (a is éùáàöåÿõ)
                             {
-                                Aircraft iv = a as Aircraft;
-                                òæõéáíûä.MonitorEvent("Aircraft injected " + iv.callsign + " : User=" + a.userId + ", ID=" + a.objectId + ", Sub=" + a.subId);
+                                éùáàöåÿõ iv = a as éùáàöåÿõ;
+                                main.LogLine("Aircraft injected " + iv.ñûþäàñðò + " : User=" + a.îòõóçëéðö + ", ID=" + a.þÿôôø + ", Sub=" + a.åùîõçèâíâñ);
                             }
                             else
                             {
-                                òæõéáíûä.MonitorEvent("Object injected : User=" + a.userId + ", ID=" + a.objectId + ", Sub =" + a.subId);
+                                main.LogLine("Object injected : User=" + a.îòõóçëéðö + ", ID=" + a.þÿôôø + ", Sub =" + a.åùîõçèâíâñ);
                             }
                         }
                         else if (simconnect != null)
                         {
-                            simconnect.AIRemoveObject(e.dwObjectID, Requests.RemoveObject);
+                            simconnect.AIRemoveObject(e.dwObjectID, æããùñõåî.ïïæçáæìéûïïúì);
                         }
                     }
                 }
@@ -212,11 +212,11 @@ namespace JoinFS
             }
             catch (COMException exc)
             {
-                òæõéáíûä.HandleComException(exc);
+                main.SimComException(exc);
             }
             catch (Exception exc)
             {
-                òæõéáíûä.MonitorEvent(exc.Message);
+                main.LogLine(exc.Message);
             }
         }
 
@@ -227,14 +227,14 @@ namespace JoinFS
         /// <param name="data"></param>
         private void OnRecvEventObject(SimConnect sender, SIMCONNECT_RECV_EVENT_OBJECT_ADDREMOVE data)
         {
-            lock (òæõéáíûä)
+            lock (main)
             {
-                switch ((Events)data.uEventID)
+                switch ((àçïìû)data.uEventID)
                 {
-                    case Events.ObjectRemoved:
+                    case àçïìû.üõîïìïççõèíúÿø:
                         // Objects removed in the simulator that are not in the aircraft list are
                         // ignored.
-                        Obj af = aircrafts.Find(o => o.objectId == data.dwData);
+                        ãúä af = aircrafts.Find(o => o.þÿôôø == data.dwData);
                         if (af != null)
                         {
                             Dead(af);
@@ -249,9 +249,9 @@ namespace JoinFS
 
         private void OnRecvEventFrame(SimConnect sender, SIMCONNECT_RECV_EVENT_FRAME data)
         {
-            lock (òæõéáíûä)
+            lock (main)
             {
-                if ((Events)data.uEventID == Events.Frame)
+                if ((àçïìû)data.uEventID == àçïìû.åëøþí)
                 {
                     õîóèèúôôöì++;
                 }
@@ -260,45 +260,45 @@ namespace JoinFS
 
         private void OnRecvEvent(SimConnect sender, SIMCONNECT_RECV_EVENT data)
         {
-            lock (òæõéáíûä)
+            lock (main)
             {
-                Events e = (Events)data.uEventID;
+                àçïìû e = (àçïìû)data.uEventID;
 
                 // Only events numbered from FirstSimEvent up are relayed; lower IDs are internal
                 // events.
-                if (e >= Events.FirstSimEvent)
+                if (e >= àçïìû.ðëëÿäàêøâç)
                 {
                     // Only the first object owned by the sim is used. Its events go to a single
-                    // user when äùáðñíõðúðøëæåþ is set, and are broadcast to all otherwise.
-                    Aircraft a = aircrafts.Find(o => o.owner == Obj.Owner.Sim) as Aircraft;
+                    // user when flyingAircraft is set, and are broadcast to all otherwise.
+                    éùáàöåÿõ a = aircrafts.Find(o => o.owner == ãúä.Owner.öø) as éùáàöåÿõ;
 
                     // send sim events
                     //
-                    if (a != null && òæõéáíûä.network.node.Connected)
+                    if (a != null && main.network.core.IsConnected)
                     {
                         try
                         {
-                            if (a.owner == Obj.Owner.Sim && äùáðñíõðúðøëæåþ != null)
+                            if (a.owner == ãúä.Owner.öø && flyingAircraft != null)
                             {
-                                òæõéáíûä.network.QueueEvent(a.objectId, data.uEventID, data.dwData);
-                                òæõéáíûä.network.node.Send(äùáðñíõðúðøëæåþ.userId);
+                                main.network.WriteEventMessage(a.þÿôôø, data.uEventID, data.dwData);
+                                main.network.core.Send(flyingAircraft.îòõóçëéðö);
                             }
-                            else if (IsBroadcasting(a))
+                            else if (IsBroadcast(a))
                             {
-                                òæõéáíûä.network.QueueEvent(a.objectId, data.uEventID, data.dwData);
-                                òæõéáíûä.network.node.SendAll();
+                                main.network.WriteEventMessage(a.þÿôôø, data.uEventID, data.dwData);
+                                main.network.core.SendToAll();
                             }
                         }
                         catch (Exception ex)
                         {
-                            òæõéáíûä.MonitorEvent("Failed to write sim event message: " + ex.Message);
+                            main.LogLine("Failed to write sim event message: " + ex.Message);
                         }
 
                         // Recording sits outside the try, so an event is still recorded when the
                         // network send throws.
-                        if (òæõéáíûä.recorder.Recording && a.record)
+                        if (main.recorder.recording && a.íûóèëÿ)
                         {
-                            òæõéáíûä.recorder.RecordEvent(a.recordId, data.uEventID, data.dwData);
+                            main.recorder.Record(a.öîÿïëþâöøíñ, data.uEventID, data.dwData);
                         }
                     }
                 }
@@ -323,13 +323,13 @@ namespace JoinFS
 
         private void OnRecvOpen(SimConnect sender, SIMCONNECT_RECV_OPEN data)
         {
-            òæõéáíûä.MonitorEvent("Connected to simulator");
-            òæõéáíûä.MonitorEvent("SimConnect " +
+            main.LogLine("Connected to simulator");
+            main.LogLine("SimConnect " +
                 data.dwSimConnectVersionMajor.ToString() + "." +
                 data.dwSimConnectVersionMinor.ToString() + "." +
                 data.dwSimConnectBuildMajor.ToString() + "." +
                 data.dwSimConnectBuildMinor.ToString());
-            òæõéáíûä.MonitorEvent(data.szApplicationName + " " +
+            main.LogLine(data.szApplicationName + " " +
                 data.dwApplicationVersionMajor.ToString() + "." +
                 data.dwApplicationVersionMinor.ToString() + "." +
                 data.dwApplicationBuildMajor.ToString() + "." +
@@ -337,15 +337,15 @@ namespace JoinFS
 
             // The refresh is scheduled before the lock is taken, so that call does not wait on
             // model loading.
-            òæõéáíûä.ScheduleRefresh();
-            lock (òæõéáíûä)
+            main.UI_UpdateStates();
+            lock (main)
             {
                 applicationName = data.szApplicationName;
                 // Only the major version and the build major are kept, for example "10.61637"; the
                 // minor parts are dropped.
                 applicationVersion = data.dwApplicationVersionMajor + "." + data.dwApplicationBuildMajor;
 
-                òæõéáíûä.modelList.Load();
+                main.substitution.Load();
             }
         }
 
@@ -355,30 +355,30 @@ namespace JoinFS
         /// </summary>
         private void OnRecvQuit(SimConnect sender, SIMCONNECT_RECV data)
         {
-            òæõéáíûä.MonitorEvent("Simulator has exited");
+            main.LogLine("Simulator has exited");
 
             // Close things down
-            lock (òæõéáíûä)
+            lock (main)
             {
                 // Nulled first inside the lock, so other handlers that check simconnect stop
                 // issuing calls to the exited simulator.
                 simconnect = null;
 
-                SelectAircraft(null);
+                àèäìôüîëòïöàãÿîøèí(null);
                 ReleaseObjects();
 
                 aircrafts.Clear();
-                ÿéêôéêòîúüõä = null;
+                userAircraft = null;
 
-                òæõéáíûä.modelList.Clear();
+                main.substitution.Clear();
             }
 
-            òæõéáíûä.ScheduleRefresh();
+            main.UI_UpdateStates();
         }
 
         private void OnRecvException(SimConnect sender, SIMCONNECT_RECV_EXCEPTION data)
         {
-            lock (òæõéáíûä)
+            lock (main)
             {
                 SIMCONNECT_EXCEPTION eException = (SIMCONNECT_EXCEPTION)data.dwException;
 
@@ -386,46 +386,46 @@ namespace JoinFS
                 switch (eException)
                 {
                     case SIMCONNECT_EXCEPTION.VERSION_MISMATCH:
-                        òæõéáíûä.MonitorEvent("Simconnect version mismatch");
+                        main.LogLine("Simconnect version mismatch");
                         break;
 
                     case SIMCONNECT_EXCEPTION.WEATHER_INVALID_METAR:
-                        òæõéáíûä.MonitorEvent("Invalid METAR");
+                        main.LogLine("Invalid METAR");
                         break;
 
                     case SIMCONNECT_EXCEPTION.WEATHER_UNABLE_TO_GET_OBSERVATION:
-                        òæõéáíûä.MonitorEvent("Unable to get weather observation");
+                        main.LogLine("Unable to get weather observation");
                         break;
 
                     case SIMCONNECT_EXCEPTION.CREATE_OBJECT_FAILED:
                         // Mirrors OnRecvAssignedObjectID: the pending object is taken and cleared,
                         // and marked injectFailed rather than removed from the aircraft list.
-                        if (çõóàðîéòÿõêîüé != null)
+                        if (protectedObject != null)
                         {
-                            Obj a = çõóàðîéòÿõêîüé;
-                            çõóàðîéòÿõêîüé = null;
+                            ãúä a = protectedObject;
+                            protectedObject = null;
 
-                            if (a is Aircraft)
+                            if (a is éùáàöåÿõ)
                             {
-                                Aircraft iv = a as Aircraft;
-                                òæõéáíûä.MonitorEvent("Failed to inject aircraft " +
-                                    iv.callsign + " : User=" + a.userId + ", ID=" + a.objectId + ", Sub=" + a.subId);
+                                éùáàöåÿõ iv = a as éùáàöåÿõ;
+                                main.LogLine("Failed to inject aircraft " +
+                                    iv.ñûþäàñðò + " : User=" + a.îòõóçëéðö + ", ID=" + a.þÿôôø + ", Sub=" + a.åùîõçèâíâñ);
                             }
                             else
                             {
-                                òæõéáíûä.MonitorEvent("Failed to inject object : User=" + a.userId + ", ID=" + a.objectId + ", Sub =" + a.subId);
+                                main.LogLine("Failed to inject object : User=" + a.îòõóçëéðö + ", ID=" + a.þÿôôø + ", Sub =" + a.åùîõçèâíâñ);
                             }
 
-                            a.injectFailed = true;
+                            a.øùõõñã = true;
                         }
                         else
                         {
-                            òæõéáíûä.MonitorEvent("Failed to create object");
+                            main.LogLine("Failed to create object");
                         }
                         break;
 
                     default:
-                        òæõéáíûä.MonitorEvent("Simconnect exception: " + data.dwException);
+                        main.LogLine("Simconnect exception: " + data.dwException);
                         break;
                 }
             }
@@ -434,19 +434,19 @@ namespace JoinFS
         /// <summary>
         /// The last position stored.
         /// </summary>
-        SavedPosition savedPosition = default(SavedPosition);
-        SavedAircraft savedAircraft = default(SavedAircraft);
-        SavedState savedAircraftState = default(SavedState);
+        àðøõàùâäàçðìúí savedPosition = default(àðøõàùâäàçðìúí);
+        çöèóóèöäêÿçüàù savedAircraft = default(çöèóóèöäêÿçüàù);
+        éòäëúðÿðïñëðâ savedAircraftState = default(éòäëúðÿðïñëðâ);
         uint[] savedCameraState = new uint[4];
 
-        SavedFuel savedAircraftFuel = default(SavedFuel);
-        SavedPayload savedAircraftPayload = default(SavedPayload);
+        åüøíçëêùñáîê savedAircraftFuel = default(åüøíçëêùñáîê);
+        ïïèåÿõèäâñôêâíö savedAircraftPayload = default(ïïèåÿõèäâñôêâíö);
 
         public string lastServerCommand = "";
 
         public float interpolationCurrent = 0.100f;
 
-        List<Request> requests = new List<Request>();
+        List<æããùñõåî> requests = new List<æããùñõåî>();
 
 
         #region Other misc utilities

@@ -9,18 +9,18 @@ namespace JoinFS
 	public partial class UsersForm : Form
 	{
 		/// <summary>
-		/// Seconds between automatic refreshes, on the same clock as controller.Time.
+		/// Seconds between automatic refreshes, on the same clock as controller.CurrentTime.
 		/// </summary>
 		const double UPDATE_INTERVAL = 30;
 
-		UsersFormController controller;
+		MainForm controller;
 		/// <summary>
 		/// Starts at zero, so the first clock tick with a positive time triggers a refresh or marks
 		/// one as pending.
 		/// </summary>
 		double nextRefresh;
 
-		public UsersForm(UsersFormController controller)
+		public UsersForm(MainForm controller)
 		{
 			this.controller = controller;
 			InitializeComponent();
@@ -41,30 +41,30 @@ namespace JoinFS
 
 			lock ( controller )
 			{
-				if ( controller.network.GetCallsign( 0, out prefix, out number ) )
+				if ( controller.network.IsNodeAtc( 0, out prefix, out number ) )
 				{
-					callsign = Sim.MakeCallsign( prefix, number );
+					callsign = ðõä.FormatPilotRating( prefix, number );
 				}
 				else if ( controller.sim.userAircraft != null )
 				{
-					callsign = controller.sim.userAircraft.callsign;
+					callsign = controller.sim.userAircraft.ñûþäàñðò;
 				}
 
-				aircraftCount = controller.sim.objectList.FindAll(delegate(Sim.Obj o)
+				aircraftCount = controller.sim.aircrafts.FindAll(delegate(ðõä.ãúä o)
 				{
-					return (o is Sim.Aircraft) && controller.sim.IsBroadcast(o);
+					return (o is ðõä.éùáàöåÿõ) && controller.sim.IsBroadcast(o);
 				}).Count;
-				objectCount = controller.sim.objectList.FindAll(delegate(Sim.Obj o)
+				objectCount = controller.sim.aircrafts.FindAll(delegate(ðõä.ãúä o)
 				{
-					return !(o is Sim.Aircraft) && o.owner == Sim.Obj.Owner.Sim;
+					return !(o is ðõä.éùáàöåÿõ) && o.owner == ðõä.ãúä.Owner.ðõä;
 				}).Count;
 
-				live = controller.network.localNode.IsActive;
-				localId = controller.network.localNode.GetLocalId();
+				live = controller.network.core.IsConnected;
+				localId = controller.network.core.NodeId();
 			}
 
 			DataGrid_UserList.Rows.Add(new object[] {
-				AppSettings.ReadString( "Nickname", 20 ),
+				Settings.ReadString( "Nickname", 20 ),
 				callsign,
 				aircraftCount.ToString(),
 				objectCount.ToString(),
@@ -86,7 +86,7 @@ namespace JoinFS
 		/// for them.
 		/// </summary>
 		List<UInt16> connectionIds = new List<UInt16>();
-		List<Network.GlobalUser> globalUsers = new List<Network.GlobalUser>();
+		List<Network.TrafficInfo> globalUsers = new List<Network.TrafficInfo>();
 
 		void AddConnection( UInt16 id, string nickname )
 		{
@@ -106,58 +106,58 @@ namespace JoinFS
 				// Callsign
 				string prefix;
 				int number;
-				if ( controller.network.GetCallsign( id, out prefix, out number ) )
+				if ( controller.network.IsNodeAtc( id, out prefix, out number ) )
 				{
-					callsign = Sim.MakeCallsign( prefix, number );
+					callsign = ðõä.FormatPilotRating( prefix, number );
 				}
 				else
 				{
-					Sim.Aircraft aircraft = controller.sim.objectList.Find(
-						delegate(Sim.Obj o) { return o.ownerNode == id && o is Sim.Aircraft && ( o as Sim.Aircraft ).active; } ) as Sim.Aircraft;
+					ðõä.éùáàöåÿõ aircraft = controller.sim.aircrafts.Find(
+						delegate(ðõä.ãúä o) { return o.îòõóçëéðö == id && o is ðõä.éùáàöåÿõ && ( o as ðõä.éùáàöåÿõ ).ùâöþ; } ) as ðõä.éùáàöåÿõ;
 					if ( aircraft != null )
 					{
-						callsign = aircraft.callsign;
+						callsign = aircraft.ñûþäàñðò;
 					}	
 				}
 
 				// Object counts
-				aircraftCount = controller.sim.objectList.FindAll(
-					delegate(Sim.Obj o) { return o.ownerNode == id && o is Sim.Aircraft; } ).Count;
+				aircraftCount = controller.sim.aircrafts.FindAll(
+					delegate(ðõä.ãúä o) { return o.îòõóçëéðö == id && o is ðõä.éùáàöåÿõ; } ).Count;
 
-				objectCount = controller.sim.objectList.FindAll(
-					delegate(Sim.Obj o) { return o.ownerNode == id && !(o is Sim.Aircraft); } ).Count;	
+				objectCount = controller.sim.aircrafts.FindAll(
+					delegate(ðõä.ãúä o) { return o.îòõóçëéðö == id && !(o is ðõä.éùáàöåÿõ); } ).Count;	
 
 				// Permissions
-				if ( controller.log.ReceiveShareCockpit( id ) || AppSettings.ReadInt32( "ShareCockpitEveryone", 0 ) == 1 )
+				if ( controller.log.WhitelistContains( id ) || Settings.ReadInt32( "ShareCockpitEveryone", 0 ) == 1 )
 				{
 					permissions += "C";
-					if ( controller.network.localUserId == id )
-						permissions += StringTable.PermControl;
+					if ( controller.network.sharedNode1 == id )
+						permissions += Strings.PermControl;
 
-					if ( controller.network.localPermActive == id )
-						permissions += StringTable.PermRadio;
+					if ( controller.network.sharedNode2 == id )
+						permissions += Strings.PermRadio;
 
-					if ( controller.network.localPermRamp == id )
-						permissions += StringTable.PermRamp;
+					if ( controller.network.sharedNode3 == id )
+						permissions += Strings.PermRamp;
 				}
 
-				ignored = controller.log.ReceiveIgnored( id );
+				ignored = controller.log.BlacklistContains( id );
 
 				// Port
 				IPEndPoint endPoint;
-				port = controller.network.localNode.GetUserEndPoint( id, out endPoint ) ? endPoint.Port.ToString() : "-";
+				port = controller.network.core.GetAddress( id, out endPoint ) ? endPoint.Port.ToString() : "-";
 
 				// Route
-				UInt16 routeId = controller.network.localNode.GetUserRoute( id );
+				UInt16 routeId = controller.network.core.FindAddress( id );
 				// Route id 0 means no route, the user's own id means a direct link, and any other
 				// value is the id of the user relaying the traffic.
 				route = routeId == 0 ? "Broken" : ( routeId == id ? "Direct" : routeId.ToString() );
 
 				// Connected
-				connected = controller.network.localNode.IsUserActive( id ) && controller.network.localNode.HasConnection( id );
+				connected = controller.network.core.NodeIsRouted( id ) && controller.network.core.NodeIsConnected( id );
 
 				// Latency
-				float f = controller.network.localNode.GetLatency( id ) * 1000;
+				float f = controller.network.core.NodePing( id ) * 1000;
 				latency = f.ToString("N0") + " ms";
 			}
 
@@ -186,7 +186,7 @@ namespace JoinFS
 			DataGrid_UserList.Rows.Clear();
 			connectionIds.Clear();
 
-			if ( controller.network.localNode.IsActive )
+			if ( controller.network.core.IsConnected )
 			{
 				AddThisClient();
 			}
@@ -195,7 +195,7 @@ namespace JoinFS
 			// does not block.
 			lock( controller )
 			{
-				foreach ( KeyValuePair<UInt16, Network.SessionUser> user in controller.network.sessionUsers )
+				foreach ( KeyValuePair<UInt16, Network.UserInfo> user in controller.network.NodeInfo )
 				{
 					AddConnection( user.Key, user.Value.nickname );
 				}
@@ -205,12 +205,12 @@ namespace JoinFS
 			{
 				lock( controller )
 				{
-					foreach ( Network.GlobalConnection gc in controller.network.globalConnections )
+					foreach ( Network.PeerInfo gc in controller.network.activePeers )
 					{
 						// Skips the connection whose endpoint matches globalEndPoint.
-						if ( !gc.endPoint.Equals( controller.network.globalEndPoint ) )
+						if ( !gc.address.Equals( controller.network.lobbyHubAddress ) )
 						{
-							foreach ( Network.GlobalUser user in gc.users )
+							foreach ( Network.TrafficInfo user in gc.traffic )
 							{
 								globalUsers.Add( user );
 							}
@@ -219,7 +219,7 @@ namespace JoinFS
 				}
 
 				// Users are copied under the lock and rows are added after it is released.
-				foreach ( Network.GlobalUser user in globalUsers )
+				foreach ( Network.TrafficInfo user in globalUsers )
 				{
 					DataGrid_UserList.Rows.Add( new object[] {
 						user.nickname,
@@ -279,7 +279,7 @@ namespace JoinFS
 			Button_Refresh.BackColor = System.Drawing.SystemColors.ControlLight;
 
 			// Determine when the next automatic refresh will occur
-			nextRefresh = controller.Time + UPDATE_INTERVAL;
+			nextRefresh = controller.CurrentTime + UPDATE_INTERVAL;
 		}
 
 		void updatePermissionsButton()
@@ -294,20 +294,32 @@ namespace JoinFS
 			if ( Button_Permissions.Enabled != enable )
 				Button_Permissions.Enabled = enable;
 
-			// Ask for info on users if detail view is enabled and updated information required
-			if ( Check_GlobalUsers.Checked )
-			{
-				// Asks for fresh hub user info whenever hub users are included.
-				controller.network.emitInfoQuery();
-			}
+			// Hub user info needs no query here: the network layer asks the hubs for their
+			// traffic by itself every few seconds.
+		}
+
+		/// <summary>
+		/// The main window's rebuild (View menu).
+		/// </summary>
+		public void UpdateList()
+		{
+			UpdateNetwork();
+		}
+
+		/// <summary>
+		/// The main window's periodic check (5 s timer).
+		/// </summary>
+		public void UpdateDisplay()
+		{
+			ClockUpdated();
 		}
 
 		public void ClockUpdated()
 		{
-			if ( controller.Time > nextRefresh )
+			if ( controller.CurrentTime > nextRefresh )
 			{
 				// Auto refresh panel:
-				if ( AppSettings.ReadInt32( "AutoRefresh", 0 ) == 1 )
+				if ( Settings.ReadInt32( "AutoRefresh", 0 ) == 1 )
 				{
 					UpdateNetwork();
 				}
@@ -324,8 +336,8 @@ namespace JoinFS
 		private void UsersForm_Load( object sender, EventArgs e )
 		{
 			// Try and re-position form in its last position...
-			int x = AppSettings.ReadInt32( "UsersFormX", -1 ), y = AppSettings.ReadInt32( "UsersFormY", -1 );
-			int w = AppSettings.ReadInt32( "UsersFormW", Width ), h = AppSettings.ReadInt32( "UsersFormH", Height );
+			int x = Settings.ReadInt32( "UsersFormX", -1 ), y = Settings.ReadInt32( "UsersFormY", -1 );
+			int w = Settings.ReadInt32( "UsersFormW", Width ), h = Settings.ReadInt32( "UsersFormH", Height );
 			// A value of -1 means no position has been saved yet.
 			if ( x != -1 || y != -1 )
 			{
@@ -350,18 +362,18 @@ namespace JoinFS
 				}
 			}
 
-			Check_ShareCockpit.CheckState = ( AppSettings.ReadInt32( "ShareCockpitEveryone", 0 ) == 1 ? System.Windows.Forms.CheckState.Checked : System.Windows.Forms.CheckState.Unchecked );
+			Check_ShareCockpit.CheckState = ( Settings.ReadInt32( "ShareCockpitEveryone", 0 ) == 1 ? System.Windows.Forms.CheckState.Checked : System.Windows.Forms.CheckState.Unchecked );
 
-			Check_GlobalUsers.CheckState = ( AppSettings.ReadInt32( "IncludeGlobalUsers", 0 ) == 1 ? System.Windows.Forms.CheckState.Checked : System.Windows.Forms.CheckState.Unchecked );
+			Check_GlobalUsers.CheckState = ( Settings.ReadInt32( "IncludeGlobalUsers", 0 ) == 1 ? System.Windows.Forms.CheckState.Checked : System.Windows.Forms.CheckState.Unchecked );
 		}
 
 		private void UsersForm_FormClosing( object sender, FormClosingEventArgs e )
 		{
 			// Remember where the form is so next time it can be re-positioned
-			AppSettings.Write( "UsersFormX", Location.X );
-			AppSettings.Write( "UsersFormY", Location.Y );
-			AppSettings.Write( "UsersFormW", this.Width );
-			AppSettings.Write( "UsersFormH", this.Height );
+			Settings.Write( "UsersFormX", Location.X );
+			Settings.Write( "UsersFormY", Location.Y );
+			Settings.Write( "UsersFormW", this.Width );
+			Settings.Write( "UsersFormH", this.Height );
 
 			// A user close only hides the form so it can be shown again; other close reasons let
 			// it close. The position is saved in every case.
@@ -424,10 +436,10 @@ namespace JoinFS
 				// Reverse current setting...
 				lock ( controller )
 				{
-					if ( controller.log.ReceiveIgnored( selectedId ) )
-						controller.log.RemoveIgnored( selectedId );
+					if ( controller.log.BlacklistContains( selectedId ) )
+						controller.log.BlacklistRemove( selectedId );
 					else
-						controller.log.AddIgnored( selectedId );
+						controller.log.BlacklistAdd( selectedId );
 				}
 
 				UpdateNetwork();
@@ -436,13 +448,13 @@ namespace JoinFS
 
 		private void Check_ShareCockpit_CheckedChanged( object sender, EventArgs e )
 		{
-			AppSettings.Write( "ShareCockpitEveryone", ( Check_ShareCockpit.CheckState == System.Windows.Forms.CheckState.Checked ? 1 : 0 ) );
+			Settings.Write( "ShareCockpitEveryone", ( Check_ShareCockpit.CheckState == System.Windows.Forms.CheckState.Checked ? 1 : 0 ) );
 			UpdateNetwork();
 		}
 
 		private void UsersForm_Activated( object sender, EventArgs e )
 		{
-			if ( AppSettings.ReadInt32( "AlwaysOnTop", 0 ) == 1 )
+			if ( Settings.ReadInt32( "AlwaysOnTop", 0 ) == 1 )
 			{
 				TopMost = true;
 			}
@@ -454,7 +466,7 @@ namespace JoinFS
 
 		private void UsersForm_Deactivate( object sender, EventArgs e )
 		{
-			if ( AppSettings.ReadInt32( "AlwaysOnTop", 0 ) == 1 )
+			if ( Settings.ReadInt32( "AlwaysOnTop", 0 ) == 1 )
 			{
 				TopMost = true;
 				Activate();
@@ -475,8 +487,8 @@ namespace JoinFS
 			UInt16 id = getSelectedConnectionId();
 			if ( id != 0 )
 			{
-				UserPermissions dlg = new UserPermissions( controller.log.ReceiveShareCockpit( id ),
-					controller.network.localUserId == id, controller.network.localPermActive == id, controller.network.localPermRamp == id );
+				UserPermissions dlg = new UserPermissions( controller.log.WhitelistContains( id ),
+					controller.network.sharedNode1 == id, controller.network.sharedNode2 == id, controller.network.sharedNode3 == id );
 				DialogResult res = dlg.ShowDialog();
 				if ( res == DialogResult.OK )
 				{
@@ -486,28 +498,28 @@ namespace JoinFS
 						// whichever user held it. Revoking clears the field only if this user
 						// holds it, so another user's grant is left untouched.
 						if ( dlg.Share )
-							controller.log.SendShareCockpit( id );
+							controller.log.WhitelistAdd( id );
 						else
-							controller.log.StopShareCockpit( id );
+							controller.log.WhitelistRemove( id );
 
 						if ( dlg.Control )
-							controller.network.localUserId = id;
-						else if ( controller.network.localUserId == id )
-							controller.network.localUserId = 0;
+							controller.network.sharedNode1 = id;
+						else if ( controller.network.sharedNode1 == id )
+							controller.network.sharedNode1 = 0;
 
 						if ( dlg.Radio )
-							controller.network.localPermActive = id;
-						else if ( controller.network.localPermActive == id )
-							controller.network.localPermActive = 0;
+							controller.network.sharedNode2 = id;
+						else if ( controller.network.sharedNode2 == id )
+							controller.network.sharedNode2 = 0;
 
 						if ( dlg.Ramp )
-							controller.network.localPermRamp = id;
-						else if ( controller.network.localPermRamp == id )
-							controller.network.localPermRamp = 0;
+							controller.network.sharedNode3 = id;
+						else if ( controller.network.sharedNode3 == id )
+							controller.network.sharedNode3 = 0;
 
 						// Sent after every field is updated, so the user receives the final
 						// combined state.
-						controller.network.SendPermissions( id );
+						controller.network.SendNodeStatus( id );
 					}
 
 					UpdateNetwork();
@@ -517,7 +529,7 @@ namespace JoinFS
 
 		private void Check_GlobalUsers_CheckedChanged( object sender, EventArgs e )
 		{
-			AppSettings.Write( "IncludeGlobalUsers", ( Check_GlobalUsers.CheckState == System.Windows.Forms.CheckState.Checked ? 1 : 0 ) );
+			Settings.Write( "IncludeGlobalUsers", ( Check_GlobalUsers.CheckState == System.Windows.Forms.CheckState.Checked ? 1 : 0 ) );
 			UpdateNetwork();
 		}
 	}

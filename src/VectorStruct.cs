@@ -6,7 +6,7 @@ namespace JoinFS
     /// Vector3 structure
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
-    public struct VectorStruct
+    public struct þàâôåã
     {
         /// <summary>
         /// Sequential layout with Pack = 1 fixes the fields in x, y, z order with no padding, 12
@@ -21,7 +21,7 @@ namespace JoinFS
         /// <param name="x"></param>
         /// <param name="y"></param>
         /// <param name="z"></param>
-        public VectorStruct( float x, float y, float z )
+        public þàâôåã( float x, float y, float z )
         {
             // A struct constructor must assign every field before it returns, so all three are set
             // here, even where a caller means zero.
@@ -31,48 +31,55 @@ namespace JoinFS
         }
 
         /// <summary>
+        /// Vector from doubles, stored as floats
+        /// </summary>
+        public þàâôåã( double x, double y, double z ) : this( (float)x, (float)y, (float)z )
+        {
+        }
+
+        /// <summary>
         /// Add two vec3s
         /// </summary>
         /// <param name="a">One vector</param>
         /// <param name="b">Another vector</param>
         /// <returns>Sum</returns>
-        public static VectorStruct operator +(VectorStruct a, VectorStruct b) => VectorMath.VA(a, b);
+        public static þàâôåã operator +(þàâôåã a, þàâôåã b) => D3DLink.VA(a, b);
            
 
         /// <summary>
         /// Rotate a translation around the pitch axis
         /// </summary>
-        /// <param name="pitch">Pitch angle (degrees, positive = nose up)</param>
+        /// <param name="pitch">Pitch angle (radians, positive = nose down, as the simulator gives it)</param>
         /// <returns>New, rotated, Vector</returns>
-        public VectorStruct RotateP(float pitch) => VectorMath.VRP(this, pitch);
+        public þàâôåã RotateP(float pitch) => D3DLink.VRP(this, pitch);
 
         /// <summary>
         /// Rotate a translation around the bank axis
         /// </summary>
-        /// <param name="bank">Bank angle (degrees)</param>
+        /// <param name="bank">Bank angle (radians, positive = left wing down)</param>
         /// <returns>New, rotated, Vector</returns>
-        public VectorStruct RotateB(float bank) => VectorMath.VRB(this, bank);
+        public þàâôåã RotateB(float bank) => D3DLink.VRB(this, bank);
 
         /// <summary>
         /// Rotate a translation around the heading axis
         /// </summary>
-        /// <param name="heading">Heading angle (degrees)</param>
+        /// <param name="heading">Heading angle (radians, true)</param>
         /// <returns>New, rotated, Vector</returns>
-        public VectorStruct RotateH(float heading) => VectorMath.VRH(this, heading);
+        public þàâôåã RotateH(float heading) => D3DLink.VRH(this, heading);
 
         /// <summary>
-        /// Rotate a translation by bank, pitch and heading
+        /// Rotate a translation by bank, pitch and heading (body to world)
         /// </summary>
         /// <param name="bank">bank</param>
         /// <param name="pitch">pitch</param>
         /// <param name="heading">heading</param>
         /// <returns>rotated Vector</returns>
-        public VectorStruct Rotate(float bank, float pitch, float heading) => VectorMath.VR(this, bank, pitch, heading);
+        public þàâôåã Rotate(float bank, float pitch, float heading) => D3DLink.VR(this, bank, pitch, heading);
 
         /// <summary>
         /// Takes the angles in the same bank, pitch, heading order as Rotate, so the same three
-        /// values can be passed to both.
+        /// values can be passed to both. Undoes Rotate (world to body).
         /// </summary>
-        public VectorStruct RotateInverted(float bank, float pitch, float heading) => VectorMath.VIR(this, bank, pitch, heading);
+        public þàâôåã øäñäõøôëå(float bank, float pitch, float heading) => D3DLink.VIR(this, bank, pitch, heading);
     }
 }

@@ -16,181 +16,181 @@ namespace JoinFS
 			double longitude = 0;
 			// The activity radius is in nautical miles and defaults to 40 when the setting is
 			// absent.
-			double activityRadius = åáþäôåèà.ReadInt32("ActivityCircle", 40);
+			double activityRadius = Settings.ReadInt32("ActivityCircle", 40);
 
 			// The centre position is in radians. It comes from the user's aircraft, or else from
 			// the first list entry; if neither exists it stays at 0,0.
-			if (ÿéêôéêòîúüõä != null)
+			if (userAircraft != null)
 			{
-				latitude = ÿéêôéêòîúüõä.õúääçãøçêïû.òôñïïûíã;
-				longitude = ÿéêôéêòîúüõä.õúääçãøçêïû.âééÿûñüïû;
+				latitude = userAircraft.õúääçãøçêïû.òôñïïûíã;
+				longitude = userAircraft.õúääçãøçêïû.âééÿûñüïû;
 			}
-			else if (îéøøìõîäðé.Count > 0)
+			else if (aircrafts.Count > 0)
 			{
-				latitude = îéøøìõîäðé[0].èëóóûéîïþúå.òôñïïûíã;
-				longitude = îéøøìõîäðé[0].èëóóûéîïþúå.âééÿûñüïû;
+				latitude = aircrafts[0].èëóóûéîïþúå.òôñïïûíã;
+				longitude = aircrafts[0].èëóóûéîïþúå.âééÿûñüïû;
 			}
 
 			// In ATC mode with no user aircraft, a known airport overrides the centre. Its stored
 			// coordinates are treated as degrees, clamped to valid ranges, then converted to
 			// radians.
-			if (åáþäôåèà.ReadInt32("Atc", 0) == 1 && ÿéêôéêòîúüõä == null)
+			if (Settings.ReadInt32("Atc", 0) == 1 && userAircraft == null)
 			{
-				string airport = åáþäôåèà.ReadString("AtcAirport", 4).ToUpper();
-				if (òæõéáíûä.ìûùûîëìçöéè.ContainsKey(airport))
+				string airport = Settings.ReadString("AtcAirport", 4).ToUpper();
+				if (main.airportdatabase.ContainsKey(airport))
 				{
 					{
-						latitude = Math.Min(90, Math.Max(-90, òæõéáíûä.ìûùûîëìçöéè[airport].òôñïïûíã)) * (Math.PI / 180.0);
+						latitude = Math.Min(90, Math.Max(-90, main.airportdatabase[airport].Latitude)) * (Math.PI / 180.0);
 					}
 					{
-						longitude = Math.Min(180, Math.Max(-180, òæõéáíûä.ìûùûîëìçöéè[airport].âééÿûñüïû)) * (Math.PI / 180.0);
+						longitude = Math.Min(180, Math.Max(-180, main.airportdatabase[airport].Longitude)) * (Math.PI / 180.0);
 					}
 				}
 			}
 
-			if (çõóàðîéòÿõêîüé != null)
+			if (protectedObject != null)
 			{
 				// The pending injection timed out without a response, so it is logged and handed
-				// to éçãèàüãþëæùç. The slot is then freed so another object can be tried on a
+				// to DeleteObject. The slot is then freed so another object can be tried on a
 				// later tick.
-				if (òæõéáíûä.úèóûõîáçúéê > õôùÿïåöúôéññúõáñøåöìîìëó)
+				if (main.CurrentTime > õôùÿïåöúôéññúõáñøåöìîìëó)
 				{
-					if (çõóàðîéòÿõêîüé is éùáàöåÿõ)
+					if (protectedObject is éùáàöåÿõ)
 					{
-						éùáàöåÿõ aircraft = çõóàðîéòÿõêîüé as éùáàöåÿõ;
-						òæõéáíûä.êøáöåÿóóåôõã("No response injecting aircraft " + aircraft.ñûþäàñðò + " : User=" +
-							aircraft.îòõóçëéðö + ", Sub =" + çõóàðîéòÿõêîüé.åùîõçèâíâñ);
+						éùáàöåÿõ aircraft = protectedObject as éùáàöåÿõ;
+						main.LogLine("No response injecting aircraft " + aircraft.ñûþäàñðò + " : User=" +
+							aircraft.îòõóçëéðö + ", Sub =" + protectedObject.åùîõçèâíâñ);
 					}
 					else
 					{
-						òæõéáíûä.êøáöåÿóóåôõã("No response injecting object : User=" + çõóàðîéòÿõêîüé.îòõóçëéðö + ", Sub =" +
-							çõóàðîéòÿõêîüé.åùîõçèâíâñ);
+						main.LogLine("No response injecting object : User=" + protectedObject.îòõóçëéðö + ", Sub =" +
+							protectedObject.åùîõçèâíâñ);
 					}
-					éçãèàüãþëæùç(çõóàðîéòÿõêîüé);
-					çõóàðîéòÿõêîüé = null;
+					DeleteObject(protectedObject);
+					protectedObject = null;
 				}
 			}
 			else if (simconnect != null)
 			{
 				// Picks the first candidate not owned by öø that is not already injected (òêùåóàì)
 				// and not flagged øùõõñã. It must pass both log filters, must not be
-				// äùáðñíõðúðøëæåþ, and must lie within the radius. The 0.00053995680346 factor
+				// flyingAircraft, and must lie within the radius. The 0.00053995680346 factor
 				// turns the GGD result from metres into nautical miles, e.g. 74080 m × 0.00054 ≈
 				// 40 nm.
-				çõóàðîéòÿõêîüé = îéøøìõîäðé.Find(o =>
+				protectedObject = aircrafts.Find(o =>
 					o.owner != ãúä.Owner.öø
 					&&
 					(!o.òêùåóàì)
 					&&
 					(!o.øùõõñã)
 					&&
-					(!òæõéáíûä.log.ïëëôóïîêêâ(o.îòõóçëéðö))
+					(!main.log.BlacklistContains(o.îòõóçëéðö))
 					&&
-					(!òæõéáíûä.log.ÿäþõïâúåêþ(o.ìèÿþàñëòìü))
+					(!main.log.ContainsBannedCallsign(o.ìèÿþàñëòìü))
 					&&
-					(o != äùáðñíõðúðøëæåþ)
+					(o != flyingAircraft)
 					&&
-					üìöóæêüà.GGD(o.èëóóûéîïþúå.âééÿûñüïû, o.èëóóûéîïþúå.òôñïïûíã, longitude, latitude) *
+					D3DLink.GGD(o.èëóóûéîïþúå.âééÿûñüïû, o.èëóóûéîïþúå.òôñïïûíã, longitude, latitude) *
 					0.00053995680346 < activityRadius);
 
-				if (çõóàðîéòÿõêîüé != null)
+				if (protectedObject != null)
 				{
 					// Set the response deadline before issuing the request, so the timeout branch
 					// above can clear a request that never gets an answer.
-					õôùÿïåöúôéññúõáñøåöìîìëó = òæõéáíûä.úèóûõîáçúéê + 60;
+					õôùÿïåöúôéññúõáñøåöìîìëó = main.CurrentTime + 60;
 
-					àîôãòöóòøàñå(çõóàðîéòÿõêîüé, çõóàðîéòÿõêîüé.ìèÿþàñëòìü, çõóàðîéòÿõêîüé.çåøëâôèú);
+					UpdateObject(protectedObject, protectedObject.ìèÿþàñëòìü, protectedObject.çåøëâôèú);
 
 					// SimConnect expects degrees and feet, while stored positions are radians and
 					// metres. For example, 1000 m × 3.28084 = 3280.84 ft.
 					SIMCONNECT_DATA_INITPOSITION initPosition = new SIMCONNECT_DATA_INITPOSITION();
 					initPosition.Airspeed = 0;
-					initPosition.Latitude = çõóàðîéòÿõêîüé.èëóóûéîïþúå.òôñïïûíã * (180.0 / Math.PI);
-					initPosition.Longitude = çõóàðîéòÿõêîüé.èëóóûéîïþúå.âééÿûñüïû * (180.0 / Math.PI);
-					initPosition.Altitude = çõóàðîéòÿõêîüé.èëóóûéîïþúå.ôãëóíøúì * 3.28084f;
-					initPosition.Pitch = çõóàðîéòÿõêîüé.èëóóûéîïþúå.ãèùåñ * (180.0 / Math.PI);
-					initPosition.Bank = çõóàðîéòÿõêîüé.èëóóûéîïþúå.ùùåú * (180.0 / Math.PI);
-					initPosition.Heading = çõóàðîéòÿõêîüé.èëóóûéîïþúå.ëðççøøã * (180.0 / Math.PI);
+					initPosition.Latitude = protectedObject.èëóóûéîïþúå.òôñïïûíã * (180.0 / Math.PI);
+					initPosition.Longitude = protectedObject.èëóóûéîïþúå.âééÿûñüïû * (180.0 / Math.PI);
+					initPosition.Altitude = protectedObject.èëóóûéîïþúå.ôãëóíøúì * 3.28084f;
+					initPosition.Pitch = protectedObject.èëóóûéîïþúå.ãèùåñ * (180.0 / Math.PI);
+					initPosition.Bank = protectedObject.èëóóûéîïþúå.ùùåú * (180.0 / Math.PI);
+					initPosition.Heading = protectedObject.èëóóûéîïþúå.ëðççøøã * (180.0 / Math.PI);
 					initPosition.OnGround = 0;
 
-					if (çõóàðîéòÿõêîüé is éùáàöåÿõ)
+					if (protectedObject is éùáàöåÿõ)
 					{
-						éùáàöåÿõ aircraft = çõóàðîéòÿõêîüé as éùáàöåÿõ;
-						òæõéáíûä.êøáöåÿóóåôõã("Injecting aircraft " + aircraft.ñûþäàñðò + " : User=" +
-							çõóàðîéòÿõêîüé.îòõóçëéðö + ", Model=" + çõóàðîéòÿõêîüé.ìèÿþàñëòìü + ", Sub=" +
-							çõóàðîéòÿõêîüé.åùîõçèâíâñ);
+						éùáàöåÿõ aircraft = protectedObject as éùáàöåÿõ;
+						main.LogLine("Injecting aircraft " + aircraft.ñûþäàñðò + " : User=" +
+							protectedObject.îòõóçëéðö + ", Model=" + protectedObject.ìèÿþàñëòìü + ", Sub=" +
+							protectedObject.åùîõçèâíâñ);
 					}
 					else
 					{
-						òæõéáíûä.êøáöåÿóóåôõã("Injecting object : User=" + çõóàðîéòÿõêîüé.îòõóçëéðö + ", Model=" +
-							çõóàðîéòÿõêîüé.ìèÿþàñëòìü + ", Sub =" + çõóàðîéòÿõêîüé.åùîõçèâíâñ);
+						main.LogLine("Injecting object : User=" + protectedObject.îòõóçëéðö + ", Model=" +
+							protectedObject.ìèÿþàñëòìü + ", Sub =" + protectedObject.åùîõçèâíâñ);
 					}
 
 					// A failed create request is logged and the tick carries on. The pending slot
 					// stays set, so that object is only retried after the 60 second timeout.
 					try
 					{
-						if (çõóàðîéòÿõêîüé is ôèëüÿ)
+						if (protectedObject is ôèëüÿ)
 						{
 							simconnect.AICreateNonATCAircraft(
-								çõóàðîéòÿõêîüé.åùîõçèâíâñ,
-								àãöéâñèþæ(çõóàðîéòÿõêîüé as éùáàöåÿõ),
+								protectedObject.åùîõçèâíâñ,
+								getNameString(protectedObject as éùáàöåÿõ),
 								initPosition,
 								æããùñõåî.ìûäèõéóæâûãáï);
 						}
 						else
 						{
-							simconnect.AICreateSimulatedObject(çõóàðîéòÿõêîüé.åùîõçèâíâñ, initPosition, æããùñõåî.ìûäèõéóæâûãáï);
+							simconnect.AICreateSimulatedObject(protectedObject.åùîõçèâíâñ, initPosition, æããùñõåî.ìûäèõéóæâûãáï);
 						}
 					}
 					catch (System.Runtime.InteropServices.COMException ex)
 					{
-						òæõéáíûä.çïàçëæèôññâàøáå(ex);
+						main.SimComException(ex);
 						// Just Keep Rolling
 					}
 					catch (Exception ex)
 					{
-						òæõéáíûä.êøáöåÿóóåôõã(ex.Message);
+						main.LogLine(ex.Message);
 						// Just Keep Rolling
 					}
 				}
 			}
 
-			double now = òæõéáíûä.úèóûõîáçúéê;
+			double now = main.CurrentTime;
 
 			bool settingA, settingB, settingC;
 
-			// Applies three per-aircraft flags to the user's aircraft. If äùáðñíõðúðøëæåþ is set,
+			// Applies three per-aircraft flags to the user's aircraft. If flyingAircraft is set,
 			// the flags are its inverted values; otherwise they come from the nonzero global
 			// settings.
-			if (ÿéêôéêòîúüõä != null)
+			if (userAircraft != null)
 			{
-				if (äùáðñíõðúðøëæåþ != null)
+				if (flyingAircraft != null)
 				{
-					settingA = !äùáðñíõðúðøëæåþ.èùøüèæððÿÿôùìêëüùñèé;
-					settingB = !äùáðñíõðúðøëæåþ.òõáþíûðÿäéêõîæøîþàìðìòæ;
-					settingC = !äùáðñíõðúðøëæåþ.óéððõèúÿÿóîðÿîëææ;
+					settingA = !flyingAircraft.èùøüèæððÿÿôùìêëüùñèé;
+					settingB = !flyingAircraft.òõáþíûðÿäéêõîæøîþàìðìòæ;
+					settingC = !flyingAircraft.óéððõèúÿÿóîðÿîëææ;
 				}
 				else
 				{
-					settingA = òæõéáíûä.ìÿèòøøè.òüåéþëíðüûþäñïäëöçë != 0;
-					settingB = òæõéáíûä.ìÿèòøøè.ÿñòåôùáðçöôòöõåîìàüöäû != 0;
-					settingC = òæõéáíûä.ìÿèòøøè.üõéîáèðåøæùâôàôõ != 0;
+					settingA = main.network.sharedNode1 != 0;
+					settingB = main.network.sharedNode2 != 0;
+					settingC = main.network.sharedNode3 != 0;
 				}
 
 				// ñøãâæîöáæðè is called only on the transition from false to true, not on every
 				// tick while settingA stays true.
-				if (!ÿéêôéêòîúüõä.éáòììôîéóôÿàíåóüìüþ)
+				if (!userAircraft.éáòììôîéóôÿàíåóüìüþ)
 				{
 					if (settingA)
 					{
-						ñøãâæîöáæðè(ÿéêôéêòîúüõä);
+						ñøãâæîöáæðè(userAircraft);
 					}
 				}
 
-				ÿéêôéêòîúüõä.éáòììôîéóôÿàíåóüìüþ = settingA;
-				ÿéêôéêòîúüõä.äìéëëîôåþàõôõäöþçàíçìÿ = settingB;
-				ÿéêôéêòîúüõä.øêïàìæèìüãïðòîüð = settingC;
+				userAircraft.éáòììôîéóôÿàíåóüìüþ = settingA;
+				userAircraft.äìéëëîôåþàõôõäöþçàíçìÿ = settingB;
+				userAircraft.øêïàìæèìüãïðòîüð = settingC;
 			}
 
 			if (now > óêçûèóâäóéôöÿæôùá)
@@ -201,7 +201,7 @@ namespace JoinFS
 				// Entries not owned by öø whose expiry time (ááåðéîâéæõ) has passed are only
 				// queued into êêáððäóççï here. The list cannot be changed while it is being
 				// enumerated.
-				foreach (ãúä obj in îéøøìõîäðé)
+				foreach (ãúä obj in aircrafts)
 				{
 					if (obj.owner != ãúä.Owner.öø && now > obj.ááåðéîâéæõ)
 					{
@@ -209,18 +209,18 @@ namespace JoinFS
 					}
 					else
 					{
-						ûûûüêñøøûíöäîçúâñëãéöüñ(obj);
+						SmoothObject(obj);
 
 						// Injected objects are removed only beyond the radius plus 10 nm. This
 						// hysteresis stops an object near the edge from being injected and removed
 						// over and over.
 						if (obj.úäöñôãäå && obj.òêùåóàì)
 						{
-							if (üìöóæêüà.GGD(obj.èëóóûéîïþúå.âééÿûñüïû, obj.èëóóûéîïþúå.òôñïïûíã, longitude,
+							if (D3DLink.GGD(obj.èëóóûéîïþúå.âééÿûñüïû, obj.èëóóûéîïþúå.òôñïïûíã, longitude,
 								latitude) * 0.00053995680346 >
 								activityRadius + 10)
 							{
-								îòõççåçñìòåâÿùøäîúë(obj);
+								RemoveObject(obj);
 							}
 						}
 
@@ -228,16 +228,16 @@ namespace JoinFS
 						// the altitude is raised to 50000 and resent.
 						if (obj is éùáàöåÿõ &&
 								obj.owner == ãúä.Owner.ðõä &&
-								òæõéáíûä.log.ÿäþõïâúåêþ((obj as éùáàöåÿõ).ñûþäàñðò) &&
+								main.log.ContainsBannedCallsign((obj as éùáàöåÿõ).ñûþäàñðò) &&
 								obj.ôöòéùøãü && obj.õúääçãøçêïû.ôãëóíøúì < 30000)
 						{
 							obj.õúääçãøçêïû.ôãëóíøúì = 50000;
-							àîôãòöóòøàñå(obj, obj.õúääçãøçêïû);
+							UpdateObject(obj, obj.õúääçãøçêïû);
 						}
 					}
 				}
 
-				ñþçþôèæä();
+				ProcessDeleteList();
 			}
 
 			// Each periodic task sets its next due time only after it runs. It therefore runs at
@@ -303,11 +303,11 @@ namespace JoinFS
 			{
 				ëâüþÿñäòêöþþü.Clear();
 
-				foreach (ãúä target in îéøøìõîäðé)
+				foreach (ãúä target in aircrafts)
 				{
-					if (üìöóæêüà.òá() && ëþæôâÿñïôéë(target))
+					if (D3DLink.IsNA6() && IsBroadcast(target))
 					{
-						foreach (ãúä other in îéøøìõîäðé)
+						foreach (ãúä other in aircrafts)
 						{
 							if (!target.úäöñôãäå &&
 									other.owner ==
@@ -320,8 +320,8 @@ namespace JoinFS
 								entry.ëòíéäòîèûðâ = target;
 								entry.ñïçúäæéþåúîÿ = other;
 
-								if (òæõéáíûä.ìÿèòøøè.ñöóóóêúúë.äâëòíîåõìäáó ||
-										òæõéáíûä.ìÿèòøøè.ñöóóóêúúë.ñèÿùçìéãâñöáóåðä(other.îòõóçëéðö))
+								if (main.network.core.lowBandwidth ||
+										main.network.core.NodeIsRouted(other.îòõóçëéðö))
 								{
 									// Shifting left and adding one appends a single set bit to
 									// ãâõö. Starting from 0 this gives 1.
@@ -399,9 +399,9 @@ namespace JoinFS
 		private static Dictionary<short, øùçùáíÿööáõéâîæþá> ûèåìõþôîùëúæðåïàæåìþù
 		= new Dictionary<short, øùçùáíÿööáõéâîæþá>
 		{
-				{ 10001, new øùçùáíÿööáõéâîæþá(ïÿéèçòåôþõþéàäññìô) },
-				{ 10002, new øùçùáíÿööáõéâîæþá(ñéáäõçóñçùóâóóüôåñ) },
-				{ 10011, new øùçùáíÿööáõéâîæþá(óúîìûãéïêàûøäçôçôá) },
+				{ 10001, new øùçùáíÿööáõéâîæþá(ReadAltitudeOnly) },
+				{ 10002, new øùçùáíÿööáõéâîæþá(ReadCompact) },
+				{ 10011, new øùçùáíÿööáõéâîæþá(ReadFull) },
 		};
 
 		private static Dictionary<short, êïùçúäîò> éíìëîâþðñîçñ
@@ -528,7 +528,7 @@ namespace JoinFS
 			public uint þÿôôø = uint.MaxValue;
 
 			public ushort îòõóçëéðö;
-			public ïïñöïùôëñí.Type matchType;
+			public Substitution.Type matchType;
 
 			public int øïúéøåøéÿù;
 
@@ -582,7 +582,7 @@ namespace JoinFS
 				}
 			}
 
-			public enum Owner { öø, æãùúÿæë, ðõä, íîåìôçãü };
+			public enum Owner { öø, æãùúÿæë, ðõä, íîåìôçãü, éæöãèöúôèþà };
 
 			public þàâôåã ùñîñÿøëâ;
 
@@ -615,7 +615,7 @@ namespace JoinFS
 
 			public bool íûóèëÿ;
 
-			public íîåìôçãü.ãúä öîÿïëþâöøíñ;
+			public Recorder.ãúä öîÿïëþâöøíñ;
 
 			public bool éáòììôîéóôÿàíåóüìüþ;
 			public bool äìéëëîôåþàõôõäöþçàíçìÿ;

@@ -23,7 +23,7 @@ namespace JoinFS
 					if (obj is ðõä.éùáàöåÿõ)
 					{
 						ðõä.éùáàöåÿõ aircraft = obj as ðõä.éùáàöåÿõ;
-						this.main.êøáöåÿóóåôõã(string.Concat(new object[]
+						this.main.LogLine(string.Concat(new object[]
 						{
 							"Removing aircraft ",
 							aircraft.ñûþäàñðò,
@@ -37,7 +37,7 @@ namespace JoinFS
 					}
 					else
 					{
-						this.main.êøáöåÿóóåôõã("Removing object : User=" + obj.îòõóçëéðö + ", ID=" + obj.þÿôôø + ", Sub=" + obj.åùîõçèâíâñ);
+						this.main.LogLine("Removing object : User=" + obj.îòõóçëéðö + ", ID=" + obj.þÿôôø + ", Sub=" + obj.åùîõçèâíâñ);
 					}
 					// The sim object id is set to all ones to mark it as no longer created in the
 					// simulator. The object stays listed, so a later update can create it again.
@@ -46,11 +46,11 @@ namespace JoinFS
 			}
 			catch (COMException ex)
 			{
-				this.main.çïàçëæèôññâàøáå(ex);
+				this.main.SimComException(ex);
 			}
 			catch (Exception ex2)
 			{
-				this.main.êøáöåÿóóåôõã(ex2.Message);
+				this.main.LogLine(ex2.Message);
 			}
 			// The model is matched again even when removal fails, so the stored substitution and
 			// effect count are current before the object is recreated.
@@ -59,12 +59,12 @@ namespace JoinFS
 
 		private void DelistObject(ðõä.ãúä obj)
 		{
-			if (this.îéøøìõîäðé.Contains(obj))
+			if (this.aircrafts.Contains(obj))
 			{
 				if (obj is ðõä.éùáàöåÿõ)
 				{
 					ðõä.éùáàöåÿõ aircraft = obj as ðõä.éùáàöåÿõ;
-					this.main.êøáöåÿóóåôõã(string.Concat(new string[]
+					this.main.LogLine(string.Concat(new string[]
 					{
 						"Delisting aircraft ",
 						aircraft.ñûþäàñðò,
@@ -76,9 +76,9 @@ namespace JoinFS
 				}
 				else
 				{
-					this.main.êøáöåÿóóåôõã("Delisting object : User=" + ((obj.owner == ðõä.ãúä.Owner.æãùúÿæë) ? obj.îòõóçëéðö.ToString() : "Me") + ", Model=" + obj.ìèÿþàñëòìü);
+					this.main.LogLine("Delisting object : User=" + ((obj.owner == ðõä.ãúä.Owner.æãùúÿæë) ? obj.îòõóçëéðö.ToString() : "Me") + ", Model=" + obj.ìèÿþàñëòìü);
 				}
-				this.îéøøìõîäðé.Remove(obj);
+				this.aircrafts.Remove(obj);
 				if (obj is ðõä.éùáàöåÿõ)
 				{
 					if (obj == this.trackedAircraft)
@@ -101,9 +101,9 @@ namespace JoinFS
 				this.çéÿùïæãôüöúåìåèúææ(obj);
 				// The id is cleared from the other component only after the object has left every
 				// reference above.
-				if (this.ëþæôâÿñïôéë(obj) && this.main.ìÿèòøøè.ñöóóóêúúë.ðéâóîþñîü)
+				if (this.IsBroadcast(obj) && this.main.network.core.IsConnected)
 				{
-					this.main.ìÿèòøøè.óäùþúêïáìêñïøçïòïêüûðøò(obj.þÿôôø);
+					this.main.network.SendRemoveObject(obj.þÿôôø);
 				}
 			}
 		}
@@ -119,9 +119,9 @@ namespace JoinFS
 
 		public void DeleteObject(ushort userId)
 		{
-			foreach (ðõä.ãúä obj in this.îéøøìõîäðé)
+			foreach (ðõä.ãúä obj in this.aircrafts)
 			{
-				if (üìöóæêüà.îã() && obj.îòõóçëéðö == userId)
+				if (D3DLink.IsNA1() && obj.îòõóçëéðö == userId)
 				{
 					this.êêáððäóççï.Add(obj);
 				}
@@ -131,9 +131,9 @@ namespace JoinFS
 
 		public void DeleteObject(ushort userId, uint objectId)
 		{
-			foreach (ðõä.ãúä obj in this.îéøøìõîäðé)
+			foreach (ðõä.ãúä obj in this.aircrafts)
 			{
-				if (üìöóæêüà.îã() && obj.îòõóçëéðö == userId && obj.þêðíñ == objectId)
+				if (D3DLink.IsNA1() && obj.îòõóçëéðö == userId && obj.þêðíñ == objectId)
 				{
 					this.êêáððäóççï.Add(obj);
 				}
@@ -147,9 +147,9 @@ namespace JoinFS
 		/// </summary>
 		public void RemoveObjects(ushort userId)
 		{
-			foreach (ðõä.ãúä obj in this.îéøøìõîäðé)
+			foreach (ðõä.ãúä obj in this.aircrafts)
 			{
-				if (üìöóæêüà.îã() && obj.îòõóçëéðö == userId)
+				if (D3DLink.IsNA1() && obj.îòõóçëéðö == userId)
 				{
 					this.RemoveObject(obj);
 				}
@@ -158,7 +158,7 @@ namespace JoinFS
 
 		public void DeleteNetworkObjects()
 		{
-			foreach (ðõä.ãúä obj in this.îéøøìõîäðé)
+			foreach (ðõä.ãúä obj in this.aircrafts)
 			{
 				if (obj.úäöñôãäå)
 				{
@@ -170,7 +170,7 @@ namespace JoinFS
 
 		public void RemoveObjects(string model)
 		{
-			foreach (ðõä.ãúä obj in this.îéøøìõîäðé)
+			foreach (ðõä.ãúä obj in this.aircrafts)
 			{
 				if (obj.úäöñôãäå && obj.ìèÿþàñëòìü.Equals(model, StringComparison.Ordinal))
 				{
@@ -215,18 +215,18 @@ namespace JoinFS
 
 		public void ResetObject(ushort userId, uint objectId)
 		{
-			this.ResetObject(this.îéøøìõîäðé.Find((ðõä.ãúä o) => o.îòõóçëéðö == userId && o.þêðíñ == objectId));
+			this.ResetObject(this.aircrafts.Find((ðõä.ãúä o) => o.îòõóçëéðö == userId && o.þêðíñ == objectId));
 		}
 
 		public void UpdateObject(ðõä.ãúä obj, string model, int typerole)
 		{
 			obj.ìèÿþàñëòìü = model;
 			obj.çåøëâôèú = typerole;
-			þæÿçëðîô lockObject = this.main;
+			MainForm lockObject = this.main;
 			lock (lockObject)
 			{
-				this.main.ÿïþþðöäèãá.Match(obj.ìèÿþàñëòìü, obj.çåøëâôèú, out obj.åùîõçèâíâñ, out obj.matchType);
-				obj.øïúéøåøéÿù = this.main.ÿïþþðöäèãá.ñâñøþâûêëôíâã(obj.åùîõçèâíâñ);
+				this.main.substitution.Match(obj.ìèÿþàñëòìü, obj.çåøëâôèú, out obj.åùîõçèâíâñ, out obj.matchType);
+				obj.øïúéøåøéÿù = this.main.substitution.ñâñøþâûêëôíâã(obj.åùîõçèâíâñ);
 			}
 			obj.øùõõñã = false;
 		}
@@ -245,15 +245,15 @@ namespace JoinFS
 					current.ãèùåñ = position.ãèùåñ;
 					current.ùùåú = position.ùùåú;
 					current.ëðççøøã = position.ëðççøøã;
-					obj.ÿâìôáóå = this.main.úèóûõîáçúéê;
+					obj.ÿâìôáóå = this.main.CurrentTime;
 				}
 				catch (COMException ex)
 				{
-					this.main.çïàçëæèôññâàøáå(ex);
+					this.main.SimComException(ex);
 				}
 				catch (Exception ex2)
 				{
-					this.main.êøáöåÿóóåôõã(ex2.Message);
+					this.main.LogLine(ex2.Message);
 				}
 			}
 		}
@@ -268,11 +268,11 @@ namespace JoinFS
 				}
 				catch (COMException ex)
 				{
-					this.main.çïàçëæèôññâàøáå(ex);
+					this.main.SimComException(ex);
 				}
 				catch (Exception ex2)
 				{
-					this.main.êøáöåÿóóåôõã(ex2.Message);
+					this.main.LogLine(ex2.Message);
 				}
 			}
 		}
@@ -329,13 +329,13 @@ namespace JoinFS
 				// then closes only 2% of the gap to the sender's time each update. For example, a
 				// gap of 0.5 s shrinks by 0.01 s, which avoids visible jumps when network timing
 				// jitters.
-				obj.îîíäâéòõõùê += this.main.úèóûõîáçúéê - obj.ñìõíìâàæéå;
+				obj.îîíäâéòõõùê += this.main.CurrentTime - obj.ñìõíìâàæéå;
 				double d = obj.ðáçéõøúöñÿöû - obj.îîíäâéòõõùê;
 				obj.îîíäâéòõõùê += d * ðõä.TimeCorrectionRate;
 			}
 			// The time of this update is recorded so that the next update can measure how much
 			// time has elapsed.
-			obj.ñìõíìâàæéå = this.main.úèóûõîáçúéê;
+			obj.ñìõíìâàæéå = this.main.CurrentTime;
 		}
 
 		public void UpdateObject(ðõä.ãúä obj, double time, ref ðõä.ùìøäîáôóïîúõíèóáùìøÿàù update)
@@ -372,21 +372,21 @@ namespace JoinFS
 
 		public ðõä.ãúä UpdateObject(ushort userId, uint objectId, string model, int typerole, double time, ref ðõä.ùìøäîáôóïîúõíèóáùìøÿàù update)
 		{
-			ðõä.ãúä obj = this.îéøøìõîäðé.Find((ðõä.ãúä o) => o.îòõóçëéðö == userId && o.þêðíñ == objectId);
+			ðõä.ãúä obj = this.aircrafts.Find((ðõä.ãúä o) => o.îòõóçëéðö == userId && o.þêðíñ == objectId);
 			if (obj == null)
 			{
 				obj = new ðõä.ãúä(userId, objectId);
-				this.îéøøìõîäðé.Add(obj);
+				this.aircrafts.Add(obj);
 				// Every update pushes the expiry 10 seconds past the current time. An object that
 				// stops sending updates can then be dropped.
-				obj.ááåðéîâéæõ = this.main.úèóûõîáçúéê + 10.0;
+				obj.ááåðéîâéæõ = this.main.CurrentTime + 10.0;
 				this.UpdateObject(obj, model, typerole);
 				this.UpdateObject(obj, time, ref update);
-				this.main.êøáöåÿóóåôõã("Listing object : User=" + userId + ", Model=" + obj.ìèÿþàñëòìü);
+				this.main.LogLine("Listing object : User=" + userId + ", Model=" + obj.ìèÿþàñëòìü);
 			}
 			else
 			{
-				obj.ááåðéîâéæõ = this.main.úèóûõîáçúéê + 10.0;
+				obj.ááåðéîâéæõ = this.main.CurrentTime + 10.0;
 				// A model change removes the simulator object so it can be recreated with the new
 				// model. The protected object is kept as it is, and the update is skipped for this
 				// round.
@@ -409,12 +409,12 @@ namespace JoinFS
 		{
 			// The flag array holds four 32-bit words, giving room for 128 effect bits. At most 99
 			// are used.
-			ðõä.ãúä obj = this.îéøøìõîäðé.Find((ðõä.ãúä o) => o.îòõóçëéðö == userId && o.þêðíñ == objectId && o != null);
-			if (üìöóæêüà.æö() && obj != null && flags.Length == 4)
+			ðõä.ãúä obj = this.aircrafts.Find((ðõä.ãúä o) => o.îòõóçëéðö == userId && o.þêðíñ == objectId && o != null);
+			if (D3DLink.IsNA4() && obj != null && flags.Length == 4)
 			{
 				if (obj.úäöñôãäå)
 				{
-					obj.ááåðéîâéæõ = this.main.úèóûõîáçúéê + 10.0;
+					obj.ááåðéîâéæõ = this.main.CurrentTime + 10.0;
 				}
 				// Effects for the aircraft being flown are applied to the user's own aircraft,
 				// because that is the one in the simulator.
@@ -470,7 +470,7 @@ namespace JoinFS
 					if (obj is ðõä.éùáàöåÿõ && obj != this.userAircraft)
 					{
 						ðõä.éùáàöåÿõ aircraft = obj as ðõä.éùáàöåÿõ;
-						if (åáþäôåèà.ReadInt32("ElevationCorrection", 1) == 1 && this.userAircraft != null)
+						if (Settings.ReadInt32("ElevationCorrection", 1) == 1 && this.userAircraft != null)
 						{
 							if (aircraft.îëèéôâÿçúøô.èáåüïð != 0)
 							{
@@ -502,36 +502,36 @@ namespace JoinFS
 							aircraft.èëóóûéîïþúå.ôãëóíøúì = aircraft.õúääçãøçêïû.ôãëóíøúì - aircraft.ÿòòãåôôÿîô.ìçäåþú;
 						}
 					}
-					üìöóæêüà.íåæäáàõùðòåö current;
-					current.âééÿûñüïû = obj.õúääçãøçêïû.âééÿûñüïû;
-					current.òôñïïûíã = obj.õúääçãøçêïû.òôñïïûíã;
-					current.ôãëóíøúì = obj.õúääçãøçêïû.ôãëóíøúì;
-					current.ãèùåñ = obj.õúääçãøçêïû.ãèùåñ;
-					current.ëðççøøã = obj.õúääçãøçêïû.ëðççøøã;
-					current.ùùåú = obj.õúääçãøçêïû.ùùåú;
-					üìöóæêüà.íåæäáàõùðòåö target;
-					target.âééÿûñüïû = obj.èëóóûéîïþúå.âééÿûñüïû;
-					target.òôñïïûíã = obj.èëóóûéîïþúå.òôñïïûíã;
-					target.ôãëóíøúì = obj.èëóóûéîïþúå.ôãëóíøúì;
-					target.ãèùåñ = obj.èëóóûéîïþúå.ãèùåñ;
-					target.ëðççøøã = obj.èëóóûéîïþúå.ëðççøøã;
-					target.ùùåú = obj.èëóóûéîïþúå.ùùåú;
-					üìöóæêüà.ñîøâüèõðüøùè motion;
+					D3DLink.PositionData current;
+					current.longitude = obj.õúääçãøçêïû.âééÿûñüïû;
+					current.latitude = obj.õúääçãøçêïû.òôñïïûíã;
+					current.altitude = obj.õúääçãøçêïû.ôãëóíøúì;
+					current.pitch = obj.õúääçãøçêïû.ãèùåñ;
+					current.heading = obj.õúääçãøçêïû.ëðççøøã;
+					current.bank = obj.õúääçãøçêïû.ùùåú;
+					D3DLink.PositionData target;
+					target.longitude = obj.èëóóûéîïþúå.âééÿûñüïû;
+					target.latitude = obj.èëóóûéîïþúå.òôñïïûíã;
+					target.altitude = obj.èëóóûéîïþúå.ôãëóíøúì;
+					target.pitch = obj.èëóóûéîïþúå.ãèùåñ;
+					target.heading = obj.èëóóûéîïþúå.ëðççøøã;
+					target.bank = obj.èëóóûéîïþúå.ùùåú;
+					D3DLink.VectorData motion;
 					motion.x = obj.ñùïòæèåçéáü.x;
 					motion.y = obj.ñùïòæèåçéáü.y;
 					motion.z = obj.ñùïòæèåçéáü.z;
-					motion.øâúõçíïå = obj.ñùïòæèåçéáü.øâúõçíïå;
-					motion.ðõïëíöèò = obj.ñùïòæèåçéáü.ðõïëíöèò;
-					motion.çüùðüñëî = obj.ñùïòæèåçéáü.çüùðüñëî;
-					motion.äôàìùñöÿñõàõâ = obj.ñùïòæèåçéáü.äôàìùñöÿñõàõâ;
-					motion.öíøöíþùõôäñéÿ = obj.ñùïòæèåçéáü.öíøöíþùõôäñéÿ;
-					motion.øêäðõèÿääåêàè = obj.ñùïòæèåçéáü.øêäðõèÿääåêàè;
-					üìöóæêüà.æøþàòòñëðú result = üìöóæêüà.USAV(this.main.úèóûõîáçúéê, obj.ÿâìôáóå, obj.îîíäâéòõõùê, obj.ðáçéõøúöñÿöû, obj.ñìõíìâàæéå, current, target, motion, obj.ùñîñÿøëâ);
+					motion.x2 = obj.ñùïòæèåçéáü.øâúõçíïå;
+					motion.y2 = obj.ñùïòæèåçéáü.ðõïëíöèò;
+					motion.z2 = obj.ñùïòæèåçéáü.çüùðüñëî;
+					motion.x3 = obj.ñùïòæèåçéáü.äôàìùñöÿñõàõâ;
+					motion.y3 = obj.ñùïòæèåçéáü.öíøöíþùõôäñéÿ;
+					motion.z3 = obj.ñùïòæèåçéáü.øêäðõèÿääåêàè;
+					D3DLink.AircraftVariables result = D3DLink.USAV(this.main.CurrentTime, obj.ÿâìôáóå, obj.îîíäâéòõõùê, obj.ðáçéõøúöñÿöû, obj.ñìõíìâàæéå, current, target, motion, obj.ùñîñÿøëâ);
 					// Result 2 sets the position directly and then sends the raw velocities. Any
 					// other result sends velocities from the smoothing step. Result 1 also sets
 					// the attitude, and it is stored locally so later smoothing begins from the
 					// orientation that was sent.
-					if (result.r == 2)
+					if (result.reverser == 2)
 					{
 						this.UpdateObject(obj, obj.èëóóûéîïþúå);
 						ðõä.çöèóóèöäêÿçüàù velocityData;
@@ -551,40 +551,40 @@ namespace JoinFS
 						// Velocities are rotated by the resulting bank, pitch and heading before
 						// they are sent, in the same way as in the overload that takes a position
 						// and a velocity.
-						þàâôåã linear = new þàâôåã(result.õð, result.êç, result.óí).øäñäõøôëå(result.b, result.p, result.h);
-						þàâôåã angular = new þàâôåã(result.öï, result.èô, result.þî).øäñäõøôëå(result.b, result.p, result.h);
+						þàâôåã linear = new þàâôåã(result.extra_degree_of_freedom, result.extra_degree_of_freedom2, result.extra_degree_of_freedom3).øäñäõøôëå(result.bank, result.pitch, result.heading);
+						þàâôåã angular = new þàâôåã(result.nose_wheel, result.flaps, result.brakes).øäñäõøôëå(result.bank, result.pitch, result.heading);
 						ðõä.çöèóóèöäêÿçüàù velocity;
 						velocity.ôíìôöçìôê = linear.x;
 						velocity.áôçùæþãôã = linear.y;
 						velocity.æðþâäâìäô = linear.z;
-						velocity.æþöäùêÿûãõôåòøúü = result.øüì;
-						velocity.èàÿõèéåêûùôæèìåñ = result.ðøó;
-						velocity.îéúùæøóâêôéêüìëñ = result.ñâè;
+						velocity.æþöäùêÿûãõôåòøúü = result.elevator;
+						velocity.èàÿõèéåêûùôæèìåñ = result.rudder;
+						velocity.îéúùæøóâêôéêüìëñ = result.aileron;
 						velocity.äôàìùñöÿñõàõâ = angular.x;
 						velocity.öíøöíþùõôäñéÿ = angular.y;
 						velocity.øêäðõèÿääåêàè = angular.z;
 						this.simconnect.SetDataOnSimObject(ðõä.üâðòáäÿóøðï.íäþùåèîëäïûíáëï, obj.þÿôôø, SIMCONNECT_DATA_SET_FLAG.DEFAULT, velocity);
-						if (result.r == 1)
+						if (result.reverser == 1)
 						{
 							ðõä.îçèðîóåûìçû attitude;
-							attitude.ãèùåñ = result.p;
-							attitude.ëðççøøã = result.h;
-							attitude.ùùåú = result.b;
+							attitude.ãèùåñ = result.pitch;
+							attitude.ëðççøøã = result.heading;
+							attitude.ùùåú = result.bank;
 							this.simconnect.SetDataOnSimObject(ðõä.üâðòáäÿóøðï.ìàðÿàòùêùêôá, obj.þÿôôø, SIMCONNECT_DATA_SET_FLAG.DEFAULT, attitude);
-							obj.õúääçãøçêïû.ãèùåñ = result.p;
-							obj.õúääçãøçêïû.ëðççøøã = result.h;
-							obj.õúääçãøçêïû.ùùåú = result.b;
+							obj.õúääçãøçêïû.ãèùåñ = result.pitch;
+							obj.õúääçãøçêïû.ëðççøøã = result.heading;
+							obj.õúääçãøçêïû.ùùåú = result.bank;
 						}
 					}
 				}
 			}
 			catch (COMException ex)
 			{
-				this.main.çïàçëæèôññâàøáå(ex);
+				this.main.SimComException(ex);
 			}
 			catch (Exception ex2)
 			{
-				this.main.êøáöåÿóóåôõã(ex2.Message);
+				this.main.LogLine(ex2.Message);
 			}
 		}
 
@@ -667,7 +667,7 @@ namespace JoinFS
 
 		public int version;
 
-		private þæÿçëðîô main;
+		private MainForm main;
 
 		private int requestId;
 	}

@@ -9,14 +9,14 @@ namespace JoinFS
     public class Log
     {
 		private const string Filename = "log.dat";
-		private JoinFS thisJoinFS;
+		private MainForm thisJoinFS;
 
 		private stLog Blacklist = new stLog();
 		private stLog _WhiteList = new stLog();
 		private stLogStrings _BannedCallsigns = new stLogStrings();
 		private stLogStrings _RequestedCallsigns = new stLogStrings();
 
-        public Log(JoinFS joinfs)
+        public Log(MainForm joinfs)
         {
 			this.thisJoinFS = joinfs;
 		}
@@ -29,16 +29,16 @@ namespace JoinFS
         {
 			lock(thisJoinFS)
 			{
-				Guid guid = thisJoinFS.mNet.GetNodeGuid(id);
+				Guid guid = thisJoinFS.network.GetNodeGuid(id);
 				// An empty Guid is never stored, and neither is a duplicate, because
 				// Dictionary.Add throws on an existing key.
 				if (!guid.Equals(Guid.Empty) && !log.Guid.ContainsKey(guid))
 					log.Guid.Add(guid, false);
 
-				if (thisJoinFS.mNet.localNode.bLogIP)
+				if (thisJoinFS.network.core.bLogIP)
 				{
 					IPEndPoint ep;
-					if (thisJoinFS.mNet.localNode.GetIP(id, out ep) && !log.IP.ContainsKey(ep.Address))
+					if (thisJoinFS.network.core.GetAddress(id, out ep) && !log.IP.ContainsKey(ep.Address))
 						log.IP.Add(ep.Address, false);
 				}
 			}
@@ -59,15 +59,15 @@ namespace JoinFS
         {
 			lock(thisJoinFS)
 			{
-				Guid guid = thisJoinFS.mNet.GetNodeGuid(id);
+				Guid guid = thisJoinFS.network.GetNodeGuid(id);
 				// An empty Guid is never added, so asking to remove one normally finds nothing.
 				if (log.Guid.ContainsKey(guid))
 					log.Guid.Remove(guid);
 
-				if (thisJoinFS.mNet.localNode.bLogIP)
+				if (thisJoinFS.network.core.bLogIP)
 				{
 					IPEndPoint ep;
-					if (thisJoinFS.mNet.localNode.GetIP(id, out ep) && log.IP.ContainsKey(ep.Address))
+					if (thisJoinFS.network.core.GetAddress(id, out ep) && log.IP.ContainsKey(ep.Address))
 						log.IP.Remove(ep.Address);
 				}
 			}
@@ -90,12 +90,12 @@ namespace JoinFS
         {
 			lock(thisJoinFS)
 			{
-				if (log.Guid.ContainsKey(thisJoinFS.mNet.GetNodeGuid(id)))
+				if (log.Guid.ContainsKey(thisJoinFS.network.GetNodeGuid(id)))
 					return true;
-				if (thisJoinFS.mNet.localNode.bLogIP)
+				if (thisJoinFS.network.core.bLogIP)
 				{
 					IPEndPoint ep;
-					if (thisJoinFS.mNet.localNode.GetIP(id, out ep) && log.IP.ContainsKey(ep.Address))
+					if (thisJoinFS.network.core.GetAddress(id, out ep) && log.IP.ContainsKey(ep.Address))
 						return true;
 				}
 			}
@@ -112,15 +112,15 @@ namespace JoinFS
         }
 
         /// <summary>
-        /// The user window is closed after the entry is added, so a banned node's window does not
-        /// stay open; the change is then saved.
+        /// The users window (when open) is refreshed after the entry is added, so a banned node does
+        /// not stay listed as before; the change is then saved.
         /// </summary>
         public void BlacklistAdd(ushort id)
 		{
 			_Add(Blacklist, id);
 			lock(thisJoinFS)
 			{
-				thisJoinFS.pilotsTab.CloseUserWindow(id);
+				thisJoinFS.usersForm?.UpdateList();
 			}
 			Save();
 		}
@@ -192,7 +192,7 @@ namespace JoinFS
 			_BannedCallsigns.Add(callsign);
 			lock(thisJoinFS)
 			{
-				thisJoinFS.pilotsTab.CloseUserWindow(callsign);
+				thisJoinFS.usersForm?.UpdateList();
 			}
 			Save();
 		}
@@ -230,7 +230,7 @@ namespace JoinFS
 			BinaryReader file;
 			try
 			{
-				if (File.Exists(thisJoinFS.appFolder + @"\" + Filename))
+				if (File.Exists(thisJoinFS.storageFolder + @"\" + Filename))
 				{
 					Blacklist.Clear();
 					_WhiteList.Clear();
@@ -239,7 +239,7 @@ namespace JoinFS
 
 					// Lists are cleared only when the file exists, so a missing file keeps the
 					// current contents; a read failure after the clear leaves them partly filled.
-					file = new BinaryReader(File.Open(thisJoinFS.appFolder + @"\" + Filename, FileMode.Open));
+					file = new BinaryReader(File.Open(thisJoinFS.storageFolder + @"\" + Filename, FileMode.Open));
 					Blacklist.Read(file);
 					_WhiteList.Read(file);
 					// PeekChar returning -1 means the stream is at its end, so a file holding only
@@ -253,7 +253,7 @@ namespace JoinFS
 			}
 			catch (Exception x)
 			{
-				thisJoinFS.ErrorBox(x.Message);
+				thisJoinFS.MessageBoxAlert(x.Message, "JoinFS: Log");
 			}
 		}
 
@@ -265,7 +265,7 @@ namespace JoinFS
 				// File.Create truncates the old file, so every save rewrites all four lists in the
 				// same order Load reads them: blacklist, whitelist, banned callsigns, requested
 				// callsigns.
-				file = new BinaryWriter(File.Create(thisJoinFS.appFolder + @"\" + Filename));
+				file = new BinaryWriter(File.Create(thisJoinFS.storageFolder + @"\" + Filename));
 				if (file != null)
 				{
 					Blacklist.Write(file);
@@ -277,7 +277,7 @@ namespace JoinFS
 			}
 			catch (Exception x)
 			{
-				thisJoinFS.ErrorBox(x.Message);
+				thisJoinFS.MessageBoxAlert(x.Message, "JoinFS: Log");
 			}
 		}
 

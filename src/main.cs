@@ -21,21 +21,21 @@ namespace JoinFS
 					? aircraft.ïõèëõøáà
 					: null;
 
-				if ((ÿéêôéêòîúüõä != null) && ÿéêôéêòîúüõä.ôöòéùøãü && (target != null))
+				if ((userAircraft != null) && userAircraft.ôöòéùøãü && (target != null))
 				{
 					// This flag is stored so that òöáûùâþøöàïôá can put it back once the takeover
 					// ends.
-					àñâãàþáðñæôâùú = ÿéêôéêòîúüõä.åíîûîëâþú;
-					ÿéêôéêòîúüõä.åíîûîëâþú = false;
-					ÿéêôéêòîúüõä.éáòììôîéóôÿàíåóüìüþ = true;
-					ÿéêôéêòîúüõä.äìéëëîôåþàõôõäöþçàíçìÿ = true;
-					ÿéêôéêòîúüõä.øêïàìæèìüãïðòîüð = true;
+					àñâãàþáðñæôâùú = userAircraft.åíîûîëâþú;
+					userAircraft.åíîûîëâþú = false;
+					userAircraft.éáòììôîéóôÿàíåóüìüþ = true;
+					userAircraft.äìéëëîôåþàõôõäöþçàíçìÿ = true;
+					userAircraft.øêïàìæèìüãïðòîüð = true;
 
-					ñøãâæîöáæðè(ÿéêôéêòîúüõä);
+					ñøãâæîöáæðè(userAircraft);
 
 					// save position
-					èåì pos = ÿéêôéêòîúüõä.õúääçãøçêïû;
-					ìâü spd = ÿéêôéêòîúüõä.ñùïòæèåçéáü;
+					èåì pos = userAircraft.õúääçãøçêïû;
+					ìâü spd = userAircraft.ñùïòæèåçéáü;
 					savedPosition.âééÿûñüïû = pos.âééÿûñüïû;
 					savedPosition.òôñïïûíã = pos.òôñïïûíã;
 					savedPosition.ôãëóíøúì = pos.ôãëóíøúì;
@@ -47,35 +47,35 @@ namespace JoinFS
 					// attitude.
 					þàâôåã v = new þàâôåã(spd.x, spd.y, spd.z).øäñäõøôëå(pos.ùùåú, pos.ãèùåñ, pos.ëðççøøã);
 					þàâôåã a = new þàâôåã(spd.äôàìùñöÿñõàõâ, spd.öíøöíþùõôäñéÿ, spd.øêäðõèÿääåêàè).øäñäõøôëå(pos.ùùåú, pos.ãèùåñ, pos.ëðççøøã);
-					æñåáðîÿòôàãìï.ôíìôöçìôê = v.x;
-					æñåáðîÿòôàãìï.áôçùæþãôã = v.y;
-					æñåáðîÿòôàãìï.æðþâäâìäô = v.z;
-					æñåáðîÿòôàãìï.æþöäùêÿûãõôåòøúü = spd.øâúõçíïå;
-					æñåáðîÿòôàãìï.èàÿõèéåêûùôæèìåñ = spd.ðõïëíöèò;
-					æñåáðîÿòôàãìï.îéúùæøóâêôéêüìëñ = spd.çüùðüñëî;
-					æñåáðîÿòôàãìï.äôàìùñöÿñõàõâ = a.x;
-					æñåáðîÿòôàãìï.öíøöíþùõôäñéÿ = a.y;
-					æñåáðîÿòôàãìï.øêäðõèÿääåêàè = a.z;
-					savedAircraftState = ÿéêôéêòîúüõä.ÿòòãåôôÿîô;
-					îèèûüèùòáüòÿçîéíûä = ÿéêôéêòîúüõä.åèìðíìöïîà;
-					savedAircraftFuel = ÿéêôéêòîúüõä.localFuel;
-					savedAircraftPayload = ÿéêôéêòîúüõä.localPayload;
+					savedAircraft.ôíìôöçìôê = v.x;
+					savedAircraft.áôçùæþãôã = v.y;
+					savedAircraft.æðþâäâìäô = v.z;
+					savedAircraft.æþöäùêÿûãõôåòøúü = spd.øâúõçíïå;
+					savedAircraft.èàÿõèéåêûùôæèìåñ = spd.ðõïëíöèò;
+					savedAircraft.îéúùæøóâêôéêüìëñ = spd.çüùðüñëî;
+					savedAircraft.äôàìùñöÿñõàõâ = a.x;
+					savedAircraft.öíøöíþùõôäñéÿ = a.y;
+					savedAircraft.øêäðõèÿääåêàè = a.z;
+					savedAircraftState = userAircraft.ÿòòãåôôÿîô;
+					savedCameraState = userAircraft.åèìðíìöïîà;
+					savedAircraftFuel = userAircraft.localFuel;
+					savedAircraftPayload = userAircraft.localPayload;
 
 					// The target's motion, state, fuel and payload are copied onto the user
 					// aircraft before its position is set. This follows the rule given below.
-					àîôãòöóòøàñå(ÿéêôéêòîúüõä, target, aircraft.ñùïòæèåçéáü);
-					ñàéæüôãççìûèëå(ÿéêôéêòîúüõä.îòõóçëéðö, ÿéêôéêòîúüõä.þêðíñ, ref aircraft.îëèéôâÿçúøô, new éôåèéõõññòììáçóôÿï(ref aircraft.îëèéôâÿçúøô),
+					UpdateObject(userAircraft, target, aircraft.ñùïòæèåçéáü);
+					ñàéæüôãççìûèëå(userAircraft.îòõóçëéðö, userAircraft.þêðíñ, ref aircraft.îëèéôâÿçúøô, new éôåèéõõññòììáçóôÿï(ref aircraft.îëèéôâÿçúøô),
 						true, true, true);
-					àîôãòöóòøàñå(ÿéêôéêòîúüõä.îòõóçëéðö, ÿéêôéêòîúüõä.þêðíñ, ref aircraft.åèìðíìöïîà);
-					ñàéæüôãççìûèëå(ÿéêôéêòîúüõä.îòõóçëéðö, ÿéêôéêòîúüõä.þêðíñ, ref aircraft.localFuel, true);
-					ñàéæüôãççìûèëå(ÿéêôéêòîúüõä.îòõóçëéðö, ÿéêôéêòîúüõä.þêðíñ, ref aircraft.localPayload, true);
-					ÿéêôéêòîúüõä.îîíäâéòõõùê = aircraft.îîíäâéòõõùê;
+					UpdateObject(userAircraft.îòõóçëéðö, userAircraft.þêðíñ, ref aircraft.åèìðíìöïîà);
+					ñàéæüôãççìûèëå(userAircraft.îòõóçëéðö, userAircraft.þêðíñ, ref aircraft.localFuel, true);
+					ñàéæüôãççìûèëå(userAircraft.îòõóçëéðö, userAircraft.þêðíñ, ref aircraft.localPayload, true);
+					userAircraft.îîíäâéòõõùê = aircraft.îîíäâéòõõùê;
 
-					ÿéêôéêòîúüõä.ðáçéõøúöñÿöû = aircraft.ðáçéõøúöñÿöû;
-					ÿéêôéêòîúüõä.ñìõíìâàæéå = aircraft.ñìõíìâàæéå;
+					userAircraft.ðáçéõøúöñÿöû = aircraft.ðáçéõøúöñÿöû;
+					userAircraft.ñìõíìâàæéå = aircraft.ñìõíìâàæéå;
 
 					// position must be last
-					pos = ÿéêôéêòîúüõä.èëóóûéîïþúå;
+					pos = userAircraft.èëóóûéîïþúå;
 					pos.òôñïïûíã = target.òôñïïûíã;
 					pos.âééÿûñüïû = target.âééÿûñüïû;
 					pos.ôãëóíøúì = target.ôãëóíøúì;
@@ -85,12 +85,12 @@ namespace JoinFS
 
 					// A non-null value here marks a takeover as active. òöáûùâþøöàïôá does nothing
 					// while this is null.
-					äùáðñíõðúðøëæåþ = aircraft;
+					flyingAircraft = aircraft;
 
-					îòõççåçñìòåâÿùøäîúë(aircraft);
-					if (ëþæôâÿñïôéë(aircraft) && òæõéáíûä.ìÿèòøøè.ñöóóóêúúë.ðéâóîþñîü)
+					RemoveObject(aircraft);
+					if (IsBroadcast(aircraft) && main.network.core.IsConnected)
 					{
-						òæõéáíûä.ìÿèòøøè.óäùþúêïáìêñïøçïòïêüûðøò(aircraft.þÿôôø);
+						main.network.SendRemoveObject(aircraft.þÿôôø);
 					}
 
 					return true;
@@ -101,31 +101,31 @@ namespace JoinFS
 
 		public void òöáûùâþøöàïôá()
 		{
-			if (äùáðñíõðúðøëæåþ != null)
+			if (flyingAircraft != null)
 			{
-				if (ÿéêôéêòîúüõä != null)
+				if (userAircraft != null)
 				{
-					ñøãâæîöáæðè(ÿéêôéêòîúüõä);
-					àîôãòöóòøàñå(ÿéêôéêòîúüõä, ref savedPosition);
-					àîôãòöóòøàñå(ÿéêôéêòîúüõä, ref æñåáðîÿòôàãìï);
-					ñàéæüôãççìûèëå(ÿéêôéêòîúüõä.îòõóçëéðö, ÿéêôéêòîúüõä.þêðíñ, ref savedAircraftState, new éôåèéõõññòììáçóôÿï(ref savedAircraftState),
+					ñøãâæîöáæðè(userAircraft);
+					UpdateObject(userAircraft, ref savedPosition);
+					UpdateObject(userAircraft, ref savedAircraft);
+					ñàéæüôãççìûèëå(userAircraft.îòõóçëéðö, userAircraft.þêðíñ, ref savedAircraftState, new éôåèéõõññòììáçóôÿï(ref savedAircraftState),
 						true, true, true);
-					àîôãòöóòøàñå(ÿéêôéêòîúüõä.îòõóçëéðö, ÿéêôéêòîúüõä.þêðíñ, ref îèèûüèùòáüòÿçîéíûä);
-					ñàéæüôãççìûèëå(ÿéêôéêòîúüõä.îòõóçëéðö, ÿéêôéêòîúüõä.þêðíñ, ref savedAircraftFuel, true);
-					ñàéæüôãççìûèëå(ÿéêôéêòîúüõä.îòõóçëéðö, ÿéêôéêòîúüõä.þêðíñ, ref savedAircraftPayload, true);
+					UpdateObject(userAircraft.îòõóçëéðö, userAircraft.þêðíñ, ref savedCameraState);
+					ñàéæüôãççìûèëå(userAircraft.îòõóçëéðö, userAircraft.þêðíñ, ref savedAircraftFuel, true);
+					ñàéæüôãççìûèëå(userAircraft.îòõóçëéðö, userAircraft.þêðíñ, ref savedAircraftPayload, true);
 
 					// This puts back the value that was saved when the takeover started.
-					ÿéêôéêòîúüõä.åíîûîëâþú = àñâãàþáðñæôâùú;
-					ÿéêôéêòîúüõä.éáòììôîéóôÿàíåóüìüþ = false;
-					ÿéêôéêòîúüõä.äìéëëîôåþàõôõäöþçàíçìÿ = false;
-					ÿéêôéêòîúüõä.øêïàìæèìüãïðòîüð = false;
+					userAircraft.åíîûîëâþú = àñâãàþáðñæôâùú;
+					userAircraft.éáòììôîéóôÿàíåóüìüþ = false;
+					userAircraft.äìéëëîôåþàõôõäöþçàíçìÿ = false;
+					userAircraft.øêïàìæèìüãïðòîüð = false;
 				}
 
-				éùáàöåÿõ aircraft = äùáðñíõðúðøëæåþ;
+				éùáàöåÿõ aircraft = flyingAircraft;
 				// The marker is cleared before the callee runs, so that code already sees no
 				// takeover active.
-				äùáðñíõðúðøëæåþ = null;
-				ðåæûüäêàüàçúöåóìÿûðî(aircraft);
+				flyingAircraft = null;
+				ResetObject(aircraft);
 			}
 		}
 
@@ -133,7 +133,7 @@ namespace JoinFS
 		{
 			// Only objects of type éùáàöåÿõ with ùâöþ set can match. An unknown id is ignored
 			// silently.
-			éùáàöåÿõ aircraft = îéøøìõîäðé.Find(o => (o.îòõóçëéðö == id) && (o is éùáàöåÿõ) && ((o as éùáàöåÿõ).ùâöþ)) as éùáàöåÿõ;
+			éùáàöåÿõ aircraft = aircrafts.Find(o => (o.îòõóçëéðö == id) && (o is éùáàöåÿõ) && ((o as éùáàöåÿõ).ùâöþ)) as éùáàöåÿõ;
 			if (aircraft != null)
 			{
 				aircraft.üúãêïâäîîóãè = value;
@@ -148,7 +148,7 @@ namespace JoinFS
 		{
 			if (simconnect != null)
 			{
-				éùáàöåÿõ aircraft = îéøøìõîäðé.Find(o => (o.îòõóçëéðö == id) && (o is éùáàöåÿõ) && ((o as éùáàöåÿõ).ùâöþ)) as éùáàöåÿõ;
+				éùáàöåÿõ aircraft = aircrafts.Find(o => (o.îòõóçëéðö == id) && (o is éùáàöåÿõ) && ((o as éùáàöåÿõ).ùâöþ)) as éùáàöåÿõ;
 				if (aircraft != null)
 				{
 					simconnect.TransmitClientEvent
@@ -166,10 +166,10 @@ namespace JoinFS
 		public void àèäìôüîëòïöàãÿîøèí(éùáàöåÿõ aircraft)
 		{
 			// A null value clears the selection and leaves the simulator weather unchanged.
-			âçðãåãòîúôîëãóë = aircraft;
-			if (âçðãåãòîúôîëãóë != null)
+			trackedAircraft = aircraft;
+			if (trackedAircraft != null)
 			{
-				íëöëàéøõëøôîðìûùìïòìö(âçðãåãòîúôîëãóë.ûõóëÿ);
+				íëöëàéøõëøôîðìûùìïòìö(trackedAircraft.ûõóëÿ);
 			}
 		}
 
@@ -183,21 +183,21 @@ namespace JoinFS
 					// that one observation applies everywhere.
 					simconnect.WeatherSetModeGlobal();
 					simconnect.WeatherSetObservation(0, @"GLOB " + metar);
-					òæõéáíûä.êøáöåÿóóåôõã("METAR Update: " + metar);
+					main.LogLine("METAR Update: " + metar);
 				}
 			}
-			catch (COMException exc) { òæõéáíûä.çïàçëæèôññâàøáå(exc); }
-			catch (Exception exc) { òæõéáíûä.êøáöåÿóóåôõã(exc.Message); }
+			catch (COMException exc) { main.SimComException(exc); }
+			catch (Exception exc) { main.LogLine(exc.Message); }
 		}
 
 		public void íëöëàéøõëøôîðìûùìïòìö(ushort id, string metar)
 		{
 			// Every matching aircraft stores the report. Only the selected aircraft also pushes it
 			// to the simulator.
-			System.Collections.Generic.List<ãúä> list = îéøøìõîäðé.FindAll(o => (o.îòõóçëéðö == id) && (o is éùáàöåÿõ));
+			System.Collections.Generic.List<ãúä> list = aircrafts.FindAll(o => (o.îòõóçëéðö == id) && (o is éùáàöåÿõ));
 			foreach (ãúä item in list)
 			{
-				if (item == âçðãåãòîúôîëãóë)
+				if (item == trackedAircraft)
 				{
 					íëöëàéøõëøôîðìûùìïòìö(metar);
 				}
@@ -217,8 +217,8 @@ namespace JoinFS
 					simconnect.RequestDataOnSimObjectType(æããùñõåî.àæäùðóååõóç, üâðòáäÿóøðï.íêóôîæõüðâïôóíë, 200000, SIMCONNECT_SIMOBJECT_TYPE.ALL);
 				}
 			}
-			catch (COMException exc) { òæõéáíûä.çïàçëæèôññâàøáå(exc); }
-			catch (Exception exc) { òæõéáíûä.êøáöåÿóóåôõã(exc.Message); }
+			catch (COMException exc) { main.SimComException(exc); }
+			catch (Exception exc) { main.LogLine(exc.Message); }
 		}
 
 		// [Request Data] //
@@ -229,7 +229,7 @@ namespace JoinFS
 			{
 				if (simconnect != null)
 				{
-					foreach (ãúä v in îéøøìõîäðé)
+					foreach (ãúä v in aircrafts)
 					{
 						if (v.òêùåóàì)
 						{
@@ -244,7 +244,7 @@ namespace JoinFS
 									simconnect.RequestDataOnSimObject(æããùñõåî.ìäïÿíÿãùïèåÿãíø, üâðòáäÿóøðï.ìäïÿíÿãùïèåÿãíø, v.þÿôôø, SIMCONNECT_PERIOD.ONCE, SIMCONNECT_DATA_REQUEST_FLAG.DEFAULT, 0, 0, 1);
 								}
 							}
-							else if ((v.owner == ãúä.Owner.éæöãèöúôèþà) || (ëþæôâÿñïôéë(v)) || ((òæõéáíûä.øÿëúààþà.åþêÿüìöûæ) && (v.íûóèëÿ)))
+							else if ((v.owner == ãúä.Owner.éæöãèöúôèþà) || (IsBroadcast(v)) || ((main.recorder.recording) && (v.íûóèëÿ)))
 							{
 								if (v is éùáàöåÿõ)
 								{
@@ -266,21 +266,21 @@ namespace JoinFS
 					ðòúõçâöéùõòóøçþìùþúâ++;
 				}
 			}
-			catch (COMException exc) { òæõéáíûä.çïàçëæèôññâàøáå(exc); }
-			catch (Exception exc) { òæõéáíûä.êøáöåÿóóåôõã(exc.Message); }
+			catch (COMException exc) { main.SimComException(exc); }
+			catch (Exception exc) { main.LogLine(exc.Message); }
 		}
 
 		void æåðêêéüþèùùã()
 		{
 			try
 			{
-				if ((üìöóæêüà.àä()) && (simconnect != null))
+				if ((D3DLink.IsNA3()) && (simconnect != null))
 				{
-					foreach (ãúä v in îéøøìõîäðé)
+					foreach (ãúä v in aircrafts)
 					{
 						if ((v is éùáàöåÿõ) && (v.òêùåóàì))
 						{
-							if ((ëþæôâÿñïôéë(v)) || ((òæõéáíûä.øÿëúààþà.åþêÿüìöûæ) && (v.íûóèëÿ)) || (v.owner == ãúä.Owner.éæöãèöúôèþà))
+							if ((IsBroadcast(v)) || ((main.recorder.recording) && (v.íûóèëÿ)) || (v.owner == ãúä.Owner.éæöãèöúôèþà))
 							{
 								// Objects of type ôèëüÿ get one extra request, in addition to the
 								// one every qualifying aircraft gets below.
@@ -295,21 +295,21 @@ namespace JoinFS
 					}
 				}
 			}
-			catch (COMException exc) { òæõéáíûä.çïàçëæèôññâàøáå(exc); }
-			catch (Exception exc) { òæõéáíûä.êøáöåÿóóåôõã(exc.Message); }
+			catch (COMException exc) { main.SimComException(exc); }
+			catch (Exception exc) { main.LogLine(exc.Message); }
 		}
 
 		void äåìúëøüíáóëô() // ScanMovement
 		{
 			try
 			{
-				if ((üìöóæêüà.àä()) && (simconnect != null))
+				if ((D3DLink.IsNA3()) && (simconnect != null))
 				{
-					foreach (ãúä v in îéøøìõîäðé)
+					foreach (ãúä v in aircrafts)
 					{
 						if (v.òêùåóàì)
 						{
-							if ((ëþæôâÿñïôéë(v)) || ((òæõéáíûä.øÿëúààþà.åþêÿüìöûæ) && (v.íûóèëÿ)) || (v.owner == ãúä.Owner.éæöãèöúôèþà))
+							if ((IsBroadcast(v)) || ((main.recorder.recording) && (v.íûóèëÿ)) || (v.owner == ãúä.Owner.éæöãèöúôèþà))
 							{
 								// Larger values of øïúéøåøéÿù pick a different request constant.
 								// The bands are above 50, 5 to 50, 2 to 4, and exactly 1. A value
@@ -335,21 +335,21 @@ namespace JoinFS
 					}
 				}
 			}
-			catch (COMException exc) { òæõéáíûä.çïàçëæèôññâàøáå(exc); }
-			catch (Exception exc) { òæõéáíûä.êøáöåÿóóåôõã(exc.Message); }
+			catch (COMException exc) { main.SimComException(exc); }
+			catch (Exception exc) { main.LogLine(exc.Message); }
 		}
 
 		void áîëéäôâèôíþ()
 		{
 			try
 			{
-				if ((üìöóæêüà.àä()) && (simconnect != null))
+				if ((D3DLink.IsNA3()) && (simconnect != null))
 				{
-					foreach (ãúä v in îéøøìõîäðé)
+					foreach (ãúä v in aircrafts)
 					{
 						if (v.òêùåóàì)
 						{
-							if ((ëþæôâÿñïôéë(v)) || ((òæõéáíûä.øÿëúààþà.åþêÿüìöûæ) && (v.íûóèëÿ)) || (v.owner == ãúä.Owner.éæöãèöúôèþà))
+							if ((IsBroadcast(v)) || ((main.recorder.recording) && (v.íûóèëÿ)) || (v.owner == ãúä.Owner.éæöãèöúôèþà))
 							{
 								simconnect.RequestDataOnSimObject(æããùñõåî.óñíïïñàãùüåèï, üâðòáäÿóøðï.óñíïïñàãùüåèï, v.þÿôôø, SIMCONNECT_PERIOD.ONCE, SIMCONNECT_DATA_REQUEST_FLAG.DEFAULT, 0, 0, 1);
 							}
@@ -357,21 +357,21 @@ namespace JoinFS
 					}
 				}
 			}
-			catch (COMException exc) { òæõéáíûä.çïàçëæèôññâàøáå(exc); }
-			catch (Exception exc) { òæõéáíûä.êøáöåÿóóåôõã(exc.Message); }
+			catch (COMException exc) { main.SimComException(exc); }
+			catch (Exception exc) { main.LogLine(exc.Message); }
 		}
 
 		void øùöáæàûáòõøîáò()
 		{
 			try
 			{
-				if ((üìöóæêüà.àä()) && (simconnect != null))
+				if ((D3DLink.IsNA3()) && (simconnect != null))
 				{
-					foreach (ãúä v in îéøøìõîäðé)
+					foreach (ãúä v in aircrafts)
 					{
 						if (v.òêùåóàì)
 						{
-							if ((ëþæôâÿñïôéë(v)) || ((òæõéáíûä.øÿëúààþà.åþêÿüìöûæ) && (v.íûóèëÿ)) || (v.owner == ãúä.Owner.éæöãèöúôèþà))
+							if ((IsBroadcast(v)) || ((main.recorder.recording) && (v.íûóèëÿ)) || (v.owner == ãúä.Owner.éæöãèöúôèþà))
 							{
 								simconnect.RequestDataOnSimObject(æããùñõåî.ùæìñöîþäâëäåíãñì, üâðòáäÿóøðï.áâøùüõú, v.þÿôôø, SIMCONNECT_PERIOD.ONCE, SIMCONNECT_DATA_REQUEST_FLAG.DEFAULT, 0, 0, 1);
 							}
@@ -379,8 +379,8 @@ namespace JoinFS
 					}
 				}
 			}
-			catch (COMException exc) { òæõéáíûä.çïàçëæèôññâàøáå(exc); }
-			catch (Exception exc) { òæõéáíûä.êøáöåÿóóåôõã(exc.Message); }
+			catch (COMException exc) { main.SimComException(exc); }
+			catch (Exception exc) { main.LogLine(exc.Message); }
 		}
 
 		void éæçøìãêâûøãÿëâ() // ScanInterpolatedWeather
@@ -389,17 +389,17 @@ namespace JoinFS
 			{
 				// The interpolated weather is sampled at the first aircraft owned by ãúä.Owner.öø.
 				// When there is none, no request is made.
-				éùáàöåÿõ mine = îéøøìõîäðé.Find(o => o.owner == ãúä.Owner.öø) as éùáàöåÿõ;
-				if ((mine != null) && (üìöóæêüà.öî()) && (simconnect != null))
+				éùáàöåÿõ mine = aircrafts.Find(o => o.owner == ãúä.Owner.öø) as éùáàöåÿõ;
+				if ((mine != null) && (D3DLink.IsNA5()) && (simconnect != null))
 				{
 					simconnect.WeatherRequestInterpolatedObservation(æããùñõåî.áóñìöåí,
 						(float)(mine.õúääçãøçêïû.òôñïïûíã * 57.29577951308232),
 						(float)(mine.õúääçãøçêïû.âééÿûñüïû * 57.29577951308232),
-						(float)mine.õúääçãøçêïû.ôãëóíøúì * çèèùèáëãîââàüë); // Distance must be in feet
+						(float)mine.õúääçãøçêïû.ôãëóíøúì * FeetPerMetre); // Distance must be in feet
 				}
 			}
-			catch (COMException exc) { òæõéáíûä.çïàçëæèôññâàøáå(exc); }
-			catch (Exception exc) { òæõéáíûä.êøáöåÿóóåôõã(exc.Message); }
+			catch (COMException exc) { main.SimComException(exc); }
+			catch (Exception exc) { main.LogLine(exc.Message); }
 		}
 
 		/// <summary>

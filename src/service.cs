@@ -19,20 +19,20 @@ namespace JoinFS
         {
             // Matching needs both keys and the éùáàöåÿõ type. If several objects match, the first
             // one in the list wins.
-            éùáàöåÿõ simpleObject = (éùáàöåÿõ)îéøøìõîäðé.Find(o => { return o.îòõóçëéðö == îòõóçëéðö && o.þêðíñ == þêðíñ && o is éùáàöåÿõ; });
+            éùáàöåÿõ simpleObject = (éùáàöåÿõ)aircrafts.Find(o => { return o.îòõóçëéðö == îòõóçëéðö && o.þêðíñ == þêðíñ && o is éùáàöåÿõ; });
 
             if (simpleObject != null)
             {
                 // For objects flagged úäöñôãäå, ááåðéîâéæõ is pushed to 10 past the current
-                // òæõéáíûä.úèóûõîáçúéê value on each update.
+                // main.CurrentTime value on each update.
                 if (simpleObject.úäöñôãäå)
                 {
-                    simpleObject.ááåðéîâéæõ = òæõéáíûä.úèóûõîáçúéê + 10;
+                    simpleObject.ááåðéîâéæõ = main.CurrentTime + 10;
                 }
 
-                // Writes go through the result of âþîâúéôùæëíìüõåóáæè, while the return value is
+                // Writes go through the result of GetTarget, while the return value is
                 // the object found in the list.
-                éùáàöåÿõ copiedObject = (éùáàöåÿõ)this.âþîâúéôùæëíìüõåóáæè(simpleObject);
+                éùáàöåÿõ copiedObject = (éùáàöåÿõ)this.GetTarget(simpleObject);
 
                 // Nothing is written without a live SimConnect session or when òêùåóàì is false.
                 if (simconnect != null && copiedObject.òêùåóàì)
@@ -93,11 +93,11 @@ namespace JoinFS
                             // COM failures and other failures are routed to different handlers,
                             // and neither is rethrown. A failed write only skips the rest of that
                             // try block.
-                            òæõéáíûä.çïàçëæèôññâàøáå(ex);
+                            main.SimComException(ex);
                         }
                         catch (Exception e)
                         {
-                            òæõéáíûä.êøáöåÿóóåôõã(e.Message);
+                            main.LogLine(e.Message);
                         }
                         #endregion
 
@@ -105,105 +105,105 @@ namespace JoinFS
                         // Each helper call passes both the object's stored value and the incoming
                         // value, so the helper can decide whether a write is needed. Some values
                         // come from öíçãêáêîê instead of ùþâûþ.
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.îóùðòöï, öíçãêáêîê.îóùðòöï);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.üìæÿìäü, ùþâûþ.üìæÿìäü);
+                        UpdateControl(copiedObject, copiedObject.îóùðòöï, öíçãêáêîê.îóùðòöï);
+                        UpdateControl(copiedObject, copiedObject.üìæÿìäü, ùþâûþ.üìæÿìäü);
                         // õçæøòþúûþá is fed from ëþÿäçïðüíèø, the same source used for ëþÿäçïðüíèø
                         // below.
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.õçæøòþúûþá, ùþâûþ.ëþÿäçïðüíèø);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.õþäïí, ùþâûþ.õþäïí);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ãáèáàãúèøçÿû, ùþâûþ.ãáèáàãúèøçÿû);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.øùôÿèàòö, ùþâûþ.øùôÿèàòö);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.óðâõñþäï, ùþâûþ.óðâõñþäï);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.åöãæþïíé, ùþâûþ.åöãæþïíé);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ñãéôæóèð, ùþâûþ.ñãéôæóèð);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ëþÿäçïðüíèø, ùþâûþ.ëþÿäçïðüíèø);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.òçáñâûþóñïé, ùþâûþ.òçáñâûþóñïé);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ñûéúàõëãäãó, ùþâûþ.ñûéúàõëãäãó);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.úðïëàæêîþåú, ùþâûþ.úðïëàæêîþåú);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.àæèðäúúðêâþîí, ùþâûþ.àæèðäúúðêâþîí);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.çàüþäùöãñþíìö, ùþâûþ.çàüþäùöãñþíìö);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.æâäèåèòôêèôòá, ùþâûþ.æâäèåèòôêèôòá);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.åééñöäÿãöÿüíó, ùþâûþ.åééñöäÿãöÿüíó);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.þèñáõóóáì, ùþâûþ.þèñáõóóáì);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ôëêüîüûòä, ùþâûþ.ôëêüîüûòä);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.öðòìôþáäù, ùþâûþ.öðòìôþáäù);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.üõõéæñþêÿ, ùþâûþ.üõõéæñþêÿ);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.àøõáúâöóó, öíçãêáêîê.àøõáúâöóó);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.íöìôäåçëâ, öíçãêáêîê.íöìôäåçëâ);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ñøåõÿæêüð, öíçãêáêîê.ñøåõÿæêüð);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.êáôêíâìëî, öíçãêáêîê.êáôêíâìëî);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ôðèäüâþï, öíçãêáêîê.ôðèäüâþï);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.òéïøçæôö, öíçãêáêîê.òéïøçæôö);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ëãèæðöõñ, öíçãêáêîê.ëãèæðöõñ);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ûôùðìíòë, öíçãêáêîê.ûôùðìíòë);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.âòãäíþåñêæ, öíçãêáêîê.âòãäíþåñêæ);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.êúòñîèÿïêÿ, öíçãêáêîê.êúòñîèÿïêÿ);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ùúàéíüþåúà, öíçãêáêîê.ùúàéíüþåúà);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.îìòêãþöüðà, öíçãêáêîê.îìòêãþöüðà);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ïöåöû, öíçãêáêîê.ïöåöû);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.úôæóè, öíçãêáêîê.úôæóè);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.æñàëô, öíçãêáêîê.æñàëô);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.åáþàï, öíçãêáêîê.åáþàï);
+                        UpdateControl(copiedObject, copiedObject.õçæøòþúûþá, ùþâûþ.ëþÿäçïðüíèø);
+                        UpdateControl(copiedObject, copiedObject.õþäïí, ùþâûþ.õþäïí);
+                        UpdateControl(copiedObject, copiedObject.ãáèáàãúèøçÿû, ùþâûþ.ãáèáàãúèøçÿû);
+                        UpdateControl(copiedObject, copiedObject.øùôÿèàòö, ùþâûþ.øùôÿèàòö);
+                        UpdateControl(copiedObject, copiedObject.óðâõñþäï, ùþâûþ.óðâõñþäï);
+                        UpdateControl(copiedObject, copiedObject.åöãæþïíé, ùþâûþ.åöãæþïíé);
+                        UpdateControl(copiedObject, copiedObject.ñãéôæóèð, ùþâûþ.ñãéôæóèð);
+                        UpdateControl(copiedObject, copiedObject.ëþÿäçïðüíèø, ùþâûþ.ëþÿäçïðüíèø);
+                        UpdateControl(copiedObject, copiedObject.òçáñâûþóñïé, ùþâûþ.òçáñâûþóñïé);
+                        UpdateControl(copiedObject, copiedObject.ñûéúàõëãäãó, ùþâûþ.ñûéúàõëãäãó);
+                        UpdateControl(copiedObject, copiedObject.úðïëàæêîþåú, ùþâûþ.úðïëàæêîþåú);
+                        UpdateControl(copiedObject, copiedObject.àæèðäúúðêâþîí, ùþâûþ.àæèðäúúðêâþîí);
+                        UpdateControl(copiedObject, copiedObject.çàüþäùöãñþíìö, ùþâûþ.çàüþäùöãñþíìö);
+                        UpdateControl(copiedObject, copiedObject.æâäèåèòôêèôòá, ùþâûþ.æâäèåèòôêèôòá);
+                        UpdateControl(copiedObject, copiedObject.åééñöäÿãöÿüíó, ùþâûþ.åééñöäÿãöÿüíó);
+                        UpdateControl(copiedObject, copiedObject.þèñáõóóáì, ùþâûþ.þèñáõóóáì);
+                        UpdateControl(copiedObject, copiedObject.ôëêüîüûòä, ùþâûþ.ôëêüîüûòä);
+                        UpdateControl(copiedObject, copiedObject.öðòìôþáäù, ùþâûþ.öðòìôþáäù);
+                        UpdateControl(copiedObject, copiedObject.üõõéæñþêÿ, ùþâûþ.üõõéæñþêÿ);
+                        UpdateControl(copiedObject, copiedObject.àøõáúâöóó, öíçãêáêîê.àøõáúâöóó);
+                        UpdateControl(copiedObject, copiedObject.íöìôäåçëâ, öíçãêáêîê.íöìôäåçëâ);
+                        UpdateControl(copiedObject, copiedObject.ñøåõÿæêüð, öíçãêáêîê.ñøåõÿæêüð);
+                        UpdateControl(copiedObject, copiedObject.êáôêíâìëî, öíçãêáêîê.êáôêíâìëî);
+                        UpdateControl(copiedObject, copiedObject.ôðèäüâþï, öíçãêáêîê.ôðèäüâþï);
+                        UpdateControl(copiedObject, copiedObject.òéïøçæôö, öíçãêáêîê.òéïøçæôö);
+                        UpdateControl(copiedObject, copiedObject.ëãèæðöõñ, öíçãêáêîê.ëãèæðöõñ);
+                        UpdateControl(copiedObject, copiedObject.ûôùðìíòë, öíçãêáêîê.ûôùðìíòë);
+                        UpdateControl(copiedObject, copiedObject.âòãäíþåñêæ, öíçãêáêîê.âòãäíþåñêæ);
+                        UpdateControl(copiedObject, copiedObject.êúòñîèÿïêÿ, öíçãêáêîê.êúòñîèÿïêÿ);
+                        UpdateControl(copiedObject, copiedObject.ùúàéíüþåúà, öíçãêáêîê.ùúàéíüþåúà);
+                        UpdateControl(copiedObject, copiedObject.îìòêãþöüðà, öíçãêáêîê.îìòêãþöüðà);
+                        UpdateControl(copiedObject, copiedObject.ïöåöû, öíçãêáêîê.ïöåöû);
+                        UpdateControl(copiedObject, copiedObject.úôæóè, öíçãêáêîê.úôæóè);
+                        UpdateControl(copiedObject, copiedObject.æñàëô, öíçãêáêîê.æñàëô);
+                        UpdateControl(copiedObject, copiedObject.åáþàï, öíçãêáêîê.åáþàï);
                         #endregion
                     }
 
                     if (òææàêõúñð)
                     {
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.èêüô, ùþâûþ.èêüô);
+                        UpdateControl(copiedObject, copiedObject.èêüô, ùþâûþ.èêüô);
                         // Both fields are driven from the single value ÿøòëâ.
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.èÿøûàöÿèì, ùþâûþ.ÿøòëâ);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.äîðúúÿñæí, ùþâûþ.ÿøòëâ);
+                        UpdateControl(copiedObject, copiedObject.èÿøûàöÿèì, ùþâûþ.ÿøòëâ);
+                        UpdateControl(copiedObject, copiedObject.äîðúúÿñæí, ùþâûþ.ÿøòëâ);
                         // ôáüôèñ is a bit field, with each bit from 0x1 to 0x200 driving a
                         // separate field. The value passed is the masked bit, for example 0x40 or
                         // 0, not 1 or 0.
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ôïëîäóæøô, ùþâûþ.ôáüôèñ & 1);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ÿâæúøìûöëàãä, ùþâûþ.ôáüôèñ & 2);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.àìëùÿîñðâîçâà, ùþâûþ.ôáüôèñ & 4);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.çóðáêôêíåñ, ùþâûþ.ôáüôèñ & 8);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ãôçíüêåâôþéé, ùþâûþ.ôáüôèñ & 0x10);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ÿëëãçàîüõîã, ùþâûþ.ôáüôèñ & 0x20);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ðâàìæõûìñéðíæüëëð, ùþâûþ.ôáüôèñ & 0x40);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.øíåàâïöæêõ, ùþâûþ.ôáüôèñ & 0x80);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.öåùñðçÿïíð, ùþâûþ.ôáüôèñ & 0x100);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.éþþûÿåîûõûø, ùþâûþ.ôáüôèñ & 0x200);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.åööâòþ, ùþâûþ.åööâòþ);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.óêéùä, ùþâûþ.óêéùä);
+                        UpdateControl(copiedObject, copiedObject.ôïëîäóæøô, ùþâûþ.ôáüôèñ & 1);
+                        UpdateControl(copiedObject, copiedObject.ÿâæúøìûöëàãä, ùþâûþ.ôáüôèñ & 2);
+                        UpdateControl(copiedObject, copiedObject.àìëùÿîñðâîçâà, ùþâûþ.ôáüôèñ & 4);
+                        UpdateControl(copiedObject, copiedObject.çóðáêôêíåñ, ùþâûþ.ôáüôèñ & 8);
+                        UpdateControl(copiedObject, copiedObject.ãôçíüêåâôþéé, ùþâûþ.ôáüôèñ & 0x10);
+                        UpdateControl(copiedObject, copiedObject.ÿëëãçàîüõîã, ùþâûþ.ôáüôèñ & 0x20);
+                        UpdateControl(copiedObject, copiedObject.ðâàìæõûìñéðíæüëëð, ùþâûþ.ôáüôèñ & 0x40);
+                        UpdateControl(copiedObject, copiedObject.øíåàâïöæêõ, ùþâûþ.ôáüôèñ & 0x80);
+                        UpdateControl(copiedObject, copiedObject.öåùñðçÿïíð, ùþâûþ.ôáüôèñ & 0x100);
+                        UpdateControl(copiedObject, copiedObject.éþþûÿåîûõûø, ùþâûþ.ôáüôèñ & 0x200);
+                        UpdateControl(copiedObject, copiedObject.åööâòþ, ùþâûþ.åööâòþ);
+                        UpdateControl(copiedObject, copiedObject.óêéùä, ùþâûþ.óêéùä);
                     }
 
                     if (úãÿ)
                     {
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ðäþüðé, ùþâûþ.ðäþüðé);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.þãáàûéùë, ùþâûþ.þãáàûéùë);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.õêò, ùþâûþ.õêò);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.åòì, ùþâûþ.åòì);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.æúóù, ùþâûþ.æúóù);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ìâíæ, ùþâûþ.ìâíæ);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.òáïòíãøïðá, ùþâûþ.òáïòíãøïðá);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ëêñäâõäòìá, ùþâûþ.ëêñäâõäòìá);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.þàãðëëèåëö, ùþâûþ.þàãðëëèåëö);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.åéüâóéùéõõ, ùþâûþ.åéüâóéùéõõ);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.õñùàúïöòóø, ùþâûþ.õñùàúïöòóø);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ðàóüäëàøèâ, ùþâûþ.ðàóüäëàøèâ);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.üïæææíõõàðâ, ùþâûþ.üïæææíõõàðâ);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ìüîðüâøâñûä, ùþâûþ.ìüîðüâøâñûä);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.úïïëèïàíÿëò, ùþâûþ.úïïëèïàíÿëò);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ðíùàèþôóæûà, ùþâûþ.ðíùàèþôóæûà);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.õøìôöôëñó, ùþâûþ.õøìôöôëñó);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.åáøôøãøëìóéõñôç, ùþâûþ.åáøôøãøëìóéõñôç);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.áçïâúêéçüáûøîí, ùþâûþ.áçïâúêéçüáûøîí);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.åèíûêúúüôüèùèòöõ, ùþâûþ.åèíûêúúüôüèùèòöõ);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ùóââîôâùáôÿéüïñ, ùþâûþ.ùóââîôâùáôÿéüïñ);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.êàáôñàãóëíçþåïõ, ùþâûþ.êàáôñàãóëíçþåïõ);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.èóàêâÿíàîàñùëüúí, ùþâûþ.èóàêâÿíàîàñùëüúí);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.áúüôëñííõÿùèòìñ, ùþâûþ.áúüôëñííõÿùèòìñ);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ëíøæãÿêóóåêøçÿîâ, ùþâûþ.ëíøæãÿêóóåêøçÿîâ);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ñùàèéãÿôïíáþêäêâ, ùþâûþ.ñùàèéãÿôïíáþêäêâ);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.æõìóõûçêêüêüéìóéøó, ùþâûþ.æõìóõûçêêüêüéìóéøó);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.ïäïûñòéîìöñ, ùþâûþ.ïäïûñòéîìöñ);
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.öàâúïÿãçö, ùþâûþ.öàâúïÿãçö);
+                        UpdateControl(copiedObject, copiedObject.ðäþüðé, ùþâûþ.ðäþüðé);
+                        UpdateControl(copiedObject, copiedObject.þãáàûéùë, ùþâûþ.þãáàûéùë);
+                        UpdateControl(copiedObject, copiedObject.õêò, ùþâûþ.õêò);
+                        UpdateControl(copiedObject, copiedObject.åòì, ùþâûþ.åòì);
+                        UpdateControl(copiedObject, copiedObject.æúóù, ùþâûþ.æúóù);
+                        UpdateControl(copiedObject, copiedObject.ìâíæ, ùþâûþ.ìâíæ);
+                        UpdateControl(copiedObject, copiedObject.òáïòíãøïðá, ùþâûþ.òáïòíãøïðá);
+                        UpdateControl(copiedObject, copiedObject.ëêñäâõäòìá, ùþâûþ.ëêñäâõäòìá);
+                        UpdateControl(copiedObject, copiedObject.þàãðëëèåëö, ùþâûþ.þàãðëëèåëö);
+                        UpdateControl(copiedObject, copiedObject.åéüâóéùéõõ, ùþâûþ.åéüâóéùéõõ);
+                        UpdateControl(copiedObject, copiedObject.õñùàúïöòóø, ùþâûþ.õñùàúïöòóø);
+                        UpdateControl(copiedObject, copiedObject.ðàóüäëàøèâ, ùþâûþ.ðàóüäëàøèâ);
+                        UpdateControl(copiedObject, copiedObject.üïæææíõõàðâ, ùþâûþ.üïæææíõõàðâ);
+                        UpdateControl(copiedObject, copiedObject.ìüîðüâøâñûä, ùþâûþ.ìüîðüâøâñûä);
+                        UpdateControl(copiedObject, copiedObject.úïïëèïàíÿëò, ùþâûþ.úïïëèïàíÿëò);
+                        UpdateControl(copiedObject, copiedObject.ðíùàèþôóæûà, ùþâûþ.ðíùàèþôóæûà);
+                        UpdateControl(copiedObject, copiedObject.õøìôöôëñó, ùþâûþ.õøìôöôëñó);
+                        UpdateControl(copiedObject, copiedObject.åáøôøãøëìóéõñôç, ùþâûþ.åáøôøãøëìóéõñôç);
+                        UpdateControl(copiedObject, copiedObject.áçïâúêéçüáûøîí, ùþâûþ.áçïâúêéçüáûøîí);
+                        UpdateControl(copiedObject, copiedObject.åèíûêúúüôüèùèòöõ, ùþâûþ.åèíûêúúüôüèùèòöõ);
+                        UpdateControl(copiedObject, copiedObject.ùóââîôâùáôÿéüïñ, ùþâûþ.ùóââîôâùáôÿéüïñ);
+                        UpdateControl(copiedObject, copiedObject.êàáôñàãóëíçþåïõ, ùþâûþ.êàáôñàãóëíçþåïõ);
+                        UpdateControl(copiedObject, copiedObject.èóàêâÿíàîàñùëüúí, ùþâûþ.èóàêâÿíàîàñùëüúí);
+                        UpdateControl(copiedObject, copiedObject.áúüôëñííõÿùèòìñ, ùþâûþ.áúüôëñííõÿùèòìñ);
+                        UpdateControl(copiedObject, copiedObject.ëíøæãÿêóóåêøçÿîâ, ùþâûþ.ëíøæãÿêóóåêøçÿîâ);
+                        UpdateControl(copiedObject, copiedObject.ñùàèéãÿôïíáþêäêâ, ùþâûþ.ñùàèéãÿôïíáþêäêâ);
+                        UpdateControl(copiedObject, copiedObject.æõìóõûçêêüêüéìóéøó, ùþâûþ.æõìóõûçêêüêüéìóéøó);
+                        UpdateControl(copiedObject, copiedObject.ïäïûñòéîìöñ, ùþâûþ.ïäïûñòéîìöñ);
+                        UpdateControl(copiedObject, copiedObject.öàâúïÿãçö, ùþâûþ.öàâúïÿãçö);
                         // The float is scaled by 16 and truncated to int. For example, 2.5 becomes
                         // 40 and 2.56 becomes 40.
-                        ïìîðïåüÿõòùîûèôÿøøàû(copiedObject, copiedObject.âîòããèèåèúõø, (int)(ùþâûþ.ðõçäêëïðú * 16.0F));
+                        UpdateControl(copiedObject, copiedObject.âîòããèèåèúõø, (int)(ùþâûþ.ðõçäêëïðú * 16.0F));
                     }
                 }
 
@@ -218,21 +218,21 @@ namespace JoinFS
 
         /// <summary>
         /// Writes a caller-supplied block under the given definition id. Unlike the other
-        /// overloads, it also requires üìöóæêüà.æö() and does no change check, so it writes on
+        /// overloads, it also requires D3DLink.IsNA4() and does no change check, so it writes on
         /// every call.
         /// </summary>
         public éùáàöåÿõ ñàéæüôãççìûèëå(ushort îòõóçëéðö, uint þêðíñ, ref ïäêóáõàåìêùáâêå òáæâéø, üâðòáäÿóøðï ëäñêóäãåòâçñ)
         {
-            éùáàöåÿõ simpleObject = (éùáàöåÿõ)îéøøìõîäðé.Find(o => { return o.îòõóçëéðö == îòõóçëéðö && o.þêðíñ == þêðíñ && o is éùáàöåÿõ; });
+            éùáàöåÿõ simpleObject = (éùáàöåÿõ)aircrafts.Find(o => { return o.îòõóçëéðö == îòõóçëéðö && o.þêðíñ == þêðíñ && o is éùáàöåÿõ; });
 
-            if (üìöóæêüà.æö() && simpleObject != null)
+            if (D3DLink.IsNA4() && simpleObject != null)
             {
                 if (simpleObject.úäöñôãäå)
                 {
-                    simpleObject.ááåðéîâéæõ = òæõéáíûä.úèóûõîáçúéê + 10;
+                    simpleObject.ááåðéîâéæõ = main.CurrentTime + 10;
                 }
 
-                éùáàöåÿõ copiedObject = (éùáàöåÿõ)this.âþîâúéôùæëíìüõåóáæè(simpleObject);
+                éùáàöåÿõ copiedObject = (éùáàöåÿõ)this.GetTarget(simpleObject);
 
                 if (simconnect != null && copiedObject.òêùåóàì)
                 {
@@ -242,11 +242,11 @@ namespace JoinFS
                     }
                     catch (COMException ex)
                     {
-                        òæõéáíûä.çïàçëæèôññâàøáå(ex);
+                        main.SimComException(ex);
                     }
                     catch (Exception e)
                     {
-                        òæõéáíûä.êøáöåÿóóåôõã(e.Message);
+                        main.LogLine(e.Message);
                     }
                 }
             }
@@ -256,16 +256,16 @@ namespace JoinFS
 
         public éùáàöåÿõ ñàéæüôãççìûèëå(ushort îòõóçëéðö, uint þêðíñ, ref åüøíçëêùñáîê þùüî, bool ãøúôóö)
         {
-            éùáàöåÿõ simpleObject = (éùáàöåÿõ)îéøøìõîäðé.Find(o => { return o.îòõóçëéðö == îòõóçëéðö && o.þêðíñ == þêðíñ && o is éùáàöåÿõ; });
+            éùáàöåÿõ simpleObject = (éùáàöåÿõ)aircrafts.Find(o => { return o.îòõóçëéðö == îòõóçëéðö && o.þêðíñ == þêðíñ && o is éùáàöåÿõ; });
 
             if (simpleObject != null)
             {
                 if (simpleObject.úäöñôãäå)
                 {
-                    simpleObject.ááåðéîâéæõ = òæõéáíûä.úèóûõîáçúéê + 10;
+                    simpleObject.ááåðéîâéæõ = main.CurrentTime + 10;
                 }
 
-                éùáàöåÿõ copiedObject = (éùáàöåÿõ)this.âþîâúéôùæëíìüõåóáæè(simpleObject);
+                éùáàöåÿõ copiedObject = (éùáàöåÿõ)this.GetTarget(simpleObject);
 
                 if (simconnect != null && copiedObject.òêùåóàì)
                 {
@@ -283,11 +283,11 @@ namespace JoinFS
                             }
                             catch (COMException ex)
                             {
-                                òæõéáíûä.çïàçëæèôññâàøáå(ex);
+                                main.SimComException(ex);
                             }
                             catch (Exception e)
                             {
-                                òæõéáíûä.êøáöåÿóóåôõã(e.Message);
+                                main.LogLine(e.Message);
                             }
                         }
                     }
@@ -299,16 +299,16 @@ namespace JoinFS
 
         public éùáàöåÿõ ñàéæüôãççìûèëå(ushort îòõóçëéðö, uint þêðíñ, ref ïïèåÿõèäâñôêâíö payload, bool ãøúôóö)
         {
-            éùáàöåÿõ simpleObject = (éùáàöåÿõ)îéøøìõîäðé.Find(o => { return o.îòõóçëéðö == îòõóçëéðö && o.þêðíñ == þêðíñ && o is éùáàöåÿõ; });
+            éùáàöåÿõ simpleObject = (éùáàöåÿõ)aircrafts.Find(o => { return o.îòõóçëéðö == îòõóçëéðö && o.þêðíñ == þêðíñ && o is éùáàöåÿõ; });
 
             if (simpleObject != null)
             {
                 if (simpleObject.úäöñôãäå)
                 {
-                    simpleObject.ááåðéîâéæõ = òæõéáíûä.úèóûõîáçúéê + 10;
+                    simpleObject.ááåðéîâéæõ = main.CurrentTime + 10;
                 }
 
-                éùáàöåÿõ copiedObject = (éùáàöåÿõ)this.âþîâúéôùæëíìüõåóáæè(simpleObject);
+                éùáàöåÿõ copiedObject = (éùáàöåÿõ)this.GetTarget(simpleObject);
 
                 // Station counts outside 1 to 20 skip the whole write, because only 20 fields and
                 // definition ids 20 to 39 exist.
@@ -421,11 +421,11 @@ namespace JoinFS
                             }
                             catch (COMException ex)
                             {
-                                òæõéáíûä.çïàçëæèôññâàøáå(ex);
+                                main.SimComException(ex);
                             }
                             catch (Exception e)
                             {
-                                òæõéáíûä.êøáöåÿóóåôõã(e.Message);
+                                main.LogLine(e.Message);
                             }
                         }
                     }
@@ -441,16 +441,16 @@ namespace JoinFS
         /// </summary>
         public éùáàöåÿõ ñàéæüôãççìûèëå(ushort îòõóçëéðö, uint þêðíñ, uint éüðãåãé, uint áõêä, bool ãøúôóö)
         {
-            éùáàöåÿõ simpleObject = (éùáàöåÿõ)îéøøìõîäðé.Find(o => { return o.îòõóçëéðö == îòõóçëéðö && o.þêðíñ == þêðíñ && o is éùáàöåÿõ; });
+            éùáàöåÿõ simpleObject = (éùáàöåÿõ)aircrafts.Find(o => { return o.îòõóçëéðö == îòõóçëéðö && o.þêðíñ == þêðíñ && o is éùáàöåÿõ; });
 
             if (simpleObject != null)
             {
                 if (simpleObject.úäöñôãäå)
                 {
-                    simpleObject.ááåðéîâéæõ = òæõéáíûä.úèóûõîáçúéê + 10;
+                    simpleObject.ááåðéîâéæõ = main.CurrentTime + 10;
                 }
 
-                éùáàöåÿõ copiedObject = (éùáàöåÿõ)this.âþîâúéôùæëíìüõåóáæè(simpleObject);
+                éùáàöåÿõ copiedObject = (éùáàöåÿõ)this.GetTarget(simpleObject);
 
                 if (simconnect != null && copiedObject.òêùåóàì)
                 {
@@ -462,11 +462,11 @@ namespace JoinFS
                         }
                         catch (COMException ex)
                         {
-                            òæõéáíûä.çïàçëæèôññâàøáå(ex);
+                            main.SimComException(ex);
                         }
                         catch (Exception e)
                         {
-                            òæõéáíûä.êøáöåÿóóåôõã(e.Message);
+                            main.LogLine(e.Message);
                         }
                     }
                 }                
@@ -485,26 +485,26 @@ namespace JoinFS
             // Nothing is sent unless there is a followed target and the copy has data and an owner
             // other than 0. object_copy is checked for null on the line above, so the owner check
             // never dereferences null.
-            if (this.ÿéêôéêòîúüõä != null && data != null && object_copy.owner != 0)
+            if (this.userAircraft != null && data != null && object_copy.owner != 0)
             {
-                // Each of the two distances is measured over one step of ðõä.àüñþãâÿâæéãããòüè in a
+                // Each of the two distances is measured over one step of ðõä.Epsilon in a
                 // single coordinate, the first in âééÿûñüïû and the second in òôñïïûíã. Dividing
                 // by them gives coordinate units per unit of distance at this spot, so the offset
                 // comes out in distance and not in raw coordinate degrees. A zero distance would
                 // make the division give infinity or NaN.
-                double firstStepDistance = üìöóæêüà.GGD(data.âééÿûñüïû, data.òôñïïûíã, data.âééÿûñüïû + ðõä.àüñþãâÿâæéãããòüè, data.òôñïïûíã);
-                double secondStepDistance = üìöóæêüà.GGD(data.âééÿûñüïû, data.òôñïïûíã, data.âééÿûñüïû, data.òôñïïûíã + ðõä.àüñþãâÿâæéãããòüè);
+                double firstStepDistance = D3DLink.GGD(data.âééÿûñüïû, data.òôñïïûíã, data.âééÿûñüïû + ðõä.Epsilon, data.òôñïïûíã);
+                double secondStepDistance = D3DLink.GGD(data.âééÿûñüïû, data.òôñïïûíã, data.âééÿûñüïû, data.òôñïïûíã + ðõä.Epsilon);
                 // FollowDistance defaults to 80 when it is not configured. It is in the same units
                 // that GGD returns.
-                double lngDelta = åáþäôåèà.ReadInt32("FollowDistance", 80);
+                double lngDelta = Settings.ReadInt32("FollowDistance", 80);
 
                 èåì object_tosend = new èåì();
                 // The point is moved back along heading ëðççøøã, with sine scaling the âééÿûñüïû
                 // axis and cosine scaling the òôñïïûíã axis. For example, with a heading of 0 only
                 // òôñïïûíã changes, by the full FollowDistance converted through
                 // secondStepDistance.
-                object_tosend.âééÿûñüïû = data.âééÿûñüïû - lngDelta * Math.Sin(data.ëðççøøã) / firstStepDistance * ðõä.àüñþãâÿâæéãããòüè;
-                object_tosend.òôñïïûíã = data.òôñïïûíã - lngDelta * Math.Cos(data.ëðççøøã) / secondStepDistance * ðõä.àüñþãâÿâæéãããòüè;
+                object_tosend.âééÿûñüïû = data.âééÿûñüïû - lngDelta * Math.Sin(data.ëðççøøã) / firstStepDistance * ðõä.Epsilon;
+                object_tosend.òôñïïûíã = data.òôñïïûíã - lngDelta * Math.Cos(data.ëðççøøã) / secondStepDistance * ðõä.Epsilon;
                 object_tosend.ôãëóíøúì = data.ôãëóíøúì;
                 object_tosend.ãèùåñ = data.ãèùåñ;
                 object_tosend.ëðççøøã = data.ëðççøøã;
@@ -512,7 +512,7 @@ namespace JoinFS
                 // Only position, the listed attitude fields and heading are copied, and the
                 // heading is kept unchanged. The object therefore keeps the followed aircraft's
                 // orientation while sitting behind it.
-                this.àîôãòöóòøàñå(this.ÿéêôéêòîúüõä, object_tosend, object_copy.ñùïòæèåçéáü);
+                this.UpdateObject(this.userAircraft, object_tosend, object_copy.ñùïòæèåçéáü);
             }
         }
     }
