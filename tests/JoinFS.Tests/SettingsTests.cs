@@ -1,6 +1,9 @@
 using JoinFS;
 using Xunit;
 
+// the tests share one settings store, one simulator stand-in and the network ports: one at a time
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace JoinFS.Tests
 {
 	public class SettingsTests
