@@ -11,6 +11,11 @@ namespace JoinFS
 		const string keyName = @"Software\JoinFS";
 
 		/// <summary>
+		/// The work thread and the window's thread both read settings; Mono's registry shares one handle per key
+		/// </summary>
+		static readonly object sync = new object();
+
+		/// <summary>
 		/// The stored name that matches, ignoring case as the Windows registry does (Mono's does not)
 		/// </summary>
 		static string Find(RegistryKey key, string name)
@@ -20,17 +25,23 @@ namespace JoinFS
 
 		static object Read(string name)
 		{
-			using (RegistryKey key = Registry.CurrentUser.OpenSubKey(keyName))
+			lock (sync)
 			{
-				return key?.GetValue(Find(key, name));
+				using (RegistryKey key = Registry.CurrentUser.OpenSubKey(keyName))
+				{
+					return key?.GetValue(Find(key, name));
+				}
 			}
 		}
 
 		static void Store(string name, object value, RegistryValueKind kind)
 		{
-			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(keyName))
+			lock (sync)
 			{
-				key.SetValue(Find(key, name), value, kind);
+				using (RegistryKey key = Registry.CurrentUser.CreateSubKey(keyName))
+				{
+					key.SetValue(Find(key, name), value, kind);
+				}
 			}
 		}
 

@@ -386,9 +386,10 @@ namespace Microsoft.FlightSimulator.SimConnect
 				string name;
 				if (o == null || !eventNames.TryGetValue(Id(EventID), out name)) { Fail(SIMCONNECT_EXCEPTION.UNRECOGNIZED_ID); return; }
 				World.Apply(o, name, dwData);
-				// What happens to the user's aircraft is told to every connection that listens for it.
+				// What happens to the user's aircraft is told to the other connections that listen for it
+				// (as if the user did it); the sender is not told of its own event.
 				if (o == World.user)
-					foreach (SimConnect c in World.clients) c.Notify(name, dwData);
+					foreach (SimConnect c in World.clients) if (c != this) c.Notify(name, dwData);
 			}
 		}
 
