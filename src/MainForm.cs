@@ -1246,6 +1246,7 @@ namespace JoinFS
 			}
 			if (modelMatch != null)
 			{
+				modelMatch.RefreshSubstitutions();
 				modelMatch.WindowState = FormWindowState.Minimized;
 				modelMatch.Show();
 				modelMatch.WindowState = FormWindowState.Normal;
@@ -1315,7 +1316,8 @@ namespace JoinFS
 
 		void ExitClick(object sender, EventArgs e)
 		{
-			Application.Exit();
+			// Close raises FormClosed (which stops the work thread) under Mono too; Mono's Application.Exit does not
+			Close();
 		}
 
 		void HubsClick(object sender, EventArgs e)

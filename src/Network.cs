@@ -775,7 +775,7 @@ namespace JoinFS
 			core.lowBandwidth = Settings.ReadInt32( "LowBandwidth", 0 ) == 1;
 
 			try {
-				lock ( this ) {
+				lock ( parent ) {
 					core.Join( address );
 				}
 				parent.LogLine( "Joining network" );
@@ -1674,6 +1674,12 @@ namespace JoinFS
 
 		public bool ResolveHostName( string hostname, out IPAddress address )
 		{
+			// an empty name is no host (the resolver would answer with this machine's addresses)
+			if ( hostname.Trim().Length == 0 ) {
+				address = IPAddress.None;
+				return false;
+			}
+
 			if ( dnsResolveCache.ContainsKey( hostname ) ) {
 				address = dnsResolveCache[hostname];
 				if ( !address.Equals( IPAddress.None ) ) {

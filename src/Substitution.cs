@@ -59,9 +59,24 @@ namespace JoinFS
 		public Dictionary<string, Model> substitutions = new Dictionary<string, Model>(StringComparer.OrdinalIgnoreCase);
 
 		/// <summary>
-		/// Titles of the other users' models matched since the simulator connected, in the order they came.
+		/// The models of other users (and of the recorder) loaded in the simulator now: simulator object
+		/// id, model title.
 		/// </summary>
-		public Dictionary<int, string> loadedModels = new Dictionary<int, string>();
+		public Dictionary<int, string> loadedModels
+		{
+			get
+			{
+				Dictionary<int, string> loaded = new Dictionary<int, string>();
+				foreach (ðõä.ãúä obj in main.sim.aircrafts)
+				{
+					if (obj.úäöñôãäå && obj.òêùåóàì)
+					{
+						loaded[(int)obj.þÿôôø] = obj.ìèÿþàñëòìü;
+					}
+				}
+				return loaded;
+			}
+		}
 
 		public Substitution(MainForm main)
 		{
@@ -124,11 +139,6 @@ namespace JoinFS
 		/// </summary>
 		public void Match(string title, int typerole, out string substituteTitle, out Type matchType)
 		{
-			if (!loadedModels.ContainsValue(title))
-			{
-				loadedModels.Add(loadedModels.Count, title);
-			}
-
 			Model model;
 			if (substitutions.TryGetValue(title, out model))
 			{
@@ -422,12 +432,11 @@ namespace JoinFS
 		}
 
 		/// <summary>
-		/// Forget the models and the matched models (the simulator has gone); the substitutions stay.
+		/// Forget the models (the simulator has gone); the substitutions stay.
 		/// </summary>
 		public void Clear()
 		{
 			models.Clear();
-			loadedModels.Clear();
 		}
 	}
 }
