@@ -693,6 +693,10 @@ namespace JoinFS
 			{
 				DisconnectNetwork();
 				CloseForms();
+				lock (this)
+				{
+					log.Save();
+				}
 				startThreadQuit = true;
 				startThread.Join(UpdateIntervalMs);
 				lock (this)
@@ -931,6 +935,10 @@ namespace JoinFS
 		{
 			DisconnectNetwork();
 			CloseForms();
+			lock (this)
+			{
+				log.Save();
+			}
 			PromptRecorderSave();
 			startThreadQuit = true;
 			startThread.Join(UpdateIntervalMs);

@@ -366,7 +366,14 @@ namespace JoinFS
 		/// </summary>
 		public void Read(BinaryReader reader)
 		{
-			short version = reader.ReadInt16();
+			short version = 0;
+			try
+			{
+				version = reader.ReadInt16();
+			}
+			catch (EndOfStreamException)
+			{
+			}
 			if (version < FirstVersion || version > ðõä.ReservedId)
 			{
 				throw new ðõä.ùùôëÿøìàòðöûë("Not a recording, or a recording of an unknown version (" + version + ")");
