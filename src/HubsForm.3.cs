@@ -646,6 +646,11 @@ namespace JoinFS
 										// one.
 										main.network.ResolvePeerAddress(bookmark.address, 6112, out bookmark.endPoint);
 
+										// A hub's address carries its port; the bookmark keeps the
+										// port apart, as the bookmarks list and Join read it.
+										bookmark.address = bookmark.address.Split(':')[0];
+										bookmark.port = (ushort)bookmark.endPoint.Port;
+
 										main.bookmarks.list.Add(bookmark);
 										main.bookmarks.Save();
 									}
