@@ -38,6 +38,12 @@ namespace JoinFS
 							}
 							return;
 						}
+						// While an injection is pending, an unknown object may be the one being
+						// injected: the assigned-id handler lists that one.
+						if (this.protectedObject != null)
+						{
+							return;
+						}
 						ðõä.èðåðæóçäëïàûÿ info = (ðõä.èðåðæóçäëïàûÿ)data.dwData[0];
 						switch (info.category)
 						{
@@ -54,8 +60,12 @@ namespace JoinFS
 								obj = new ðõä.ùòõäöéô(data.dwObjectID, info);
 								break;
 							default:
-								return;
+								obj = new ðõä.ãúä(data.dwObjectID, info);
+								break;
 						}
+						// The model's type and smoke count are looked up once, when it is listed.
+						obj.çåøëâôèú = this.main.substitution.GetModelType(obj.ìèÿþàñëòìü);
+						obj.øïúéøåøéÿù = this.main.substitution.ñâñøþâûêëôíâã(obj.ìèÿþàñëòìü);
 						obj.ááåðéîâéæõ = time + 10.0;
 						this.aircrafts.Add(obj);
 						if (obj is ðõä.éùáàöåÿõ)
@@ -64,11 +74,11 @@ namespace JoinFS
 							{
 								this.userAircraft = obj as ðõä.éùáàöåÿõ;
 							}
-							this.main.LogLine("Listing aircraft " + (obj as ðõä.éùáàöåÿõ).ñûþäàñðò + " : User=Me, Model=" + obj.ìèÿþàñëòìü);
+							this.main.LogLine("Listing aircraft " + (obj as ðõä.éùáàöåÿõ).ñûþäàñðò + " : User=Me, ID=" + obj.þÿôôø + ", Model=" + obj.ìèÿþàñëòìü);
 						}
 						else
 						{
-							this.main.LogLine("Listing object : User=Me, Model=" + obj.ìèÿþàñëòìü);
+							this.main.LogLine("Listing object : User=Me, ID=" + obj.þÿôôø + ", Model=" + obj.ìèÿþàñëòìü);
 						}
 						return;
 					}
@@ -103,7 +113,7 @@ namespace JoinFS
 							if (send)
 							{
 								this.main.network.WriteObjectMessage(obj, ref update);
-								this.main.network.core.SendToAll();
+								this.SendPosition(obj);
 							}
 							if (record)
 							{
@@ -123,7 +133,7 @@ namespace JoinFS
 								if (send)
 								{
 									this.main.network.WriteAircraftMessage(obj.þÿôôø, aircraft, ref update, controls);
-									this.main.network.core.SendToAll();
+									this.SendPosition(obj);
 								}
 								if (record)
 								{
@@ -245,6 +255,23 @@ namespace JoinFS
 			catch (Exception ex2)
 			{
 				this.main.LogLine(ex2.Message);
+			}
+		}
+
+		/// <summary>
+		/// Sends the position just written to every node. A node whose user aircraft is paired with the
+		/// object in ëâüþÿñäòêöþþü gets it only on the ticks whose count shares no bit with the pair's
+		/// ãâõö, so a low-bandwidth or routed node gets every second one.
+		/// </summary>
+		private void SendPosition(ðõä.ãúä obj)
+		{
+			foreach (ushort node in this.main.network.core.NodeIds())
+			{
+				ðõä.êèïìöðùäôáíç entry = this.ëâüþÿñäòêöþþü.Find((ðõä.êèïìöðùäôáíç e) => e.ëòíéäòîèûðâ == obj && e.ñïçúäæéþåúîÿ.îòõóçëéðö == node);
+				if (entry == null || (this.æáóëèøóâø & entry.ãâõö) == 0)
+				{
+					this.main.network.core.Send(node);
+				}
 			}
 		}
 
