@@ -303,12 +303,14 @@ namespace JoinFS
 		}
 
 		/// <summary>
-		/// Seeds every control of the aircraft with the state the simulator last reported, without
-		/// sending anything, so that from now on only real changes are sent (takeover start and end,
-		/// and when the aircraft starts following a shared cockpit).
+		/// Called when control of the aircraft changes hands (takeover start and end, and when it starts
+		/// following a shared cockpit). The aircraft is reset, so no earlier target is smoothed to and the
+		/// next update is applied whole, and every control is seeded with the state the simulator last
+		/// reported, without sending anything, so that from now on only real changes are sent.
 		/// </summary>
 		private void ñøãâæîöáæðè(ðõä.éùáàöåÿõ aircraft)
 		{
+			this.ResetObject(aircraft);
 			ðõä.éòäëúðÿðïñëðâ state = aircraft.ÿòòãåôôÿîô;
 			ðõä.éôåèéõõññòììáçóôÿï extended = new ðõä.éôåèéõõññòììáçóôÿï(ref state);
 			InitControl(aircraft, aircraft.îóùðòöï, extended.îóùðòöï);

@@ -131,10 +131,12 @@ namespace JoinFS.Tests
 			StandInObject user = SimConnect.StandInObjects[0];
 			double savedLatitude = user.Latitude;
 			ðõä.ñêúîèùüçòîêèçûüï data = new ðõä.ñêúîèùüçòîêèçûüï();
-			ðõä.éùáàöåÿõ shared = FromNetwork(main, 43, 0.002, main.CurrentTime, ref data);
+			double time = main.CurrentTime;
+			ðõä.éùáàöåÿõ shared = FromNetwork(main, 43, 0.002, time, ref data);
 			Assert.True(TestHost.WaitFor(() => shared.òêùåóàì));
 			lock (main)
 			{
+				main.sim.UpdateAircraft(7, 43, true, true, "NET43", "Network Model", 1, time + 1, ref data, new ðõä.þôôæîéàîÿìøÿùêóùùåôîã());
 				Assert.True(main.sim.øéóéúèéçíÿííá(shared));
 				Assert.Same(shared, main.sim.flyingAircraft);
 			}
@@ -147,8 +149,16 @@ namespace JoinFS.Tests
 				Assert.Null(main.sim.flyingAircraft);
 			}
 			Assert.True(TestHost.WaitFor(() => Math.Abs(user.Latitude - savedLatitude) < 0.01));
+
+			// sharing the cockpit later does not put the aircraft back where the takeover left it
 			lock (main)
 			{
+				main.network.sharedNode1 = 7;
+			}
+			Assert.False(TestHost.WaitFor(() => Math.Abs(user.Latitude - sharedLatitude) < 0.01, 1));
+			lock (main)
+			{
+				main.network.sharedNode1 = 0;
 				main.sim.DeleteObject((ushort)7, 43u);
 			}
 		}
