@@ -236,8 +236,8 @@ namespace JoinFS
 	}
 
 	/// <summary>
-	/// Placeholder so that AreValuesValid compiles: no file declares this class, and the object it
-	/// creates is dropped at once, so it has no members.
+	/// Written for the build: no file declares this class, and its one caller (AreValuesValid) only
+	/// creates it and drops it, so it has no members.
 	/// </summary>
 	static class øäùíèêîÿü
 	{
