@@ -20,17 +20,6 @@ namespace JoinFS.Tests
 
 		const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
 
-		static MainForm Connected()
-		{
-			MainForm main = TestHost.Main;
-			lock (main)
-			{
-				main.sim.óÿûúóèìâèéïîèöñ();
-			}
-			Assert.True(TestHost.WaitFor(() => main.sim.ðéâóîþñîü && main.sim.userAircraft != null && main.sim.userAircraft.ôöòéùøãü));
-			return main;
-		}
-
 		/// <summary>
 		/// Runs on the main window's UI thread, giving up after a while instead of hanging.
 		/// </summary>
@@ -40,11 +29,6 @@ namespace JoinFS.Tests
 			IAsyncResult result = main.BeginInvoke(f);
 			Assert.True(result.AsyncWaitHandle.WaitOne(30000), "the UI thread did not answer");
 			return (T)main.EndInvoke(result);
-		}
-
-		static T Get<T>(object o, string field)
-		{
-			return (T)o.GetType().GetField(field, Private).GetValue(o);
 		}
 
 		/// <summary>
@@ -82,12 +66,12 @@ namespace JoinFS.Tests
 
 		static void Menu(MainForm main, string item)
 		{
-			Get<MenuItem>(main, item).PerformClick();
+			TestHost.Get<MenuItem>(main, item).PerformClick();
 		}
 
 		static void Click(Form form, string button)
 		{
-			Get<Button>(form, button).PerformClick();
+			TestHost.Get<Button>(form, button).PerformClick();
 		}
 
 		static void CellClick(Form form, string handler, int column, int row)
@@ -103,44 +87,13 @@ namespace JoinFS.Tests
 			return row;
 		}
 
-		/// <summary>
-		/// Answers the next modal window that matches, from a timer on the UI thread (the timer ticks
-		/// inside the window's own message loop). Gives up after 10 s; a failed answer closes it.
-		/// </summary>
-		static void Answer(Func<Form, bool> match, Action<Form> answer)
-		{
-			Timer timer = new Timer();
-			DateTime end = DateTime.Now.AddSeconds(10);
-			timer.Interval = 50;
-			timer.Tick += delegate
-			{
-				Form form = Application.OpenForms.Cast<Form>().Concat(new[] { Form.ActiveForm }).FirstOrDefault(f => f != null && f.Visible && f.Modal && match(f));
-				if (form != null || DateTime.Now > end)
-				{
-					timer.Stop();
-					timer.Dispose();
-				}
-				if (form != null)
-				{
-					try
-					{
-						answer(form);
-					}
-					catch
-					{
-						form.Close();
-					}
-				}
-			};
-			timer.Start();
-		}
 
 		/// <summary>
 		/// Answers the next message box that has the given caption with the given button.
 		/// </summary>
 		static void AnswerMessage(string caption, DialogResult button, Action shown = null)
 		{
-			Answer(f => f.Text == caption && f.GetType().Assembly != typeof(MainForm).Assembly, f =>
+			TestHost.Answer(f => f.Text == caption && f.GetType().Assembly != typeof(MainForm).Assembly, f =>
 			{
 				if (shown != null)
 				{
@@ -179,9 +132,9 @@ namespace JoinFS.Tests
 					try
 					{
 						Menu(main, "menuViewAircraft");
-						DataGridView list = Get<DataGridView>(main.aircraftForm, "aircraftGrid");
+						DataGridView list = TestHost.Get<DataGridView>(main.aircraftForm, "aircraftGrid");
 						int row = Select(list, 0, "NET" + netId);
-						DataGridView details = Get<DataGridView>(main.aircraftForm, "aircraftFeaturesGrid");
+						DataGridView details = TestHost.Get<DataGridView>(main.aircraftForm, "aircraftFeaturesGrid");
 						return new[] { (string)list.Rows[row].Cells["ColDistance"].Value, (string)details.Rows[0].Cells["ColBearing"].Value };
 					}
 					finally
@@ -195,7 +148,7 @@ namespace JoinFS.Tests
 		[Fact]
 		public void AircraftListsANetworkAircraftWithItsDistanceAndBearing()
 		{
-			MainForm main = Connected();
+			MainForm main = TestHost.Connected();
 			Assert.Equal(new[] { "1.00 nm", "000" }, AircraftAt(main, 61, Minute, 0));
 			// a nautical mile west tells latitude and longitude apart
 			Assert.Equal(new[] { "1.00 nm", "270" }, AircraftAt(main, 62, 0, -Minute));
@@ -204,7 +157,7 @@ namespace JoinFS.Tests
 		[Fact]
 		public void AircraftColumnsAndButtonsActOnTheirAircraft()
 		{
-			MainForm main = Connected();
+			MainForm main = TestHost.Connected();
 			const ushort node = 8;
 			double target = 0;
 			// follow gives the user's aircraft the target's place, heading and speed: it is put back at the end
@@ -225,7 +178,7 @@ namespace JoinFS.Tests
 						{
 							Menu(main, "menuViewAircraft");
 							AircraftForm form = main.aircraftForm;
-							DataGridView list = Get<DataGridView>(form, "aircraftGrid");
+							DataGridView list = TestHost.Get<DataGridView>(form, "aircraftGrid");
 							Func<string, DataGridViewRow> row = callsign => list.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => callsign.Equals(r.Cells[0].Value));
 
 							// weather source: the network aircraft's weather column
@@ -236,9 +189,9 @@ namespace JoinFS.Tests
 							bool refused = false;
 							AnswerMessage("JoinFS: Aircraft", DialogResult.OK, () => refused = true);
 							CellClick(form, "OnAircraftListClick", 5, row("NET63").Index);
-							Answer(f => f is AircraftMenuForm, f =>
+							TestHost.Answer(f => f is AircraftMenuForm, f =>
 							{
-								Get<CheckBox>(f, "checkBroadcast").Checked = !userBroadcast;
+								TestHost.Get<CheckBox>(f, "checkBroadcast").Checked = !userBroadcast;
 								f.AcceptButton.PerformClick();
 							});
 							CellClick(form, "OnAircraftListClick", 5, row("STANDIN").Index);
@@ -286,7 +239,7 @@ namespace JoinFS.Tests
 		[Fact]
 		public void ObjectsListsABoatWithItsKindDistanceAndBearing()
 		{
-			MainForm main = Connected();
+			MainForm main = TestHost.Connected();
 			string[] cells = OnUi(() =>
 			{
 				lock (main)
@@ -301,7 +254,7 @@ namespace JoinFS.Tests
 					try
 					{
 						Menu(main, "menuViewObjects");
-						DataGridView grid = Get<DataGridView>(main.objectsForm, "objectGrid");
+						DataGridView grid = TestHost.Get<DataGridView>(main.objectsForm, "objectGrid");
 						DataGridViewRow row = grid.Rows.Cast<DataGridViewRow>().First(r => "Ferry".Equals(r.Cells[1].Value));
 						return new[] { (string)row.Cells[2].Value, (string)row.Cells[3].Value, (string)row.Cells[4].Value };
 					}
@@ -332,12 +285,12 @@ namespace JoinFS.Tests
 						main.network.NodeInfo[id] = new Network.UserInfo { nickname = "Bob", guid = Guid.NewGuid() };
 					}
 					Menu(main, "menuViewUsers");
-					DataGridView grid = Get<DataGridView>(main.usersForm, "DataGrid_UserList");
+					DataGridView grid = TestHost.Get<DataGridView>(main.usersForm, "DataGrid_UserList");
 					Assert.Equal("", grid.Rows[Select(grid, 0, "Bob")].Cells[4].Value);
-					Answer(f => f is UserPermissions, f =>
+					TestHost.Answer(f => f is UserPermissions, f =>
 					{
-						Get<CheckBox>(f, "checkShare").Checked = true;
-						Get<CheckBox>(f, "checkControl").Checked = true;
+						TestHost.Get<CheckBox>(f, "checkShare").Checked = true;
+						TestHost.Get<CheckBox>(f, "checkControl").Checked = true;
 						f.AcceptButton.PerformClick();
 					});
 					Click(main.usersForm, "Button_Permissions");
@@ -385,11 +338,11 @@ namespace JoinFS.Tests
 						main.network.activePeers.Add(hub);
 					}
 					Menu(main, "menuViewHubs");
-					DataGridView list = Get<DataGridView>(main.hubsForm, "DataGrid_HubList");
+					DataGridView list = TestHost.Get<DataGridView>(main.hubsForm, "DataGrid_HubList");
 					int row = Select(list, 0, "Hub A");
 					// the bookmark cell of the details grid
 					CellClick(main.hubsForm, "DataGrid_Hub_CellClick", 0, 0);
-					object bookmarked = Get<DataGridView>(main.hubsForm, "DataGrid_Hub").Rows[0].Cells[0].Value;
+					object bookmarked = TestHost.Get<DataGridView>(main.hubsForm, "DataGrid_Hub").Rows[0].Cells[0].Value;
 					Click(main.hubsForm, "Button_Join");
 					return new object[] { list.Rows[row].Cells[1].Value, bookmarked };
 				});
@@ -429,10 +382,10 @@ namespace JoinFS.Tests
 				OnUi(() =>
 				{
 					Menu(main, "menuViewBookmarks");
-					Answer(f => f is BookmarkForm, f =>
+					TestHost.Answer(f => f is BookmarkForm, f =>
 					{
-						Get<TextBox>(f, "Text_Name").Text = "Home";
-						Get<Button>(f, "Button_OK").PerformClick();
+						TestHost.Get<TextBox>(f, "Text_Name").Text = "Home";
+						TestHost.Get<Button>(f, "Button_OK").PerformClick();
 					});
 					Click(main.bookmarksForm, "Button_Add");
 					return 0;
@@ -447,11 +400,11 @@ namespace JoinFS.Tests
 				bool refused = false;
 				string name = OnUi(() =>
 				{
-					Select(Get<DataGridView>(main.bookmarksForm, "DataGrid_Bookmarks"), 0, "Home");
-					Answer(f => f is BookmarkForm, f =>
+					Select(TestHost.Get<DataGridView>(main.bookmarksForm, "DataGrid_Bookmarks"), 0, "Home");
+					TestHost.Answer(f => f is BookmarkForm, f =>
 					{
-						Get<TextBox>(f, "Text_Name").Text = "";
-						Get<Button>(f, "Button_OK").PerformClick();
+						TestHost.Get<TextBox>(f, "Text_Name").Text = "";
+						TestHost.Get<Button>(f, "Button_OK").PerformClick();
 					});
 					AnswerMessage("JoinFS: Bookmarks", DialogResult.OK, () => refused = true);
 					Click(main.bookmarksForm, "Button_Edit");
@@ -463,13 +416,13 @@ namespace JoinFS.Tests
 				// a valid edit is saved; join goes to its address and port
 				OnUi(() =>
 				{
-					Select(Get<DataGridView>(main.bookmarksForm, "DataGrid_Bookmarks"), 0, "Home");
-					Answer(f => f is BookmarkForm, f =>
+					Select(TestHost.Get<DataGridView>(main.bookmarksForm, "DataGrid_Bookmarks"), 0, "Home");
+					TestHost.Answer(f => f is BookmarkForm, f =>
 					{
-						Get<TextBox>(f, "Text_Name").Text = "Home 2";
-						Get<TextBox>(f, "Text_Address").Text = "127.0.0.1";
-						Get<TextBox>(f, "Text_Port").Text = "6257";
-						Get<Button>(f, "Button_OK").PerformClick();
+						TestHost.Get<TextBox>(f, "Text_Name").Text = "Home 2";
+						TestHost.Get<TextBox>(f, "Text_Address").Text = "127.0.0.1";
+						TestHost.Get<TextBox>(f, "Text_Port").Text = "6257";
+						TestHost.Get<Button>(f, "Button_OK").PerformClick();
 					});
 					Click(main.bookmarksForm, "Button_Edit");
 					Click(main.bookmarksForm, "Button_Join");
@@ -512,7 +465,7 @@ namespace JoinFS.Tests
 				main.LogLine("forms monitor line");
 				// the main window's 5 s update
 				main.monitorForm.UpdateDisplay();
-				return Get<TextBox>(main.monitorForm, "textLines").Text;
+				return TestHost.Get<TextBox>(main.monitorForm, "textLines").Text;
 			});
 			Assert.EndsWith("forms monitor line", text);
 		}

@@ -35,7 +35,7 @@ namespace JoinFS.Tests
 			}
 			OnUi(() =>
 			{
-				joinText = Get<ComboBox>(main, "joinAddress").Text;
+				joinText = TestHost.Get<ComboBox>(main, "joinAddress").Text;
 				main.Show();
 			});
 		}
@@ -45,7 +45,7 @@ namespace JoinFS.Tests
 			OnUi(() =>
 			{
 				// the text first: a bookmark's name picked in the box would join it
-				Get<ComboBox>(main, "joinAddress").Text = joinText;
+				TestHost.Get<ComboBox>(main, "joinAddress").Text = joinText;
 				main.network.autoJoin = false;
 				main.DisconnectNetwork();
 				main.Hide();
@@ -153,11 +153,6 @@ namespace JoinFS.Tests
 			main.EndInvoke(result);
 		}
 
-		static T Get<T>(object o, string field)
-		{
-			return (T)o.GetType().GetField(field, Private).GetValue(o);
-		}
-
 		/// <summary>
 		/// Clicks a button of the main window, its states brought up to date first as the window's timer does.
 		/// </summary>
@@ -167,14 +162,14 @@ namespace JoinFS.Tests
 			{
 				main.UI_UpdateButtons();
 				main.UI_UpdateStates();
-				Get<Button>(main, button).PerformClick();
+				TestHost.Get<Button>(main, button).PerformClick();
 			});
 		}
 
 		Color BackColor(string button)
 		{
 			Color colour = Color.Empty;
-			OnUi(() => colour = Get<Button>(main, button).BackColor);
+			OnUi(() => colour = TestHost.Get<Button>(main, button).BackColor);
 			return colour;
 		}
 
@@ -206,37 +201,6 @@ namespace JoinFS.Tests
 			}
 		}
 
-		/// <summary>
-		/// Answers the next modal window that matches, from a timer on the UI thread (it ticks inside the
-		/// window's own message loop); gives up after 10 s. Must be called on the UI thread.
-		/// </summary>
-		static void Answer(Func<Form, bool> match, Action<Form> answer)
-		{
-			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
-			DateTime end = DateTime.Now.AddSeconds(10);
-			timer.Interval = 50;
-			timer.Tick += delegate
-			{
-				Form form = Application.OpenForms.Cast<Form>().Concat(new[] { Form.ActiveForm }).FirstOrDefault(f => f != null && f.Visible && f.Modal && match(f));
-				if (form != null || DateTime.Now > end)
-				{
-					timer.Stop();
-					timer.Dispose();
-				}
-				if (form != null)
-				{
-					try
-					{
-						answer(form);
-					}
-					catch
-					{
-						form.Close();
-					}
-				}
-			};
-			timer.Start();
-		}
 
 		[Fact]
 		public void SimulatorButtonDisconnectsAndConnectsAgain()
@@ -295,7 +259,7 @@ namespace JoinFS.Tests
 		public void JoinJoinsTheAddressInTheBox()
 		{
 			Network b = Peer.Create(main);
-			OnUi(() => Get<ComboBox>(main, "joinAddress").Text = "127.0.0.1:" + Peer.Port);
+			OnUi(() => TestHost.Get<ComboBox>(main, "joinAddress").Text = "127.0.0.1:" + Peer.Port);
 			Click("buttonJoin");
 			Assert.True(Joined(b), "the other copy was not joined");
 			lock (main)
@@ -322,14 +286,14 @@ namespace JoinFS.Tests
 				OnUi(() =>
 				{
 					main.UI_UpdateJoinCombo();
-					ComboBox box = Get<ComboBox>(main, "joinAddress");
+					ComboBox box = TestHost.Get<ComboBox>(main, "joinAddress");
 					box.SelectedIndex = box.Items.IndexOf("Main Peer");
 				});
 				Assert.True(Joined(b), "the bookmark was not joined");
 				Assert.Equal("Main Peer", Settings.ReadString("JoinAddress"));
 				Click("buttonNetwork");
 
-				OnUi(() => Get<ComboBox>(main, "joinAddress").Text = "Main Hub");
+				OnUi(() => TestHost.Get<ComboBox>(main, "joinAddress").Text = "Main Hub");
 				Click("buttonJoin");
 				Assert.True(Joined(b), "the hub was not joined");
 				Assert.Equal("Main Hub", Settings.ReadString("JoinAddress"));
@@ -357,14 +321,14 @@ namespace JoinFS.Tests
 				bool refused = false;
 				OnUi(() =>
 				{
-					Get<ComboBox>(main, "joinAddress").Text = address;
-					Answer(f => f.Text == "JoinFS: Join", f =>
+					TestHost.Get<ComboBox>(main, "joinAddress").Text = address;
+					TestHost.Answer(f => f.Text == "JoinFS: Join", f =>
 					{
 						refused = true;
 						f.DialogResult = DialogResult.OK;
 					});
 					main.UI_UpdateButtons();
-					Get<Button>(main, "buttonJoin").PerformClick();
+					TestHost.Get<Button>(main, "buttonJoin").PerformClick();
 				});
 				Assert.True(refused, "no message for '" + address + "'");
 				lock (main)
@@ -428,14 +392,14 @@ namespace JoinFS.Tests
 			{
 				OnUi(() =>
 				{
-					Answer(f => f is SettingsForm, f =>
+					TestHost.Answer(f => f is SettingsForm, f =>
 					{
 						shown = true;
-						Get<TextBox>(f, "nickname").Text = "Main Settings";
-						Get<CheckBox>(f, "lowBandwidth").Checked = true;
-						Get<Button>(f, "okButton").PerformClick();
+						TestHost.Get<TextBox>(f, "nickname").Text = "Main Settings";
+						TestHost.Get<CheckBox>(f, "lowBandwidth").Checked = true;
+						TestHost.Get<Button>(f, "okButton").PerformClick();
 					});
-					Get<MenuItem>(main, "menuFileSettings").PerformClick();
+					TestHost.Get<MenuItem>(main, "menuFileSettings").PerformClick();
 				});
 				Assert.True(shown);
 				Assert.Equal("Main Settings", Settings.ReadString("Nickname"));
@@ -462,12 +426,12 @@ namespace JoinFS.Tests
 			string text = null;
 			OnUi(() =>
 			{
-				Answer(f => f is About, f =>
+				TestHost.Answer(f => f is About, f =>
 				{
 					text = f.Controls.OfType<Label>().First().Text;
 					f.AcceptButton.PerformClick();
 				});
-				Get<MenuItem>(main, "menuHelpAbout").PerformClick();
+				TestHost.Get<MenuItem>(main, "menuHelpAbout").PerformClick();
 			});
 			Assert.StartsWith("JoinFS", text);
 		}
@@ -585,10 +549,10 @@ namespace JoinFS.Tests
 			ui.Start();
 			Assert.True(shown.WaitOne(30000), "the second window did not open");
 			Assert.True(second != null, failure);
-			Thread work = Get<Thread>(second, "startThread");
+			Thread work = TestHost.Get<Thread>(second, "startThread");
 			Assert.True(work.IsAlive);
 
-			second.BeginInvoke(new Action(() => Get<MenuItem>(second, "menuExit").PerformClick()));
+			second.BeginInvoke(new Action(() => TestHost.Get<MenuItem>(second, "menuExit").PerformClick()));
 			Assert.True(ui.Join(15000), "the window did not close");
 			Assert.True(work.Join(1000), "the work thread still runs");
 		}

@@ -70,16 +70,6 @@ namespace JoinFS.Tests
 			return (MenuItem)typeof(MainForm).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(main);
 		}
 
-		static MainForm Connected(MainForm main)
-		{
-			lock (main)
-			{
-				main.sim.óÿûúóèìâèéïîèöñ();
-			}
-			Assert.True(TestHost.WaitFor(() => main.sim.ðéâóîþñîü && main.sim.userAircraft != null && main.sim.userAircraft.ôöòéùøãü));
-			return main;
-		}
-
 		/// <summary>
 		/// Lists an aircraft of user 8 as the network layer does, just north of the user's aircraft.
 		/// </summary>
@@ -210,7 +200,8 @@ namespace JoinFS.Tests
 		[Fact]
 		public void RemoteAircraftIsCreatedWithItsInstalledModelOrElseTheMatchedOne()
 		{
-			MainForm main = Connected(Scanned());
+			Scanned();
+			MainForm main = TestHost.Connected();
 			try
 			{
 				ðõä.éùáàöåÿõ installed = FromNetwork(main, 1, Jet, JetType);
@@ -239,7 +230,8 @@ namespace JoinFS.Tests
 		[Fact]
 		public void SinglePickerSetsTheSubstitutionSavesItAndTheAircraftIsCreatedAgainWithIt()
 		{
-			MainForm main = Connected(Scanned());
+			Scanned();
+			MainForm main = TestHost.Connected();
 			try
 			{
 				ðõä.éùáàöåÿõ other = FromNetwork(main, 3, "Other 747", JetType);
@@ -283,7 +275,8 @@ namespace JoinFS.Tests
 		[Fact]
 		public void EditModelMatchListsTheSubstitutionsAndRemovesOne()
 		{
-			MainForm main = Connected(Scanned());
+			Scanned();
+			MainForm main = TestHost.Connected();
 			try
 			{
 				lock (main)

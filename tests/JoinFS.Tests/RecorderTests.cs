@@ -18,17 +18,6 @@ namespace JoinFS.Tests
 	/// </summary>
 	public class RecorderTests
 	{
-		static MainForm Connected()
-		{
-			MainForm main = TestHost.Main;
-			lock (main)
-			{
-				main.sim.óÿûúóèìâèéïîèöñ();
-			}
-			Assert.True(TestHost.WaitFor(() => main.sim.ðéâóîþñîü && main.sim.userAircraft != null && main.sim.userAircraft.ôöòéùøãü));
-			return main;
-		}
-
 		static MenuItem Menu(object form, string field)
 		{
 			return (MenuItem)form.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
@@ -136,7 +125,7 @@ namespace JoinFS.Tests
 		[Fact]
 		public void RecordingOfTheUserAircraftIsSavedOpenedAgainAndPlaysBackAsAnAircraftThatMoves()
 		{
-			MainForm main = Connected();
+			MainForm main = TestHost.Connected();
 			string file = TempFile();
 			try
 			{
@@ -188,7 +177,7 @@ namespace JoinFS.Tests
 		[Fact]
 		public void OpeningAFileThatIsNotARecordingIsRefusedWithAMessageAndTheRecordingIsKept()
 		{
-			MainForm main = Connected();
+			MainForm main = TestHost.Connected();
 			string text = TempFile(), empty = TempFile(), cut = TempFile();
 			try
 			{
@@ -231,7 +220,7 @@ namespace JoinFS.Tests
 		[Fact]
 		public void OnExitAnUnsavedRecordingIsOfferedForSavingAndASavedOneIsNot()
 		{
-			MainForm main = Connected();
+			MainForm main = TestHost.Connected();
 			string file = TempFile();
 			try
 			{

@@ -13,17 +13,6 @@ namespace JoinFS.Tests
 
 		const double Deg = 180.0 / Math.PI;
 
-		static MainForm Connected()
-		{
-			MainForm main = TestHost.Main;
-			lock (main)
-			{
-				main.sim.óÿûúóèìâèéïîèöñ();
-			}
-			Assert.True(TestHost.WaitFor(() => main.sim.ðéâóîþñîü && main.sim.userAircraft != null && main.sim.userAircraft.ôöòéùøãü));
-			return main;
-		}
-
 		static StandInObject InSim(uint id)
 		{
 			return SimConnect.StandInObjects.FirstOrDefault(o => o.Id == id);
@@ -47,7 +36,7 @@ namespace JoinFS.Tests
 		[Fact]
 		public void ConnectListsTheUserAircraftWithTitlePositionAndState()
 		{
-			MainForm main = Connected();
+			MainForm main = TestHost.Connected();
 			StandInObject user = SimConnect.StandInObjects[0];
 			// the state record carries the height above the ground, which the stand-in keeps at the altitude
 			Assert.True(TestHost.WaitFor(() => Math.Abs(main.sim.userAircraft.ÿòòãåôôÿîô.ìçäåþú - user.Altitude) < 10 && Math.Abs(main.sim.userAircraft.ïõèëõøáà.ôãëóíøúì - user.Altitude) < 1));
@@ -65,7 +54,7 @@ namespace JoinFS.Tests
 		[Fact]
 		public void TickListsAnObjectTheSimulatorCreatesAndDelistsItWhenTheSimulatorRemovesIt()
 		{
-			MainForm main = Connected();
+			MainForm main = TestHost.Connected();
 			StandInObject user = SimConnect.StandInObjects[0];
 			using (SimConnect other = new SimConnect("Other", IntPtr.Zero, 0, null, 0))
 			{
@@ -81,7 +70,7 @@ namespace JoinFS.Tests
 		[Fact]
 		public void NetworkAircraftIsCreatedInTheSimulatorFollowsItsPositionsAndLeaves()
 		{
-			MainForm main = Connected();
+			MainForm main = TestHost.Connected();
 			ðõä.ñêúîèùüçòîêèçûüï data = new ðõä.ñêúîèùüçòîêèçûüï();
 			double time = main.CurrentTime;
 			ðõä.éùáàöåÿõ aircraft = FromNetwork(main, 42, 0.0005, time, ref data);
@@ -110,7 +99,7 @@ namespace JoinFS.Tests
 		[Fact]
 		public void WeatherIsSetInTheSimulatorAndReadBack()
 		{
-			MainForm main = Connected();
+			MainForm main = TestHost.Connected();
 			lock (main)
 			{
 				main.sim.íëöëàéøõëøôîðìûùìïòìö("EGLL 141200Z 31022KT 9999 FEW030 15/10 Q1009");
@@ -127,7 +116,7 @@ namespace JoinFS.Tests
 		[Fact]
 		public void TakeoverFliesTheUserAircraftAsTheSharedOneAndRestoresIt()
 		{
-			MainForm main = Connected();
+			MainForm main = TestHost.Connected();
 			StandInObject user = SimConnect.StandInObjects[0];
 			double savedLatitude = user.Latitude;
 			ðõä.ñêúîèùüçòîêèçûüï data = new ðõä.ñêúîèùüçòîêèçûüï();
@@ -166,7 +155,7 @@ namespace JoinFS.Tests
 		[Fact]
 		public void WithoutSimulatorOrForUnknownIdsNothingIsSent()
 		{
-			MainForm main = Connected();
+			MainForm main = TestHost.Connected();
 			lock (main)
 			{
 				int count = main.sim.aircrafts.Count;

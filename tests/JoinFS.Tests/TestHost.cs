@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using JoinFS;
@@ -75,6 +77,60 @@ namespace JoinFS.Tests
 				}
 				Thread.Sleep(20);
 			}
+		}
+
+		/// <summary>
+		/// The shared window, connected to the simulator stand-in with the user's aircraft listed.
+		/// </summary>
+		public static MainForm Connected()
+		{
+			MainForm main = Main;
+			lock (main)
+			{
+				main.sim.óÿûúóèìâèéïîèöñ();
+			}
+			Assert.True(WaitFor(() => main.sim.ðéâóîþñîü && main.sim.userAircraft != null && main.sim.userAircraft.ôöòéùøãü));
+			return main;
+		}
+
+		/// <summary>
+		/// A private field of the program's object.
+		/// </summary>
+		public static T Get<T>(object o, string field)
+		{
+			return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+		}
+
+		/// <summary>
+		/// Answers the next modal window that matches, from a timer on the UI thread (the timer ticks
+		/// inside the window's own message loop). Gives up after 10 s; a failed answer closes it.
+		/// </summary>
+		public static void Answer(Func<Form, bool> match, Action<Form> answer)
+		{
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+			DateTime end = DateTime.Now.AddSeconds(10);
+			timer.Interval = 50;
+			timer.Tick += delegate
+			{
+				Form form = Application.OpenForms.Cast<Form>().Concat(new[] { Form.ActiveForm }).FirstOrDefault(f => f != null && f.Visible && f.Modal && match(f));
+				if (form != null || DateTime.Now > end)
+				{
+					timer.Stop();
+					timer.Dispose();
+				}
+				if (form != null)
+				{
+					try
+					{
+						answer(form);
+					}
+					catch
+					{
+						form.Close();
+					}
+				}
+			};
+			timer.Start();
 		}
 	}
 }
