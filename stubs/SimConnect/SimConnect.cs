@@ -1,6 +1,7 @@
 // Stand-in for the simulator's managed client library (Microsoft.FlightSimulator.SimConnect) and for the
 // simulator itself, so that the program runs without a simulator. It holds only the members the program
 // calls. Inside is a small in-process simulator: the user's aircraft and every object the program creates.
+// It starts with weather of its own (one METAR), replaced by what the program sets.
 // Data requests are answered from that state, laid out by the datum names, units and types the program
 // registered; SetDataOnSimObject and client events change it; objects move along their velocity each frame.
 // Replies are queued and the message given to the constructor is posted to the window; ReceiveMessage
@@ -137,6 +138,8 @@ namespace Microsoft.FlightSimulator.SimConnect
 			user = Create("Stand-in Aircraft", "STANDIN", "Airplane", new SIMCONNECT_DATA_INITPOSITION
 				{ Latitude = 51.47, Longitude = -0.45, Altitude = 3000, Heading = 90, Airspeed = 117 });
 			user.Set("IS USER SIM", 1, null);
+			// The simulator's own weather, observed when it starts, until the program sets another.
+			metars["EGLL"] = lastMetar = "EGLL " + DateTime.UtcNow.ToString("ddHHmm") + "Z 24012KT 9999 SCT035 11/06 Q1018";
 		}
 
 		internal static StandInObject Create(string title, string tail, string category, SIMCONNECT_DATA_INITPOSITION p)
