@@ -88,9 +88,13 @@ namespace JoinFS
 					}
 					ðõä.éùáàöåÿõ aircraft = obj as ðõä.éùáàöåÿõ;
 					// A local object is one this simulator flies: not one from the network or the
-					// recorder, and not the user's aircraft while it follows a shared cockpit.
+					// recorder, and not the user's aircraft while another one drives it (it follows a
+					// shared cockpit, or a user with Control flies it). The user's aircraft is still this
+					// simulator's own, so it is sent while broadcast.
 					bool local = !obj.úäöñôãäå && !obj.éáòììôîéóôÿàíåóüìüþ;
-					bool send = local && this.IsBroadcast(obj) && this.main.network.core.IsConnected;
+					bool send = !obj.úäöñôãäå && this.IsBroadcast(obj) && this.main.network.core.IsConnected;
+					// The parts of the flown aircraft that the user controls go to its owner only, with net id 0.
+					int control = this.main.network.core.IsConnected ? this.FlownControl(obj) : 0;
 					bool record = local && this.main.recorder.recording && obj.íûóèëÿ;
 					ushort node = this.main.network.core.NodeId();
 					switch (request)
@@ -125,15 +129,28 @@ namespace JoinFS
 						{
 							ðõä.ñêúîèùüçòîêèçûüï update = (ðõä.ñêúîèùüçòîêèçûüï)data.dwData[0];
 							this.StoreCurrent(obj, update.òôñïïûíã, update.âééÿûñüïû, update.ôãëóíøúì, update.ãèùåñ, update.ùùåú, update.ëðççøøã, time);
-							if (local && aircraft != null)
+							if ((local || send) && aircraft != null)
 							{
-								this.StoreMotion(obj, update.ôíìôöçìôê, update.áôçùæþãôã, update.æðþâäâìäô, update.æþöäùêÿûãõôåòøúü, update.èàÿõèéåêûùôæèìåñ, update.îéúùæøóâêôéêüìëñ, update.äôàìùñöÿñõàõâ, update.öíøöíþùõôäñéÿ, update.øêäðõèÿääåêàè);
-								obj.ðáçéõøúöñÿöû = time;
+								if (local)
+								{
+									this.StoreMotion(obj, update.ôíìôöçìôê, update.áôçùæþãôã, update.æðþâäâìäô, update.æþöäùêÿûãõôåòøúü, update.èàÿõèéåêûùôæèìåñ, update.îéúùæøóâêôéêüìëñ, update.äôàìùñöÿñõàõâ, update.öíøöíþùõôäñéÿ, update.øêäðõèÿääåêàè);
+									obj.ðáçéõøúöñÿöû = time;
+								}
 								ðõä.þôôæîéàîÿìøÿùêóùùåôîã controls = new ðõä.þôôæîéàîÿìøÿùêóùùåôîã(ref update);
 								if (send)
 								{
+									// Sent with the time of this reading; a driven aircraft keeps the time
+									// of the data that drives it.
+									double driven = obj.ðáçéõøúöñÿöû;
+									obj.ðáçéõøúöñÿöû = time;
 									this.main.network.WriteAircraftMessage(obj.þÿôôø, aircraft, ref update, controls);
+									obj.ðáçéõøúöñÿöû = driven;
 									this.SendPosition(obj);
+								}
+								if ((control & 2) != 0)
+								{
+									this.main.network.WriteAircraftMessage(0, aircraft, ref update, controls);
+									this.main.network.core.Send(this.flyingAircraft.îòõóçëéðö);
 								}
 								if (record)
 								{
@@ -145,13 +162,18 @@ namespace JoinFS
 						case ðõä.æããùñõåî.ãêìôîôàõÿïé:
 						{
 							ðõä.çþàùþðÿíþë surfaces = (ðõä.çþàùþðÿíþë)data.dwData[0];
-							if (local && aircraft != null)
+							if ((local || send || control != 0) && aircraft != null)
 							{
 								ðõä.çúâÿúãåéáãñâëìú controls = new ðõä.çúâÿúãåéáãñâëìú(ref surfaces);
 								if (send)
 								{
 									this.main.network.WritePositionMessage(obj.þÿôôø, aircraft, node, ref surfaces, controls);
 									this.main.network.core.SendToAll();
+								}
+								if (control != 0)
+								{
+									this.main.network.WritePositionMessage(0, aircraft, node, ref surfaces, controls);
+									this.main.network.core.Send(this.flyingAircraft.îòõóçëéðö);
 								}
 								if (record)
 								{
@@ -168,13 +190,18 @@ namespace JoinFS
 								// The simulator's own state of the aircraft, which the writers in
 								// service.cs compare against.
 								aircraft.ÿòòãåôôÿîô = state;
-								if (local)
+								if (local || send || control != 0)
 								{
 									ðõä.éôåèéõõññòììáçóôÿï controls = new ðõä.éôåèéõõññòììáçóôÿï(ref state);
 									if (send)
 									{
 										this.main.network.WriteControlsMessage(obj.þÿôôø, aircraft, node, ref state, controls);
 										this.main.network.core.SendToAll();
+									}
+									if (control != 0)
+									{
+										this.main.network.WriteControlsMessage(0, aircraft, node, ref state, controls);
+										this.main.network.core.Send(this.flyingAircraft.îòõóçëéðö);
 									}
 									if (record)
 									{
@@ -187,7 +214,7 @@ namespace JoinFS
 						case ðõä.æããùñõåî.óñíïïñàãùüåèï:
 						{
 							ðõä.åüøíçëêùñáîê fuel = (ðõä.åüøíçëêùñáîê)data.dwData[0];
-							if (local && aircraft != null)
+							if ((local || send) && aircraft != null)
 							{
 								aircraft.localFuel = fuel;
 								if (send)
@@ -205,7 +232,7 @@ namespace JoinFS
 						case ðõä.æããùñõåî.ùæìñöîþäâëäåíãñì:
 						{
 							ðõä.ïïèåÿõèäâñôêâíö payload = (ðõä.ïïèåÿõèäâñôêâíö)data.dwData[0];
-							if (local && aircraft != null)
+							if ((local || send) && aircraft != null)
 							{
 								aircraft.localPayload = payload;
 								if (send)
@@ -225,7 +252,7 @@ namespace JoinFS
 							// The smoke struct exposes only its first value: effect 1 is bit 0 of
 							// the first word, as UpdateObject(ushort, uint, ref uint[]) reads it.
 							ðõä.èöòôàþôûüáõíô smoke = (ðõä.èöòôàþôûüáõíô)data.dwData[0];
-							if (local)
+							if (local || send)
 							{
 								uint[] flags = new uint[4];
 								if (smoke.ïäðúþáø != 0)
@@ -256,6 +283,15 @@ namespace JoinFS
 			{
 				this.main.LogLine(ex2.Message);
 			}
+		}
+
+		/// <summary>
+		/// While the user flies another user's aircraft, the parts of it that its owner's share byte gives
+		/// the user (2 the aircraft, 4 and 8 the others), for the user's aircraft; 0 for any other object.
+		/// </summary>
+		private int FlownControl(ðõä.ãúä obj)
+		{
+			return obj == this.userAircraft && this.flyingAircraft != null ? this.flyingAircraft.üúãêïâäîîóãè & 14 : 0;
 		}
 
 		/// <summary>

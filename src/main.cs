@@ -244,7 +244,7 @@ namespace JoinFS
 									simconnect.RequestDataOnSimObject(æããùñõåî.ìäïÿíÿãùïèåÿãíø, üâðòáäÿóøðï.ìäïÿíÿãùïèåÿãíø, v.þÿôôø, SIMCONNECT_PERIOD.ONCE, SIMCONNECT_DATA_REQUEST_FLAG.DEFAULT, 0, 0, 1);
 								}
 							}
-							else if ((v.owner == ãúä.Owner.éæöãèöúôèþà) || (IsBroadcast(v)) || ((main.recorder.recording) && (v.íûóèëÿ)))
+							else if ((v.owner == ãúä.Owner.éæöãèöúôèþà) || (IsBroadcast(v)) || ((main.recorder.recording) && (v.íûóèëÿ)) || (FlownControl(v) != 0))
 							{
 								if (v is éùáàöåÿõ)
 								{
@@ -280,7 +280,7 @@ namespace JoinFS
 					{
 						if ((v is éùáàöåÿõ) && (v.òêùåóàì))
 						{
-							if ((IsBroadcast(v)) || ((main.recorder.recording) && (v.íûóèëÿ)) || (v.owner == ãúä.Owner.éæöãèöúôèþà))
+							if ((IsBroadcast(v)) || ((main.recorder.recording) && (v.íûóèëÿ)) || (v.owner == ãúä.Owner.éæöãèöúôèþà) || (FlownControl(v) != 0))
 							{
 								// Objects of type ôèëüÿ get one extra request, in addition to the
 								// one every qualifying aircraft gets below.

@@ -191,6 +191,74 @@ namespace JoinFS.Tests
 		}
 
 		[Fact]
+		public void WithControlTheOwnersAircraftIsStillSentAndThePilotsGoesToTheOwnerAsItsOwn()
+		{
+			NetPeer.Session();
+			MainForm main = NetPeer.Main;
+			ushort aId = NetPeer.A.core.NodeId(), bId = NetPeer.B.core.NodeId();
+			ðõä.éùáàöåÿõ copy = NetPeer.CopyOfUserAircraft();
+			// A grants B Control: A's own aircraft still reaches B, with fresh times
+			lock (main)
+			{
+				NetPeer.A.sharedNode1 = bId;
+			}
+			Thread.Sleep(500);
+			double time = copy.ðáçéõøúöñÿöû;
+			Assert.True(TestHost.WaitFor(() => copy.ðáçéõøúöñÿöû > time + 1, 3), "A stopped sending its aircraft");
+
+			// B grants A Control of B's aircraft, and A flies it: A's aircraft goes to B only, under net id 0
+			int ownAsZero = 0;
+			NetworkNode.ReceiveNotify receive = NetPeer.B.core.receiveNotify;
+			NetPeer.B.core.receiveNotify = (ep, node, reader) =>
+			{
+				long at = reader.BaseStream.Position;
+				// version, message 1 (Aircraft), net id
+				if (node == aId && reader.ReadInt16() == 10016 && reader.ReadInt16() == 1 && reader.ReadUInt32() == 0)
+				{
+					ownAsZero++;
+				}
+				reader.BaseStream.Position = at;
+				receive(ep, node, reader);
+			};
+			ðõä.ñêúîèùüçòîêèçûüï data = new ðõä.ñêúîèùüçòîêèçûüï();
+			ðõä.éùáàöåÿõ flown;
+			lock (main)
+			{
+				NetPeer.A.sharedNode1 = 0;
+				NetPeer.B.sharedNode1 = aId;
+				data.òôñïïûíã = main.sim.userAircraft.õúääçãøçêïû.òôñïïûíã;
+				data.âééÿûñüïû = main.sim.userAircraft.õúääçãøçêïû.âééÿûñüïû;
+				flown = main.sim.UpdateAircraft(bId, 44, true, true, "NET44", "Network Model", 1, 1.0, ref data, new ðõä.þôôæîéàîÿìøÿùêóùùåôîã());
+			}
+			try
+			{
+				Assert.True(TestHost.WaitFor(() => flown.èùøüèæððÿÿôùìêëüùñèé), "B's share byte did not reach A");
+				lock (main)
+				{
+					Assert.True(main.sim.øéóéúèéçíÿííá(flown));
+				}
+				Assert.True(TestHost.WaitFor(() => ownAsZero > 2, 3), "the pilot's aircraft did not reach the owner");
+				lock (main)
+				{
+					main.sim.òöáûùâþøöàïôá();
+				}
+				Thread.Sleep(300);
+				int sent = ownAsZero;
+				Thread.Sleep(1000);
+				Assert.Equal(sent, ownAsZero);
+			}
+			finally
+			{
+				NetPeer.B.core.receiveNotify = receive;
+				lock (main)
+				{
+					NetPeer.B.sharedNode1 = 0;
+					main.sim.DeleteObject(bId, 44u);
+				}
+			}
+		}
+
+		[Fact]
 		public void JoinWhereNothingAnswersStaysJoining()
 		{
 			NetPeer.Leave();
