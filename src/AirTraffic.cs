@@ -61,7 +61,7 @@ namespace JoinFS
 											// Unrecognised categories get a plain SimObject, which
 											// is not an Aircraft, so the user-aircraft and
 											// flight-plan steps below skip it.
-											_object = new SimObject(oRequestID, _atcType);
+											_object = new SimObject(oRequestID, _model);
 											break;
 									}
 
