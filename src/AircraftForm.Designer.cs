@@ -623,11 +623,15 @@ namespace JoinFS
                         }
 
                         // Show a broadcast form
+                        ReceiverAircraft receiverAircraft = userReference[e.RowIndex] as ReceiverAircraft;
+                        BroadcastForm broadcastForm;
                         lock (aircraftControl)
                         {
-                            ReceiverAircraft receiverAircraft = userReference[e.RowIndex] as ReceiverAircraft;
-                            BroadcastForm broadcastForm = new BroadcastForm(receiverAircraft.objectId, false, receiverAircraft.title, aircraftControl.log.IsAircraftDisabled(receiverAircraft.objectId), Settings.ReadInt32("BroadcastTacpack", 0) == 1);
-                            DialogResult broadcastResult = broadcastForm.ShowDialog();
+                            broadcastForm = new BroadcastForm(receiverAircraft.objectId, false, receiverAircraft.title, aircraftControl.log.IsAircraftDisabled(receiverAircraft.objectId), Settings.ReadInt32("BroadcastTacpack", 0) == 1);
+                        }
+                        DialogResult broadcastResult = broadcastForm.ShowDialog();
+                        lock (aircraftControl)
+                        {
                             if (broadcastResult == DialogResult.OK)
                             {
                                 receiverAircraft.title = broadcastForm.tail;
@@ -873,7 +877,6 @@ namespace JoinFS
             if (Settings.ReadInt32("AlwaysOnTop", 0) == 1)
             {
                 TopMost = true;
-                this.Activate();
             }
             else
             {
