@@ -337,11 +337,10 @@ namespace JoinFS
         // Form has been deactivated
         private void BookmarksForm_Deactivate(object sender, EventArgs e)
         {
-            // With AlwaysOnTop set, the form takes activation back when it loses it.
+            // With AlwaysOnTop set, the form stays on top when it loses activation.
             if (Settings.ReadInt32("AlwaysOnTop", 0) == 1)
             {
                 this.TopMost = true;
-                this.Activate();
             }
             else
             {
@@ -447,6 +446,7 @@ namespace JoinFS
                             {
                                 bookmark.name = editForm.name;
                                 bookmark.address = Network.CleanAddress(editForm.address);
+                                main.network.MakeEndPoint(bookmark.address, 6112, out bookmark.endPoint);
 
                                 main.bookmarks.Save();
                             }
