@@ -163,7 +163,7 @@ namespace JoinFS
 			{
 				if (Settings.ReadInt32("AutoRefresh", 0) == 1)
 				{
-					LoadDataSorted();
+					UpdateBookmarks();
 				}
 				else
 				{
@@ -358,6 +358,7 @@ namespace JoinFS
 						{
 							server.name = bk.bookmarkName;
 							server.address = Network.NormalizeAddress(bk.bookmarkAddress);
+							appMain.connectionWindow.ParseHostPort(server.address, 6112, out server.endpoint);
 							appMain.servers.Save();
 						}
 					}
@@ -383,15 +384,14 @@ namespace JoinFS
 		}
 
 		/// <summary>
-		/// With always-on-top set, losing focus takes the focus straight back so the window stays
-		/// in front.
+		/// With always-on-top set, losing focus keeps the window topmost so it stays in front
+		/// without taking the focus back.
 		/// </summary>
 		void target_Deactivate(object sender, EventArgs e)
 		{
 			if (Settings.ReadInt32("AlwaysOnTop", 0) == 1)
 			{
 				TopMost = true;
-				Activate();
 			}
 			else
 				TopMost = false;
