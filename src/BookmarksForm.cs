@@ -120,7 +120,7 @@ namespace JoinFS
 					DataGrid_Bookmarks.Rows[j].Selected = true;
 				}
 			}
-			if (selected != null)
+			if (selected != null || bookmarkList.Count > 0)
 			{
 				UpdateButtons();
 			}

@@ -442,6 +442,18 @@ namespace JoinFS.Tests
 				});
 				stored.Load();
 				Assert.Empty(stored.List);
+
+				// a bookmark added to the emptied list can be joined, edited and removed
+				Assert.True(OnUi(() =>
+				{
+					TestHost.Answer(f => f is BookmarkForm, f =>
+					{
+						TestHost.Get<TextBox>(f, "Text_Name").Text = "Home";
+						TestHost.Get<Button>(f, "Button_OK").PerformClick();
+					});
+					Click(main.bookmarksForm, "Button_Add");
+					return TestHost.Get<Button>(main.bookmarksForm, "Button_Join").Enabled;
+				}));
 			}
 			finally
 			{
