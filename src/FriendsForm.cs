@@ -352,10 +352,10 @@ namespace JoinFS
                     if (friend.Alias.Length > 0 && friend.UserName.Length > 0)
                     {
                         // Friends are matched by the id derived from the address, so two spellings
-                        // that give the same id count as one friend.
+                        // that give the same non-zero id count as one friend; an id of 0 is matched by name.
                         friend.UserId = Tools.GetUserId(friend.UserName);
                         if (parent.friends.Items.Find(delegate(Friends.Friend curr)
-                        { return curr.UserId == friend.UserId; }) != null)
+                        { return curr.UserId == friend.UserId && (friend.UserId != 0 || curr.UserName.Equals(friend.UserName)); }) != null)
                         {
                             exists = true;
                         }
