@@ -343,6 +343,7 @@ namespace JoinFS
                                     // Acceleration in the Z axis is flipped
                                     position.accelerationZ = -position.accelerationZ;
 
+                                    planes[remotePlane].Position = position;
                                     positionUpdateNotify?.Invoke(PlaneIdFromX(remotePlane), planes[remotePlane].Time, ref position, extra);
                                     planes[remotePlane].NextPositionIn = mainLoop.deltaTimer + 1.0;
                                 }
@@ -463,7 +464,7 @@ namespace JoinFS
                     bw.Write((byte)(isLong ? 1 : 0));
                     bw.Write((byte)1);
 
-                    bw.Write(name.ToCharArray());
+                    bw.Write(name.ToCharArray(), 0, name.Length < MaxNameLength ? name.Length : MaxNameLength);
                     for (var i = name.Length; i < MaxNameLength; i++)
                         bw.Write('\0');
 
@@ -472,7 +473,7 @@ namespace JoinFS
                     if (candidate != null)
                         modelName = candidate.pluginPath;
 
-                    bw.Write(modelName.ToCharArray());
+                    bw.Write(modelName.ToCharArray(), 0, modelName.Length < MaxModelLength ? modelName.Length : MaxModelLength);
                     for (var i = modelName.Length; i < MaxModelLength; i++)
                         bw.Write('\0');
 
