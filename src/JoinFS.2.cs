@@ -63,21 +63,23 @@ namespace JoinFS
 				Regex regex = new Regex("\\d{5}KT");
 				Match match = regex.Match(ûõóëÿ);
 				// Only the first match is kept; a gust group such as "27015G25KT" does not match
-				// because the letter breaks the five-digit run, so the stored wind group stays
-				// unchanged.
+				// because the letter breaks the five-digit run, so it is not taken here.
 				if (match.Success)
 				{
 					this.æüüá = match.Value;
 					return;
 				}
-				// Metres per second is the fallback. When neither form is found, the previous wind
-				// group is left in place rather than cleared, so it can be stale against the new
-				// report.
+				// Metres per second is the fallback. When neither form is found, the wind group is
+				// cleared so it cannot be stale against the new report.
 				regex = new Regex("\\d{5}MPS");
 				match = regex.Match(ûõóëÿ);
 				if (match.Success)
 				{
 					this.æüüá = match.Value;
+				}
+				else
+				{
+					this.æüüá = "";
 				}
 			}
 
