@@ -434,6 +434,7 @@ namespace JoinFS
                             if (direct && !noRelay && nodes.ContainsKey(destId) && nodes[destId].SameInternetLocalAddress && (relays.Count < MAX_RELAYS || relays.ContainsKey(fromId)))
                             {
                                 toNodeId = destId;
+                                sendReliable = false;
                                 byte[] relayBuffer = readStream.GetBuffer();
                                 relayBuffer[POS_FLAGS] |= FLAGS_RELAYED;
                                 Send(nodes[destId].ipEndPoint, relayBuffer, (int)readStream.Length);
@@ -666,7 +667,7 @@ namespace JoinFS
                                         ushort ackSeq = reader.ReadUInt16();
                                         begin = 18;
                                         byte ackSegment = reader.ReadByte();
-                                        int num3 = ackWaiters.FindIndex(delegate (AckWaiter g) { return g.seq == ackSeq; });
+                                        int num3 = ackWaiters.FindIndex(delegate (AckWaiter g) { return g.seq == ackSeq && (g.id.IsValid() ? g.id == fromId : g.ipEndPoint.Equals(sender)); });
                                         if (num3 < 0 || ackSegment >= ackWaiters[num3].segments.Count)
                                         {
                                             break;
@@ -824,7 +825,7 @@ namespace JoinFS
                     IPEndPoint targetEP;
                     if (nodes.ContainsKey(waiter.id))
                     {
-                        targetEP = nodes[waiter.id].ipEndPoint;
+                        targetEP = nodes[waiter.id].naturalEndPoint;
                     }
                     else
                     {
