@@ -651,10 +651,6 @@ namespace JoinFS
 		{
 			int		stage = 0;		// debug stage
 
-			if (DateTime.Now.Minute > NodeTimeout && servers.Find(delegate(IPAddress address) 
-						{ return address.Equals(endPoint.Address); }) != null)
-				return;
-
 			try
 			{
 				if (reader.ReadInt16() == Magic)		// check for magic number
