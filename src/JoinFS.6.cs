@@ -367,7 +367,7 @@ namespace JoinFS
                 slaveState[id].slaveTime = br.ReadDouble();
 
                 // Starts from the last stored position, so the value type is copied. That stored
-                // position is only reset from its initial value, and New.Read fills this copy.
+                // position is updated below, and New.Read fills this copy.
                 New.CameraState newCamera = slaveState[id].position;
                 New.Read(version, br, ref newCamera);
 
@@ -385,6 +385,7 @@ namespace JoinFS
                 newCamera.rotationVelocityBodyY *= (float)(Math.PI/180.0);
                 newCamera.rotationVelocityBodyZ *= (float)(-Math.PI/180.0);
                 newCamera.accelerationBodyZ = -newCamera.accelerationBodyZ;
+                slaveState[id].position = newCamera;
 
                 if (positionUpdateNotify != null)
                 {
@@ -583,9 +584,9 @@ namespace JoinFS
           bw.Write((byte)(isUser ? 1 : 0));
           bw.Write((byte)1);
 
-          // Names are written as chars and padded with NULs to the fixed width. A name longer than
-          // the width is written in full and is not truncated, which lengthens the packet.
-          bw.Write(fileName.ToCharArray());
+          // Names are written as chars and padded with NULs to the fixed width. A file name longer
+          // than the width is cut to the width.
+          bw.Write(fileName.ToCharArray(), 0, Math.Min(fileName.Length, MAX_LEN_FILENAME));
           for (int i = fileName.Length; i < MAX_LEN_FILENAME; ++i)
           {
             bw.Write('\0');
