@@ -143,13 +143,13 @@ namespace JoinFS
                                                    "radians per second", SIMCONNECT_DATATYPE.FLOAT32, 0,
                                                    SimConnect.SIMCONNECT_UNUSED);
                     simconnect.AddToDataDefinition(üâðòáäÿóøðï.íäþùåèîëäïûíáëï, "Acceleration Body X",
-                                                   "radians per second", SIMCONNECT_DATATYPE.FLOAT32, 0,
+                                                   "meters per second squared", SIMCONNECT_DATATYPE.FLOAT32, 0,
                                                    SimConnect.SIMCONNECT_UNUSED);
                     simconnect.AddToDataDefinition(üâðòáäÿóøðï.íäþùåèîëäïûíáëï, "Acceleration Body Y",
-                                                   "radians per second", SIMCONNECT_DATATYPE.FLOAT32, 0,
+                                                   "meters per second squared", SIMCONNECT_DATATYPE.FLOAT32, 0,
                                                    SimConnect.SIMCONNECT_UNUSED);
                     simconnect.AddToDataDefinition(üâðòáäÿóøðï.íäþùåèîëäïûíáëï, "Acceleration Body Z",
-                                                   "radians per second", SIMCONNECT_DATATYPE.FLOAT32, 0,
+                                                   "meters per second squared", SIMCONNECT_DATATYPE.FLOAT32, 0,
                                                    SimConnect.SIMCONNECT_UNUSED);
                     // Attitude only, as three floats in radians.
                     simconnect.AddToDataDefinition(üâðòáäÿóøðï.ìàðÿàòùêùêôá, "Plane Pitch Degrees", "radians",
