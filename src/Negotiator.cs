@@ -207,7 +207,7 @@ namespace JoinFS
             {
                 flagBits += 0x40;
             }
-            if (aircraft.èóàêâÿíàîàñùëüúí != 1)
+            if (aircraft.èóàêâÿíàîàñùëüúí != 0)
             {
                 flagBits += 0x80;
             }

@@ -161,6 +161,21 @@ namespace JoinFS.Tests
 		}
 
 		[Fact]
+		public void AircraftStateSwitchesArriveAsTheyWereSent()
+		{
+			foreach (int hold in new[] { 0, 1 })
+			{
+				ðõä.éòäëúðÿðïñëðâ sent = new ðõä.éòäëúðÿðïñëðâ { úÿøå = "", ðã = "", öàâúïÿãçö = 1, èóàêâÿíàîàñùëüúí = hold };
+				MemoryStream stream = new MemoryStream();
+				ðõä.Write(new BinaryWriter(stream), ref sent, new ðõä.éôåèéõõññòììáçóôÿï());
+				stream.Position = 0;
+				ðõä.éòäëúðÿðïñëðâ received = new ðõä.éòäëúðÿðïñëðâ();
+				ðõä.Read(10016, new BinaryReader(stream), ref received, new ðõä.éôåèéõõññòììáçóôÿï());
+				Assert.Equal(hold, received.èóàêâÿíàîàñùëüúí);
+			}
+		}
+
+		[Fact]
 		public void LeavingRemovesTheUserAndItsAircraftOnTheOtherSide()
 		{
 			NetPeer.Session();
