@@ -852,7 +852,8 @@ namespace JoinFS
 
 		~NetworkNode()
 		{
-			udpClient.Close();
+			if (udpClient != null)
+				udpClient.Close();
 		}
 
 		public void Open(int port)
