@@ -459,7 +459,7 @@ namespace JoinFS
 			{
 				// Only the aircraft owned by the user is shared. Nothing is sent or recorded when
 				// it is missing or the session is disconnected.
-				SimAircraft aircraft = m_Aircraft.Find(o => o.owner == SimObj.Owner.User) as SimAircraft;
+				SimAircraft aircraft = m_Aircraft.Find(o => o.owner == SimObj.Owner.Me) as SimAircraft;
 				if (aircraft != null && mainForm.networkTool.packetMaker.IsConnected)
 				{
 					try
