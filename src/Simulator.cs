@@ -89,7 +89,7 @@ namespace JoinFS
                 {
                     try
                     {
-                        if (myAircraft.owner == SimObject.Owner.Sim && âéâìæþÿëïïôìêøú != null)
+                        if (myAircraft.owner == SimObject.Owner.Me && âéâìæþÿëïïôìêøú != null)
                         {
                             îáçëåôòî.network.WriteEventMessage(myAircraft.iD, eventId, data);
                             îáçëåôòî.network.shareCockpit.Send(âéâìæþÿëïïôìêøú.callSign);
