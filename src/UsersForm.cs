@@ -431,7 +431,7 @@ namespace JoinFS
 				return;
 			}
 
-			if ( e.ColumnIndex == 5 )
+			if ( e.ColumnIndex == 5 && e.RowIndex >= 0 )
 			{
 				// Reverse current setting...
 				lock ( controller )
@@ -469,7 +469,6 @@ namespace JoinFS
 			if ( Settings.ReadInt32( "AlwaysOnTop", 0 ) == 1 )
 			{
 				TopMost = true;
-				Activate();
 			}
 			else
 			{

@@ -294,11 +294,15 @@ namespace JoinFS.Tests
 						f.AcceptButton.PerformClick();
 					});
 					Click(main.usersForm, "Button_Permissions");
+					// a click on the Ignore column's header ignores nobody
+					Select(grid, 0, "Bob");
+					CellClick(main.usersForm, "DataGrid_UserList_CellClick", 5, -1);
 					return (string)grid.Rows.Cast<DataGridViewRow>().First(r => "Bob".Equals(r.Cells[0].Value)).Cells[4].Value;
 				});
 				Assert.Equal("CP", permissions);
 				lock (main)
 				{
+					Assert.False(main.log.BlacklistContains(id));
 					Assert.Equal(id, main.network.sharedNode1);
 					// the log saves the grant: a log loaded afresh, as at the next start, holds it
 					Log stored = new Log(main);
@@ -311,6 +315,7 @@ namespace JoinFS.Tests
 				lock (main)
 				{
 					main.log.WhitelistRemove(id);
+					main.log.BlacklistRemove(id);
 					main.log.Save();
 					main.network.sharedNode1 = 0;
 					main.network.NodeInfo.Remove(id);
