@@ -395,6 +395,7 @@ namespace JoinFS
 					if (this.protectedObject != obj)
 					{
 						this.RemoveObject(obj);
+						this.UpdateObject(obj, model, typerole);
 					}
 				}
 				else

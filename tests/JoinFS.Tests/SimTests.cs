@@ -97,6 +97,46 @@ namespace JoinFS.Tests
 		}
 
 		[Fact]
+		public void NetworkObjectIsCreatedWithItsModelAndAgainWhenTheModelChanges()
+		{
+			MainForm main = TestHost.Connected();
+			ðõä.ùìøäîáôóïîúõíèóáùìøÿàù update = new ðõä.ùìøäîáôóïîúõíèóáùìøÿàù();
+			ðõä.ãúä obj;
+			lock (main)
+			{
+				update.òôñïïûíã = main.sim.userAircraft.õúääçãøçêïû.òôñïïûíã + 0.0005;
+				update.âééÿûñüïû = main.sim.userAircraft.õúääçãøçêïû.âééÿûñüïû;
+				obj = main.sim.UpdateObject(7, 44, "Ferry", 1, main.CurrentTime, ref update);
+			}
+			Assert.True(TestHost.WaitFor(() => obj.òêùåóàì && InSim(obj.þÿôôø) != null));
+			uint first = obj.þÿôôø;
+			try
+			{
+				// its user changes the model: the simulator object is made again with the new one
+				lock (main)
+				{
+					main.sim.UpdateObject(7, 44, "Tug", 1, main.CurrentTime, ref update);
+				}
+				Assert.True(TestHost.WaitFor(() => obj.òêùåóàì && obj.þÿôôø != first && InSim(obj.þÿôôø) != null));
+				string sub;
+				Substitution.Type type;
+				lock (main)
+				{
+					main.substitution.Match("Tug", 1, out sub, out type);
+					Assert.Equal("Tug", obj.ìèÿþàñëòìü);
+					Assert.Equal(sub, InSim(obj.þÿôôø).Title);
+				}
+			}
+			finally
+			{
+				lock (main)
+				{
+					main.sim.DeleteObject((ushort)7, 44u);
+				}
+			}
+		}
+
+		[Fact]
 		public void WeatherIsSetInTheSimulatorAndReadBack()
 		{
 			MainForm main = TestHost.Connected();
