@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.IO;
+using System.Globalization;
 
 namespace JoinFS
 {
@@ -662,21 +663,21 @@ namespace JoinFS
                                 hasObject = true;
                             }
                             else if (line.Contains("att_phi_ref"))
-                                float.TryParse(strArray[strArray.Length - 1], out phi);
+                                float.TryParse(strArray[strArray.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out phi);
                             else if (line.Contains("att_psi_ref"))
-                                float.TryParse(strArray[strArray.Length - 1], out psi);
+                                float.TryParse(strArray[strArray.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out psi);
                             else if (line.Contains("att_the_ref"))
-                                float.TryParse(strArray[strArray.Length - 1], out the);
+                                float.TryParse(strArray[strArray.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out the);
                             else if (line.Contains("att_x_acf_prt_ref"))
-                                float.TryParse(strArray[strArray.Length - 1], out x);
+                                float.TryParse(strArray[strArray.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
                             else if (line.Contains("att_y_acf_prt_ref"))
-                                float.TryParse(strArray[strArray.Length - 1], out y);
+                                float.TryParse(strArray[strArray.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
                             else if (line.Contains("att_z_acf_prt_ref"))
                             {
                                 // The z reference is treated as the last field of an attachment.
                                 // The collected values are written out when it arrives, so the
                                 // order of fields in the file matters.
-                                float.TryParse(strArray[strArray.Length - 1], out z);
+                                float.TryParse(strArray[strArray.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out z);
                                 if (hasObject)
                                 {
                                     string sourceFile = simFolder + "\\" + model.àöðæèì + "\\objects\\" + objectFile;
@@ -699,14 +700,14 @@ namespace JoinFS
                             }
                             else if (line.Contains("_cgY "))
                             {
-                                float.TryParse(strArray[strArray.Length - 1], out cgY);
+                                float.TryParse(strArray[strArray.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out cgY);
                                 // The value is taken as feet and converted to metres, e.g. 10 ft
                                 // becomes 3.048 m.
                                 cgY *= 0.3048f;
                             }
                             else if (line.Contains("_cgZ "))
                             {
-                                float.TryParse(strArray[strArray.Length - 1], out cgZ);
+                                float.TryParse(strArray[strArray.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out cgZ);
                                 cgZ *= 0.3048f;
                             }
                         }
