@@ -410,10 +410,11 @@ namespace JoinFS
 					{
 						bookmark.port = (ushort)result;
 					}
-					// Edits change the Bookmark object in place, so only saving is needed here,
-					// unlike Add and Remove which also change the list.
+					// Edits change the Bookmark object in place, so only its end point is made anew
+					// and the list saved here, unlike Add and Remove which also change the list.
 					lock (mainForm)
 					{
+						mainForm.network.ResolvePeerAddress(bookmark.address, bookmark.port, out bookmark.endPoint);
 						mainForm.bookmarks.Save();
 					}
 					RefreshWindow();

@@ -435,6 +435,8 @@ namespace JoinFS.Tests
 				});
 				stored.Load();
 				Assert.Equal(new[] { "Home 2=127.0.0.1:6257" }, stored.List.Select(b => b.name + "=" + b.address + ":" + b.port).ToArray());
+				// the status checks go to the new address at once
+				Assert.Equal(new IPEndPoint(IPAddress.Loopback, 6257), main.bookmarks.List.Single().endPoint);
 				Assert.Equal("127.0.0.1:6257", Settings.ReadString("JoinAddress"));
 				Assert.NotEqual(NetworkNode.State.Disconnected, main.network.core.NodeState);
 
