@@ -806,7 +806,7 @@ namespace JoinFS
         void OnIgnoreSelection(Object sender, DataGridViewCellEventArgs e)
         {
             object aircraft = GetActiveElement();
-            if (aircraft != null && aircraft is ReceiverAircraft)
+            if (aircraft != null && aircraft is ReceiverAircraft && e.RowIndex >= 0)
             {
                 switch (e.ColumnIndex)
                 {

@@ -907,8 +907,8 @@ namespace JoinFS
 
             int columnIndex = e.ColumnIndex;
             // Index 11 is the Ignore column of the details grid. The lookup above runs first, but
-            // any other column returns before any action is taken.
-            if (columnIndex != 11)
+            // any other column, or the column's header, returns before any action is taken.
+            if (columnIndex != 11 || e.RowIndex < 0)
             {
                 return;
             }

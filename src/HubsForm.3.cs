@@ -518,7 +518,7 @@ namespace JoinFS
 		{
 			HubInfo hubInfo = GetSelectedHub();
 
-			if (hubInfo != null)
+			if (hubInfo != null && e.RowIndex >= 0)
 			{
 				switch (e.ColumnIndex)
 				{

@@ -585,7 +585,7 @@ namespace JoinFS
 		private void OnHubCellClick(object sender, DataGridViewCellEventArgs e)
 		{
 			HubEntry hubEntry = GetSelectedHub();
-			if (hubEntry != null)
+			if (hubEntry != null && e.RowIndex >= 0)
 			{
 				int column = e.ColumnIndex;
 				switch (column)

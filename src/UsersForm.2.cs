@@ -460,7 +460,7 @@ namespace JoinFS
 
             // The Ignore cell is read-only, so a click on it toggles the ignore state directly and
             // refreshes to show it.
-            if (e.ColumnIndex == 4)
+            if (e.ColumnIndex == 4 && e.RowIndex >= 0)
             {
                 lock (serverForm.lockObject)
                 {
