@@ -990,11 +990,10 @@ namespace JoinFS
         /// </summary>
         private void OnDeactivate(object sender, EventArgs e)
         {
-            // With AlwaysOnTop set, the form takes focus back whenever it loses it.
+            // With AlwaysOnTop set, the form stays on top when it loses focus.
             if (Settings.ReadInt32("AlwaysOnTop", 0) == 1)
             {
                 TopMost = true;
-                Activate();
             }
             else
             {

@@ -451,9 +451,8 @@ namespace JoinFS
 			if (Settings.ReadInt32("AlwaysOnTop", 0) == 1)
 			{
 				TopMost = true;
-				// With always on top enabled, losing focus immediately takes it back, so this
-				// window keeps focus until the setting is turned off.
-				Activate();
+				// With always on top enabled, this window stays on top when it loses focus, until
+				// the setting is turned off.
 			}
 			else
 			{

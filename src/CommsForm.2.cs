@@ -376,15 +376,13 @@ namespace JoinFS
         }
 
         /// <summary>
-        /// When AlwaysOnTop is 1, the form takes activation back as soon as it loses it, as well as
-        /// staying topmost.
+        /// When AlwaysOnTop is 1, the form stays topmost when it loses activation.
         /// </summary>
         private void CommsForm_Deactivate(object sender, EventArgs e)
         {
             if (Config.ReadInt32("AlwaysOnTop", 0) == 1)
             {
                 base.TopMost = true;
-                base.Activate();
             }
             else
             {

@@ -403,12 +403,10 @@ namespace JoinFS
 
         private void CommsForm_Deactivate(object sender, EventArgs e)
         {
-            // With always-on-top set the form stays topmost and takes focus back whenever it loses
-            // activation.
+            // With always-on-top set the form stays topmost when it loses activation.
             if (Persist.ReadInt32("AlwaysOnTop", 0) == 1)
             {
                 this.TopMost = true;
-                this.Activate();
             }
             else
             {

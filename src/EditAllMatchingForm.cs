@@ -352,8 +352,7 @@ namespace JoinFS
 			if (Settings.ReadInt32("AlwaysOnTop", 0) == 1)
 			{
 				this.TopMost = true;
-				// With AlwaysOnTop set, the form takes focus straight back whenever it loses it.
-				this.Activate();
+				// With AlwaysOnTop set, the form stays on top when it loses focus.
 			}
 			else
 			{

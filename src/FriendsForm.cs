@@ -292,14 +292,13 @@ namespace JoinFS
         }
 
         /// <summary>
-        /// With always-on-top set, the form reclaims activation whenever it loses it.
+        /// With always-on-top set, the form stays topmost when it loses activation.
         /// </summary>
         private void FriendsForm_Deactivate(object sender, EventArgs e)
         {
             if (Options.ReadInt32("AlwaysOnTop", 0) == 1)
             {
                 TopMost = true;
-                Activate();
             }
             else
             {

@@ -784,8 +784,7 @@ namespace JoinFS
 
 		private void HubsForm_Activated(object sender, EventArgs e)
 		{
-			// When AlwaysOnTop is set, this form is kept topmost and takes focus back whenever it
-			// is deactivated.
+			// When AlwaysOnTop is set, this form is kept topmost, also when it is deactivated.
 			if (Settings.ReadInt32("AlwaysOnTop", 0) == 1)
 			{
 				TopMost = true;
@@ -801,7 +800,6 @@ namespace JoinFS
 			if (Settings.ReadInt32("AlwaysOnTop", 0) == 1)
 			{
 				TopMost = true;
-				Activate();
 			}
 			else
 			{

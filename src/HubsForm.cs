@@ -188,9 +188,8 @@ namespace JoinFS
 			if (Config.ReadInt32("AlwaysOnTop", 0) == 1)
 			{
 				this.TopMost = true;
-				// Keeps focus on this window while always-on-top is configured, so losing
+				// Keeps this window on top while always-on-top is configured, so losing
 				// activation does not leave it behind another window.
-				Activate();
 			}
 			else
 			{

@@ -1542,7 +1542,6 @@ namespace JoinFS
             if (Settings.ReadInt32("AlwaysOnTop", 0) == 1)
             {
                 TopMost = true;
-                Activate();
             } 
             else
             {

@@ -1693,7 +1693,6 @@ namespace JoinFS
             if (Settings.ReadInt32("AlwaysOnTop", 0) == 1)
             {
                 base.TopMost = true;
-                base.Activate();
             }
             else
             {

@@ -1456,7 +1456,6 @@ namespace JoinFS
 			if (Settings.ReadInt32("AlwaysOnTop", 0) == 1)
 			{
 				this.TopMost = true;
-				this.Activate();
 			}
 			else
 			{

@@ -499,12 +499,10 @@ namespace JoinFS
 
         private void UsersForm_Deactivate(object sender, EventArgs e)
         {
-            // With always-on-top set, losing focus re-activates this window, so it takes focus
-            // back.
+            // With always-on-top set, this window stays on top when it loses focus.
             if (Preferences.ReadInt32("AlwaysOnTop", 0) == 1)
             {
                 TopMost = true;
-                Activate();
             }
             else
             {

@@ -2015,7 +2015,6 @@ namespace JoinFS
 			if (ëðæóúáéõ.ReadInt32("AlwaysOnTop", 0) == 1)
 			{
 				TopMost = true;
-				Activate();
 			}
 			else
 			{

@@ -427,11 +427,10 @@ namespace JoinFS
 
         private void CommsForm_Deactivate(object sender, EventArgs e)
         {
-            // With AlwaysOnTop set, the form takes focus back whenever it loses it.
+            // With AlwaysOnTop set, the form stays on top when it loses focus.
             if (èúìíêîñû.ReadInt32("AlwaysOnTop", 0) == 1)
             {
                 TopMost = true;
-                Activate();
             }
             else
             {
