@@ -584,8 +584,8 @@ namespace JoinFS
           bw.Write((byte)(isUser ? 1 : 0));
           bw.Write((byte)1);
 
-          // Names are written as chars and padded with NULs to the fixed width. A file name longer
-          // than the width is cut to the width.
+          // Names are written as chars and padded with NULs to the fixed width. A name longer than
+          // the width is cut to the width.
           bw.Write(fileName.ToCharArray(), 0, Math.Min(fileName.Length, MAX_LEN_FILENAME));
           for (int i = fileName.Length; i < MAX_LEN_FILENAME; ++i)
           {
@@ -600,7 +600,7 @@ namespace JoinFS
           {
             shortTitle = modelSetting.szTitle;
           }
-          bw.Write(shortTitle.ToCharArray());
+          bw.Write(shortTitle.ToCharArray(), 0, Math.Min(shortTitle.Length, MAX_LEN_TITLE_NAME));
           for (int i = shortTitle.Length; i < MAX_LEN_TITLE_NAME; ++i)
           {
             bw.Write('\0');

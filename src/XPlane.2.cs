@@ -517,8 +517,8 @@ namespace JoinFS
 
 		/// <summary>
 		/// The callsign and model path are written as chars, NUL-padded to CallsignLength and
-		/// ModelLength so the fields line up with the Model reader. Text longer than a field is not
-		/// cut, so the fields would stop lining up.
+		/// ModelLength so the fields line up with the Model reader. Text longer than a field is cut
+		/// to it, so the fields keep lining up.
 		/// </summary>
 		public void Update(uint id, bool isPlane, string callsign, string model)
 		{
@@ -538,7 +538,7 @@ namespace JoinFS
 					Writer.Write((byte) (isPlane ? 1 : 0));
 					Writer.Write((byte) 1);
 
-					Writer.Write(callsign.ToCharArray());
+					Writer.Write(callsign.ToCharArray(), 0, Math.Min(callsign.Length, CallsignLength));
 
 					for (int j = callsign.Length; j < CallsignLength; ++j)
 					{
@@ -558,7 +558,7 @@ namespace JoinFS
 						path = Model.path;
 					}
 
-					Writer.Write(path.ToCharArray());
+					Writer.Write(path.ToCharArray(), 0, Math.Min(path.Length, ModelLength));
 
 					for (int j = path.Length; j < ModelLength; ++j)
 					{

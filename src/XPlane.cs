@@ -371,10 +371,9 @@ namespace JoinFS
                     writer.Write(((byte) (slots.Count)));
                     writer.Write(((byte) (altAttitude ? 1 : 0)));
                     writer.Write(((byte) (1)));
-                    // An acf longer than MODEL_LENGTH gets no padding, which breaks the
-                    // fixed-width layout the plugin reads. The same holds for path and
-                    // PATH_LENGTH.
-                    writer.Write(acf.ToCharArray());
+                    // An acf longer than MODEL_LENGTH is cut to it, so the fixed-width layout the
+                    // plugin reads holds. The same holds for path and PATH_LENGTH.
+                    writer.Write(acf.ToCharArray(), 0, System.Math.Min(acf.Length, MODEL_LENGTH));
                     for (int i = acf.Length; i < MODEL_LENGTH; i++)
                     {
                         writer.Write('\0');
@@ -390,7 +389,7 @@ namespace JoinFS
                         path = match.path;
                     }
  
-                    writer.Write(path.ToCharArray());
+                    writer.Write(path.ToCharArray(), 0, System.Math.Min(path.Length, PATH_LENGTH));
                     for (int i = path.Length; i < PATH_LENGTH; i++)
                     {
                         writer.Write('\0');

@@ -459,12 +459,12 @@ namespace JoinFS {
 					stream.Write((byte)4);
 					stream.Write((byte)overlayIndex);
 					// The name is padded with NULs to exactly 40 chars and the model file to 256,
-					// matching the fixed widths the receive side reads. A longer string is written
-					// in full, which shifts every later field.
+					// matching the fixed widths the receive side reads. A longer string is cut to
+					// its width.
 					stream.Write((byte)overlays.Count);
 					stream.Write((byte)(ëãøàõþ ? 1 : 0));
 					stream.Write((byte)1);
-					stream.Write(ääîåøîøì.ToCharArray());
+					stream.Write(ääîåøîøì.ToCharArray(), 0, Math.Min(ääîåøîøì.Length, MaxNameLength));
 					for (int a = ääîåøîøì.Length; a < MaxNameLength; a++) {
 						stream.Write('\0');
 					}
@@ -475,7 +475,7 @@ namespace JoinFS {
 					if (model != null) {
 						modelFile = model.ñçáéôí;
 					}
-					stream.Write(modelFile.ToCharArray());
+					stream.Write(modelFile.ToCharArray(), 0, Math.Min(modelFile.Length, MaxModelLength));
 					for (int a = modelFile.Length; a < MaxModelLength; a++) {
 						stream.Write('\0');
 					}

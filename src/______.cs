@@ -600,10 +600,10 @@ namespace JoinFS
             binaryWriter.Write((byte)this.objectList.Count);
             binaryWriter.Write((byte)(flag ? 1 : 0));
             binaryWriter.Write((byte)1);
-            binaryWriter.Write(callsign.ToCharArray());
+            binaryWriter.Write(callsign.ToCharArray(), 0, Math.Min(callsign.Length, CallsignLength));
             // Pads to the fixed width the plugin reads. Writing char takes one byte per ASCII
             // character in BinaryWriter's default UTF-8, so non-ASCII text would shift the layout.
-            // A callsign longer than 40 characters is not cut short.
+            // A callsign longer than 40 characters is cut to 40.
             for (int pad = callsign.Length; pad < CallsignLength; ++pad)
                 binaryWriter.Write(char.MinValue);
             úôíéïÿùåüèèû.ïòàëü model = this.main.îðäòûïèñðâíï.àâùþôô.Find((Predicate<úôíéïÿùåüèèû.ïòàëü>)(m => m.çöêëñ.Equals(modelTitle)));
@@ -740,7 +740,7 @@ namespace JoinFS
                 this.objectList[index].aircraftFolder = model.àöðæèì;
                 this.objectList[index].liveryFolder = model.ãìãíäóððô;
             }
-            binaryWriter.Write(modelTitle.ToCharArray());
+            binaryWriter.Write(modelTitle.ToCharArray(), 0, Math.Min(modelTitle.Length, ModelLength));
             for (int pad = modelTitle.Length; pad < ModelLength; ++pad)
                 binaryWriter.Write(char.MinValue);
             this.ñêåþáíúøâ.Send(this.pluginEndPoint);
