@@ -685,6 +685,7 @@ namespace JoinFS
 								)
 							{
 								recipient = target;
+								reliable = false;
 								
 								byte[]		buffer = receiveStream.GetBuffer();		// set relayed flag
 								buffer[FlagsOffset] |= FlagRelayed;
@@ -979,7 +980,7 @@ namespace JoinFS
 									stage = 18;
 									byte		ackSegment = reader.ReadByte();		// index of segment in message
 
-									int		index = outgoing.FindIndex(delegate(OutgoingMessage m) { return m.id == ackId; });		// find message
+									int		index = outgoing.FindIndex(delegate(OutgoingMessage m) { return m.id == ackId && (m.nodeId.Valid() ? m.nodeId == sender : m.endPoint.Equals(endPoint)); });		// find message
 									if (index < 0 || ackSegment >= outgoing[index].segments.Count)		// message not found
 										break;
 
@@ -1059,7 +1060,7 @@ namespace JoinFS
 					IPEndPoint		destination;
 
 					if (nodes.ContainsKey(message.nodeId))
-						destination = nodes[message.nodeId].endPoint;		// send to the node's address if known
+						destination = nodes[message.nodeId].sendEndPoint;		// send to the node's address if known
 					else
 						destination = message.endPoint;						// otherwise send to the address as specified
 

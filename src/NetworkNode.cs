@@ -435,6 +435,7 @@ namespace JoinFS
 						|| redirects.ContainsKey(sourceNodeId))) // or this source is already being redirected
 					{
 						outgoingNodeId = destNodeId;
+						sendReliable = false;
 						Byte[] buf = recvStream.GetBuffer();
 						buf[HeaderFlagsOffset] |= HeaderRedirectedMask; // mark redirected
 						Send(nodeList[destNodeId].address, buf, (int)recvStream.Length); // resend
@@ -708,7 +709,7 @@ namespace JoinFS
 								step = 18;
 								byte packetId = recvReader.ReadByte();
 
-								int index = messageQueue.FindIndex(delegate(QueuedMessage m) { return m.id == msgId; });
+								int index = messageQueue.FindIndex(delegate(QueuedMessage m) { return m.id == msgId && (m.nodeId != 0 ? m.nodeId == sourceNodeId : m.endPoint.Equals(inEndPoint)); });
 
 								if (index >= 0 && packetId < messageQueue[index].packets.Count)
 								{
@@ -760,7 +761,7 @@ namespace JoinFS
 				{
 					IPEndPoint endPoint;
 					if (nodeList.ContainsKey(qm.nodeId))
-						endPoint = nodeList[qm.nodeId].address;
+						endPoint = nodeList[qm.nodeId].routeAddress;
 					else
 						endPoint = qm.endPoint;
 

@@ -446,12 +446,6 @@ namespace JoinFS
         {
             int step = 0;
 
-            // Ignore listed addresses during the second half of each hour
-            if (DateTime.Now.Minute > 30 && beaconAddresses.Find(delegate(IPAddress addr) { return addr.Equals(source.Address); }) != null)
-            {
-                return;
-            }
-
             // Guard against unavoidable malformed messages
             try
             {
@@ -499,6 +493,7 @@ namespace JoinFS
                             (routeTimes.Count < MAX_ROUTES || routeTimes.ContainsKey(origin)))
                         {
                             messageTo = destination;
+                            reliable = false;
                             byte[] sendbuffer = receiveBuffer.GetBuffer();
                             sendbuffer[MESSAGE_FLAGS_LOC] |= MESSAGE_FLAG_TUN;
 
@@ -855,7 +850,7 @@ namespace JoinFS
                                 step = 18;
                                 byte fill = reader.ReadByte();
 
-                                int j = broadcasts.FindIndex(delegate(BroadcastHistory b) { return b.id == ackIndex; });
+                                int j = broadcasts.FindIndex(delegate(BroadcastHistory b) { return b.id == ackIndex && (b.to != 0 ? b.to == origin : b.addr.Equals(source)); });
 
                                 // Remove fully acknowledged messages
                                 if (j >= 0 && fill < broadcasts[j].fragments.Count)
@@ -918,7 +913,7 @@ namespace JoinFS
 
                     if (connections.ContainsKey(b.to))
                     {
-                        addr = connections[b.to].address;
+                        addr = connections[b.to].uplink;
                     }
                     else
                     {
