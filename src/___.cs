@@ -222,8 +222,7 @@ namespace JoinFS
 		{
 			obj.ìèÿþàñëòìü = model;
 			obj.çåøëâôèú = typerole;
-			MainForm lockObject = this.main;
-			lock (lockObject)
+			lock (this.main)
 			{
 				this.main.substitution.Match(obj.ìèÿþàñëòìü, obj.çåøëâôèú, out obj.åùîõçèâíâñ, out obj.matchType);
 				obj.øïúéøåøéÿù = this.main.substitution.ñâñøþâûêëôíâã(obj.åùîõçèâíâñ);
@@ -422,30 +421,30 @@ namespace JoinFS
 				ðõä.ãúä target = this.GetTarget(obj);
 				// Nothing is sent when the effects have already been applied and the flags are
 				// unchanged.
-				if (this.simconnect != null && target.òêùåóàì && this.simconnect != null && target.òêùåóàì && target.éáòììôîéóôÿàíåóüìüþ && (!target.ëòúûøçôñäåñèîéú || !target.åèìðíìöïîà.Equals(flags)))
+				if (this.simconnect != null && target.òêùåóàì && target.éáòììôîéóôÿàíåóüìüþ && (!target.ëòúûøçôñäåñèîéú || !target.åèìðíìöïîà.Equals(flags)))
 				{
 					for (int i = 0; i < target.øïúéøåøéÿù && i < 99; i++)
 					{
 						// Bit i sits in word i/32 at position i%32. For example, effect 40 is bit
 						// 8 of word 1. Effects are numbered from 1 in the event.
 						uint mask = 1U << (i & 31);
-						bool flag = (flags[i >> 5] & mask) > 0U;
-						bool flag2 = (target.åèìðíìöïîà[i >> 5] & mask) > 0U;
+						bool on = (flags[i >> 5] & mask) > 0U;
+						bool wasOn = (target.åèìðíìöïîà[i >> 5] & mask) > 0U;
 						// After the first full send, only effects whose state changed are
 						// transmitted.
-						if (target.ëòúûøçôñäåñèîéú && flag2 && flag)
+						if (target.ëòúûøçôñäåñèîéú && wasOn && on)
 						{
 							continue;
 						}
-						if (target.ëòúûøçôñäåñèîéú && !flag2 && !flag)
+						if (target.ëòúûøçôñäåñèîéú && !wasOn && !on)
 						{
 							continue;
 						}
-						if (flag)
+						if (on)
 						{
 							this.simconnect.TransmitClientEvent(target.þÿôôø, ðõä.àçïìû.ûìäùàùéð, (uint)(i + 1), ðõä.óêíóïæ.àñùüÿå, SIMCONNECT_EVENT_FLAG.DEFAULT);
 						}
-						else if (!flag)
+						else
 						{
 							this.simconnect.TransmitClientEvent(target.þÿôôø, ðõä.àçïìû.üçõêäïðíþ, (uint)(i + 1), ðõä.óêíóïæ.àñùüÿå, SIMCONNECT_EVENT_FLAG.DEFAULT);
 						}
