@@ -91,15 +91,14 @@ namespace JoinFS
 			Bookmarks.Bookmark selected = GetSelectedBookmark();
 			DataGrid_Bookmarks.Rows.Clear();
 			bookmarkList.Clear();
-			Bookmarks.Bookmark[] array;
+			Bookmarks.Bookmark[] copy;
 			lock (mainForm)
 			{
 				// The shared list is copied under the main form's lock so the grid can be rebuilt
 				// without holding the lock while rows are added.
-				array = mainForm.bookmarks.list.ToArray();
+				copy = mainForm.bookmarks.list.ToArray();
 			}
-			Bookmarks.Bookmark[] array2 = array;
-			foreach (Bookmarks.Bookmark bookmark in array2)
+			foreach (Bookmarks.Bookmark bookmark in copy)
 			{
 				string value = bookmark.online ? "Online" : "-";
 				if (bookmark.online && bookmark.hub)
@@ -132,27 +131,27 @@ namespace JoinFS
 
 		private void UpdateButtons()
 		{
-			bool flag = false;
-			bool flag2 = false;
-			bool flag3 = false;
+			bool canJoin = false;
+			bool canEdit = false;
+			bool canRemove = false;
 			Bookmarks.Bookmark bookmark = GetSelectedBookmark();
 			if (bookmark != null)
 			{
-				flag = true;
-				flag2 = true;
-				flag3 = true;
+				canJoin = true;
+				canEdit = true;
+				canRemove = true;
 			}
-			if (Button_Join.Enabled != flag)
+			if (Button_Join.Enabled != canJoin)
 			{
-				Button_Join.Enabled = flag;
+				Button_Join.Enabled = canJoin;
 			}
-			if (Button_Edit.Enabled != flag2)
+			if (Button_Edit.Enabled != canEdit)
 			{
-				Button_Edit.Enabled = flag2;
+				Button_Edit.Enabled = canEdit;
 			}
-			if (Button_Remove.Enabled != flag3)
+			if (Button_Remove.Enabled != canRemove)
 			{
-				Button_Remove.Enabled = flag3;
+				Button_Remove.Enabled = canRemove;
 			}
 		}
 
@@ -194,33 +193,33 @@ namespace JoinFS
 
 		private void BookmarksForm_Load(object sender, EventArgs e)
 		{
-			int num = Settings.ReadInt32("BookmarksFormX", -1);
-			int num2 = Settings.ReadInt32("BookmarksFormY", -1);
-			int num3 = Settings.ReadInt32("BookmarksFormW", Width);
-			int num4 = Settings.ReadInt32("BookmarksFormH", Height);
+			int x = Settings.ReadInt32("BookmarksFormX", -1);
+			int y = Settings.ReadInt32("BookmarksFormY", -1);
+			int width = Settings.ReadInt32("BookmarksFormW", Width);
+			int height = Settings.ReadInt32("BookmarksFormH", Height);
 			// A saved position is used only if the whole saved rectangle fits inside one screen's
 			// working area, so a window saved on a removed monitor falls back to default bounds.
-			if (num != -1 || num2 != -1)
+			if (x != -1 || y != -1)
 			{
-				bool flag = true;
+				bool offScreen = true;
 				Screen[] allScreens = Screen.AllScreens;
 				foreach (Screen screen in allScreens)
 				{
-					if (screen.WorkingArea.Contains(new System.Drawing.Rectangle(num, num2, num3, num4)))
+					if (screen.WorkingArea.Contains(new System.Drawing.Rectangle(x, y, width, height)))
 					{
-						flag = false;
+						offScreen = false;
 					}
 				}
-				if (flag)
+				if (offScreen)
 				{
 					StartPosition = FormStartPosition.WindowsDefaultBounds;
 				}
 				else
 				{
 					StartPosition = FormStartPosition.Manual;
-					Location = new System.Drawing.Point(num, num2);
-					Width = num3;
-					Height = num4;
+					Location = new System.Drawing.Point(x, y);
+					Width = width;
+					Height = height;
 				}
 			}
 			RefreshWindow();
@@ -372,11 +371,11 @@ namespace JoinFS
 				Bookmarks.Bookmark bookmark = new Bookmarks.Bookmark();
 				bookmark.name = editBookmarkForm.BookmarkName;
 				bookmark.address = editBookmarkForm.Address;
-				// A port that does not parse falls back to 6112; a parsed value is cast to ushort,
-				// so numbers outside 0 to 65535 wrap instead of failing.
+				// A port that does not parse falls back to the default port; a parsed value is cast to
+				// ushort, so numbers outside 0 to 65535 wrap instead of failing.
 				if (!int.TryParse(editBookmarkForm.Port, out int result))
 				{
-					bookmark.port = 6112;
+					bookmark.port = Network.DefaultPort;
 				}
 				else
 				{
@@ -404,7 +403,7 @@ namespace JoinFS
 					bookmark.address = editBookmarkForm.Address;
 					if (!int.TryParse(editBookmarkForm.Port, out int result))
 					{
-						bookmark.port = 6112;
+						bookmark.port = Network.DefaultPort;
 					}
 					else
 					{
