@@ -642,9 +642,9 @@ namespace JoinFS
 									// views still refresh.
 									if (bookmark.name.Length > 0 && bookmark.address.Length > 0)
 									{
-										// 6112 is the port used when the address does not give
+										// The default port is used when the address does not give
 										// one.
-										main.network.ResolvePeerAddress(bookmark.address, 6112, out bookmark.endPoint);
+										main.network.ResolvePeerAddress(bookmark.address, Network.DefaultPort, out bookmark.endPoint);
 
 										// A hub's address carries its port; the bookmark keeps the
 										// port apart, as the bookmarks list and Join read it.

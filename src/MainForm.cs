@@ -725,7 +725,7 @@ namespace JoinFS
 				string myIp = Network.EncodeIpAddress(Settings.ReadString("MyIp", MaxAddressLength));
 				if (Settings.ReadInt32("LocalPortEnabled", 0) == 1)
 				{
-					myIp = myIp + ":" + Settings.ReadInt32("LocalPort", 6112).ToString();
+					myIp = myIp + ":" + Settings.ReadInt32("LocalPort", Network.DefaultPort).ToString();
 				}
 				if (!myIpTextBox.Text.Equals(myIp))
 				{
@@ -1187,7 +1187,7 @@ namespace JoinFS
 						string[] part = address.Split(':');
 						if (part.Length > 0)
 						{
-							int port = 6112;
+							int port = Network.DefaultPort;
 							if (part.Length > 1 && (!Int32.TryParse(part[1], out port) || port < 1 || port > 65535))
 							{
 								MessageBoxAlert("Invalid port number: '" + part[1] + "'. Needs to be in the range 1-65535", "JoinFS: Join");
