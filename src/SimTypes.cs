@@ -1,6 +1,6 @@
 // The nested types, fields and reader delegates of the simulator link ðõä that its files (JoinFS.cs,
-// JoinFS.2.cs, JoinFSPtr.cs, Negotiator.cs, NetData.cs, Packers.cs, ___.cs, ___.2.cs, main.cs, service.cs,
-// Sim.cs) use but declare nowhere. Struct field orders follow the AddToDataDefinition lines in JoinFS.cs.
+// SimAircraft.cs, JoinFSPtr.cs, Negotiator.cs, NetData.cs, Packers.cs, SimObjects.cs, SimTickAndObjects.cs,
+// main.cs, service.cs, Sim.cs) use but declare nowhere. Struct field orders follow the AddToDataDefinition lines in JoinFS.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;
