@@ -393,8 +393,10 @@ namespace JoinFS
 				{
 					if (this.protectedObject != obj)
 					{
+						// RemoveObject matches the stored model again once the object is removed.
+						obj.ìèÿþàñëòìü = model;
+						obj.çåøëâôèú = typerole;
 						this.RemoveObject(obj);
-						this.UpdateObject(obj, model, typerole);
 					}
 				}
 				else
