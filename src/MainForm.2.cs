@@ -429,6 +429,10 @@ namespace JoinFS
                                 {
                                     AlertMessage(err.Message, "JoinFS: " + JoinFSStrings.FileError);
                                 }
+                                catch (Exception err) when (err is IOException || err is UnauthorizedAccessException)
+                                {
+                                    AlertMessage(err.Message, "JoinFS: " + JoinFSStrings.FileError);
+                                }
                                 break;
                             case "-record":
                                 record = true;
@@ -610,8 +614,12 @@ namespace JoinFS
                 jfs.ReceiveForever();
             }
 
-            recieveThread = new Thread(new ThreadStart(ReceiveForever));
-            recieveThread.Start();
+            // the receive thread needs all that startup makes, the aircraft systems last of it
+            if (aircraftSystems != null)
+            {
+                recieveThread = new Thread(new ThreadStart(ReceiveForever));
+                recieveThread.Start();
+            }
             Log("Started");
         }
 

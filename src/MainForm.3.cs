@@ -419,6 +419,10 @@ namespace JoinFS
                                     {
                                         this.logWriteError(exception.Message);
                                     }
+                                    catch (Exception exception) when (exception is IOException || exception is UnauthorizedAccessException)
+                                    {
+                                        this.logWriteError(exception.Message);
+                                    }
                                 }
                                 break;
 
@@ -616,8 +620,12 @@ namespace JoinFS
             {
                 this.logWriteError(exception.Message);
             }
-            this.workThread = new Thread(new ThreadStart(this.DoWork));
-            this.workThread.Start();
+            // the work thread needs all that startup makes, the notes last of it
+            if (this.notes != null)
+            {
+                this.workThread = new Thread(new ThreadStart(this.DoWork));
+                this.workThread.Start();
+            }
             this.writeInfo("Started");
         }
 

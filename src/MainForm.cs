@@ -459,6 +459,10 @@ namespace JoinFS
 								{
 									MessageBoxAlert(vex.Message, "JoinFS: " + Resources.Strings.Error);
 								}
+								catch (Exception fex) when (fex is System.IO.IOException || fex is UnauthorizedAccessException)
+								{
+									MessageBoxAlert(fex.Message, "JoinFS: " + Resources.Strings.Error);
+								}
 								break;
 							case "-record":
 								{
@@ -576,8 +580,12 @@ namespace JoinFS
 			{
 				sim.ùõúðàù();
 			}
-			startThread = new Thread(new ThreadStart(DoWork));
-			startThread.Start();
+			// the work thread needs all that startup makes, the announcer last of it
+			if (announcer != null)
+			{
+				startThread = new Thread(new ThreadStart(DoWork));
+				startThread.Start();
+			}
 			LogLine("Started");
 		}
 		public void SimComException(System.Runtime.InteropServices.COMException ex)

@@ -840,6 +840,10 @@ namespace JoinFS
 					{
 						èðíõêèüçôçú(e4.Message);
 					}
+					catch (Exception e4) when (e4 is IOException || e4 is UnauthorizedAccessException)
+					{
+						èðíõêèüçôçú(e4.Message);
+					}
 				}
 				if (record)
 				{

@@ -437,68 +437,89 @@ namespace JoinFS.Tests
 		}
 
 		/// <summary>
-		/// The options are read from the process's command line, so the program is started as the README
-		/// says, under a HOME of its own (its own settings), on loopback ports of its own, until its window
-		/// has started.
+		/// The program started as the README says, under a HOME of its own (its own settings, from the values
+		/// given) and on a display of its own, so that an alert it shows is answered there and nowhere else.
 		/// </summary>
-		[Fact]
-		public void CommandLineOptionsLandInTheSettings()
+		sealed class ProgramCopy : IDisposable
 		{
-			string home = Path.Combine(Path.GetTempPath(), "joinfs-main-" + Guid.NewGuid().ToString("N"));
-			string registry = Path.Combine(home, ".mono", "registry", "CurrentUser", "software", "joinfs");
-			string activity = Path.Combine(home, ".local", "share", "JoinFS", "ActivityLog.txt");
-			Directory.CreateDirectory(registry);
-			File.WriteAllText(Path.Combine(registry, "values.xml"), "<values><value name=\"LocalPortEnabled\" type=\"int\">1</value><value name=\"LocalPort\" type=\"int\">" + FreePort() + "</value></values>");
-			string exe = typeof(MainForm).Assembly.Location;
-			string port = FreePort().ToString();
-			ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + exe + "\" -hub -hubname \"Main Test Hub\" -nickname \"Main Tester\" -follow 150 -atc -port " + port);
-			info.UseShellExecute = false;
-			info.WorkingDirectory = Path.GetDirectoryName(exe);
-			info.EnvironmentVariables["HOME"] = home;
-			info.EnvironmentVariables.Remove("XDG_DATA_HOME");
-			info.EnvironmentVariables.Remove("XDG_CONFIG_HOME");
-			info.EnvironmentVariables["MONO_IOMAP"] = "all";
-			info.EnvironmentVariables["http_proxy"] = "http://127.0.0.1:9";
-			info.EnvironmentVariables["https_proxy"] = "http://127.0.0.1:9";
-			Process program = Process.Start(info);
-			try
+			public readonly string Registry;
+			readonly string home, activity, display;
+			readonly Process xvfb, program;
+
+			public ProgramCopy(string values, string args)
 			{
-				Dictionary<string, string> values = new Dictionary<string, string>();
-				Func<bool> started = () =>
+				home = Path.Combine(Path.GetTempPath(), "joinfs-main-" + Guid.NewGuid().ToString("N"));
+				Registry = Path.Combine(home, ".mono", "registry", "CurrentUser", "software", "joinfs");
+				activity = Path.Combine(home, ".local", "share", "JoinFS", "ActivityLog.txt");
+				Directory.CreateDirectory(Registry);
+				File.WriteAllText(Path.Combine(Registry, "values.xml"), "<values>" + values + "</values>");
+				int n = 300 + new Random().Next(600);
+				while (File.Exists("/tmp/.X" + n + "-lock"))
 				{
-					try
-					{
-						values = XDocument.Load(Path.Combine(registry, "values.xml")).Root.Elements("value").ToDictionary(v => (string)v.Attribute("name"), v => v.Value);
-						return File.Exists(activity) && File.ReadAllText(activity).Contains("Started") && values.ContainsKey("Atc");
-					}
-					catch (Exception)
-					{
-						return false;
-					}
-				};
+					n++;
+				}
+				display = ":" + n;
+				xvfb = Process.Start(new ProcessStartInfo("Xvfb", display) { UseShellExecute = false });
+				Thread.Sleep(1000);
+				string exe = typeof(MainForm).Assembly.Location;
+				ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + exe + "\" " + args);
+				info.UseShellExecute = false;
+				info.WorkingDirectory = Path.GetDirectoryName(exe);
+				info.EnvironmentVariables["HOME"] = home;
+				info.EnvironmentVariables["DISPLAY"] = display;
+				info.EnvironmentVariables.Remove("XDG_DATA_HOME");
+				info.EnvironmentVariables.Remove("XDG_CONFIG_HOME");
+				info.EnvironmentVariables["MONO_IOMAP"] = "all";
+				info.EnvironmentVariables["http_proxy"] = "http://127.0.0.1:9";
+				info.EnvironmentVariables["https_proxy"] = "http://127.0.0.1:9";
+				program = Process.Start(info);
+			}
+
+			public string Log { get { return File.Exists(activity) ? File.ReadAllText(activity) : "no activity log"; } }
+			public bool Running { get { return !program.HasExited; } }
+
+			/// <summary>Polls the condition while the program runs, for up to 40 s.</summary>
+			public bool WaitFor(Func<bool> condition)
+			{
 				DateTime end = DateTime.Now.AddSeconds(40);
-				while (!started() && !program.HasExited && DateTime.Now < end)
+				while (!condition() && !program.HasExited && DateTime.Now < end)
 				{
 					Thread.Sleep(100);
 				}
-				Assert.True(started(), "the program did not start: " + (File.Exists(activity) ? File.ReadAllText(activity) : "no activity log"));
-				Assert.Equal("1", values["Hub"]);
-				Assert.Equal("Main Test Hub", values["HubName"]);
-				Assert.Equal("Main Tester", values["Nickname"]);
-				Assert.Equal("150", values["FollowDistance"]);
-				Assert.Equal("1", values["Atc"]);
-				Assert.Equal(port, values["LocalPort"]);
-				// as a hub it starts its session at once
-				Assert.Contains("Create network", File.ReadAllText(activity));
+				return condition();
 			}
-			finally
+
+			/// <summary>Presses Enter on the alert with this title, once it is shown.</summary>
+			public bool Answer(string title)
 			{
-				if (!program.HasExited)
+				bool answered = false;
+				return WaitFor(() => answered = answered || Xdotool("search --name \"^" + title + "$\" key --window %1 Return"));
+			}
+
+			bool Xdotool(string args)
+			{
+				ProcessStartInfo info = new ProcessStartInfo("xdotool", args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+				info.EnvironmentVariables["DISPLAY"] = display;
+				using (Process xdotool = Process.Start(info))
 				{
-					program.Kill();
+					xdotool.StandardOutput.ReadToEnd();
+					xdotool.StandardError.ReadToEnd();
+					xdotool.WaitForExit();
+					return xdotool.ExitCode == 0;
 				}
-				program.WaitForExit(5000);
-				program.Dispose();
+			}
+
+			public void Dispose()
+			{
+				foreach (Process p in new[] { program, xvfb })
+				{
+					if (!p.HasExited)
+					{
+						p.Kill();
+					}
+					p.WaitForExit(5000);
+					p.Dispose();
+				}
 				try
 				{
 					Directory.Delete(home, true);
@@ -506,6 +527,66 @@ namespace JoinFS.Tests
 				catch (Exception)
 				{
 				}
+			}
+		}
+
+		/// <summary>
+		/// The options are read from the process's command line, so the program is started as the README
+		/// says, on loopback ports of its own, until its window has started.
+		/// </summary>
+		[Fact]
+		public void CommandLineOptionsLandInTheSettings()
+		{
+			string port = FreePort().ToString();
+			using (ProgramCopy program = new ProgramCopy("<value name=\"LocalPortEnabled\" type=\"int\">1</value><value name=\"LocalPort\" type=\"int\">" + FreePort() + "</value>",
+				"-hub -hubname \"Main Test Hub\" -nickname \"Main Tester\" -follow 150 -atc -port " + port))
+			{
+				Dictionary<string, string> values = new Dictionary<string, string>();
+				Func<bool> started = () =>
+				{
+					try
+					{
+						values = XDocument.Load(Path.Combine(program.Registry, "values.xml")).Root.Elements("value").ToDictionary(v => (string)v.Attribute("name"), v => v.Value);
+						return program.Log.Contains("Started") && values.ContainsKey("Atc");
+					}
+					catch (Exception)
+					{
+						return false;
+					}
+				};
+				Assert.True(program.WaitFor(started), "the program did not start: " + program.Log);
+				Assert.Equal("1", values["Hub"]);
+				Assert.Equal("Main Test Hub", values["HubName"]);
+				Assert.Equal("Main Tester", values["Nickname"]);
+				Assert.Equal("150", values["FollowDistance"]);
+				Assert.Equal("1", values["Atc"]);
+				Assert.Equal(port, values["LocalPort"]);
+				// as a hub it starts its session at once
+				Assert.Contains("Create network", program.Log);
+			}
+		}
+
+		/// <summary>
+		/// A start that fails is reported, and the program runs on: a recording to play that is not there is
+		/// refused and the rest of the options are still taken; a stored port that can't be opened stops the
+		/// start, and the window stays open without its network.
+		/// </summary>
+		[Fact]
+		public void StartupFailuresAreReportedAndTheProgramRunsOn()
+		{
+			string missing = Path.Combine(Path.GetTempPath(), "joinfs-missing-" + Guid.NewGuid().ToString("N") + ".jfs");
+			using (ProgramCopy program = new ProgramCopy("", "-play \"" + missing + "\" -hub -port " + FreePort()))
+			{
+				Assert.True(program.Answer("JoinFS: " + JoinFS.Resources.Strings.Error), "no alert for the recording: " + program.Log);
+				Assert.True(program.WaitFor(() => program.Log.Contains("Started")), "the program did not start: " + program.Log);
+				Assert.Contains(missing, program.Log);
+				Assert.Contains("Create network", program.Log);
+			}
+			using (ProgramCopy program = new ProgramCopy("<value name=\"LocalPortEnabled\" type=\"int\">1</value><value name=\"LocalPort\" type=\"int\">70000</value>", ""))
+			{
+				Assert.True(program.Answer("JoinFS: Startup"), "no alert for the port");
+				Thread.Sleep(3000);
+				Assert.True(program.Running, "the program stopped after its start failed");
 			}
 		}
 
