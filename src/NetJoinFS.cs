@@ -1731,7 +1731,7 @@ namespace JoinFS {
                             }
                             nodeInfo.atcAirport = stream.ReadString();
                             nodeInfo.atcLevel = stream.ReadByte();
-                            nodeInfo.atcFrequency = stream.ReadInt16();
+                            nodeInfo.atcFrequency = stream.ReadUInt16();
                             if (nodeInfo.atc == false && fAtc) {
                                 main.atcMonitor.Online(nodeInfo.atcAirport, nodeInfo.atcLevel, nodeInfo.atcFrequency);
                             }

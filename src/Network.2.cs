@@ -1940,7 +1940,7 @@ namespace JoinFS
                                 }
                                 connection.atcAirport = reader.ReadString();
                                 connection.atcLevel = reader.ReadByte();
-                                connection.atcFrequency = reader.ReadInt16();
+                                connection.atcFrequency = reader.ReadUInt16();
                                 if (!connection.atcActive && atc)
                                 {
                                     main.atc.AddController(connection.atcAirport, connection.atcLevel, connection.atcFrequency);

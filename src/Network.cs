@@ -1470,7 +1470,7 @@ namespace JoinFS
 											}
 											info.atcAirport = reader.ReadString();
 											info.atcLevel = reader.ReadByte();
-											info.atcFrequency = reader.ReadInt16();
+											info.atcFrequency = reader.ReadUInt16();
 											if ( !info.isAtc ) {
 												if ( isAtc ) {
 													lock ( parent ) {

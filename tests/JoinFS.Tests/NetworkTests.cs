@@ -139,12 +139,23 @@ namespace JoinFS.Tests
 		[Fact]
 		public void CreatedSessionIsJoinedAndBothListEachOther()
 		{
-			NetPeer.Session();
-			ushort aId = NetPeer.A.core.NodeId(), bId = NetPeer.B.core.NodeId();
-			Assert.NotEqual(aId, bId);
-			// the node status each sends when the connection is established names its user
-			Assert.True(TestHost.WaitFor(() => NetPeer.B.GetNodeDisplayString(aId) == "Net Test"), "B has no status from A");
-			Assert.True(TestHost.WaitFor(() => NetPeer.A.GetNodeDisplayString(bId) == "Net Test"), "A has no status from B");
+			int frequency = Settings.ReadInt32("AtcFrequency", 2);
+			// a controller's frequency above 32767 (136.975 MHz) is sent unsigned
+			Settings.WriteInt32("AtcFrequency", 36975);
+			try
+			{
+				NetPeer.Session();
+				ushort aId = NetPeer.A.core.NodeId(), bId = NetPeer.B.core.NodeId();
+				Assert.NotEqual(aId, bId);
+				// the node status each sends when the connection is established names its user
+				Assert.True(TestHost.WaitFor(() => NetPeer.B.GetNodeDisplayString(aId) == "Net Test"), "B has no status from A");
+				Assert.True(TestHost.WaitFor(() => NetPeer.A.GetNodeDisplayString(bId) == "Net Test"), "A has no status from B");
+				Assert.Equal(36975, NetPeer.B.NodeInfo[aId].atcFrequency);
+			}
+			finally
+			{
+				Settings.WriteInt32("AtcFrequency", frequency);
+			}
 		}
 
 		[Fact]
