@@ -338,7 +338,8 @@ namespace JoinFS
 				myipWebClient = null;
 			}
 
-			if ( seedhubsResult != null ) {
+			// the seed hubs wait for the external address, without which AddPeer takes none
+			if ( seedhubsResult != null && externalAddress != null ) {
 				if ( seedhubsResult.Length > 0 ) {
 					foreach ( string ip in seedhubsResult ) {
 						AddPeer( ip.TrimEnd( '\r' ) );
