@@ -1512,10 +1512,11 @@ namespace JoinFS {
                         case PacketType.ObjectState: {
                             if (clientNode.Connected == false) break;
 
+                            ushort node = stream.ReadUInt16();
                             uint id = stream.ReadUInt32();
                             Sim.ObjectState state = default(Sim.ObjectState);
                             Sim.Read(version, stream, ref state);
-                            Sim.Aircraft aircraft = main.model.UpdateAircraft(index, id, ref state, true, true, true);
+                            Sim.Aircraft aircraft = main.model.UpdateAircraft(node, id, ref state, true, true, true);
                             if (aircraft != null && NativeCode.CheckStates() && main.recorder.recording && aircraft.record) {
                                 main.recorder.Record(aircraft.recordId, ref state);
                             }

@@ -1650,10 +1650,11 @@ namespace JoinFS
                                 {
                                     break;
                                 }
+                                LocalNode.NodeId ownerNode = new LocalNode.NodeId(reader);
                                 uint ownerId = reader.ReadUInt32();
                                 Sim.Lights lights = default(Sim.Lights);
                                 Sim.Read(version, reader, ref lights);
-                                Sim.Aircraft aircraft = main.sim.UpdateAircraft(node, ownerId, ref lights, true, true, true);
+                                Sim.Aircraft aircraft = main.sim.UpdateAircraft(ownerNode, ownerId, ref lights, true, true, true);
                                 if (aircraft != null && main.recorder.recording && aircraft.record)
                                 {
                                     main.recorder.Record(aircraft.recordId, ref lights);
