@@ -460,7 +460,10 @@ namespace JoinFS.Tests
 				}
 				display = ":" + n;
 				xvfb = Process.Start(new ProcessStartInfo("Xvfb", display) { UseShellExecute = false });
-				Thread.Sleep(1000);
+				for (DateTime end = DateTime.Now.AddSeconds(10); !File.Exists("/tmp/.X11-unix/X" + n) && DateTime.Now < end; )
+				{
+					Thread.Sleep(100);
+				}
 				string exe = typeof(MainForm).Assembly.Location;
 				ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + exe + "\" " + args);
 				info.UseShellExecute = false;
@@ -482,18 +485,18 @@ namespace JoinFS.Tests
 			public bool WaitFor(Func<bool> condition)
 			{
 				DateTime end = DateTime.Now.AddSeconds(40);
-				while (!condition() && !program.HasExited && DateTime.Now < end)
+				bool met;
+				while (!(met = condition()) && !program.HasExited && DateTime.Now < end)
 				{
 					Thread.Sleep(100);
 				}
-				return condition();
+				return met;
 			}
 
 			/// <summary>Presses Enter on the alert with this title, once it is shown.</summary>
 			public bool Answer(string title)
 			{
-				bool answered = false;
-				return WaitFor(() => answered = answered || Xdotool("search --name \"^" + title + "$\" key --window %1 Return"));
+				return WaitFor(() => Xdotool("search --name \"^" + title + "$\" key --window %1 Return"));
 			}
 
 			bool Xdotool(string args)
